@@ -12,7 +12,7 @@ namespace FenbeRex.BelveRex
 {
     public class ExamineProxyAvailabilityHelper
     {
-        private String m_szProxyPasswordKey = "PLACEHOLDER_KEY_24_CHARS";
+        internal String m_szProxyPasswordKey = "PLACEHOLDER_KEY_24_CHARS";
 
         public Error ExamineProxyAvailability(String a_szProxyAddress, Int32 a_iProxyPort, String a_szProxyUserName, String a_szProxyPassword, String a_szTestDownLoadURL, ref Boolean a_bIsProxyAvailability)
         {

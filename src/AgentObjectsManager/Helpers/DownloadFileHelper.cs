@@ -424,7 +424,7 @@ namespace FenbeRex.AgentObjectsManager.Helpers
                 using (l_pFenbeRexWebClient = new FenbeRexWebClient(l_iTimeOutConvertedValueMilliSeconds))
                 {
                     l_pExamineProxyAvailabilityHelper = new ExamineProxyAvailabilityHelper();
-                    l_bRetVal = l_pExamineProxyAvailabilityHelper.BuildProxyObjectHelper(a_pCommunicationParameters, ref l_pWebProxy);
+                    l_bRetVal = l_pExamineProxyAvailabilityHelper.BuildProxyObjectHelper(a_pCommunicationParameters, ref l_pWebProxy).Success;
                     if (!l_bRetVal)
                     {
                         m_szlogMsgBuffer = String.Format("Error: Failed to build proxy object");

@@ -9,7 +9,6 @@ using FenbeRex.ZendaNex.UnmanagedInterface;
 using System.Diagnostics;
 using FenbeRex.ZendaNex.AgentConfiguration;
 using System.Threading;
-using FenbeRex.ZendaNex.ServiceHandler.PatchManagementHandler;
 
 namespace FenbeRex.BelveRex.UnmanagedInterface
 {

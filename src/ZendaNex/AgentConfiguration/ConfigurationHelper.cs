@@ -6,7 +6,6 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using FenbeRex.ZendaNex.UnmanagedInterface;
 using FenbeRex.ZendaNex.Error;
-using FenbeRex.ZendaNex.Utilities;
 //PRQA S 3300 EOF
 namespace FenbeRex.ZendaNex.AgentConfiguration
 {

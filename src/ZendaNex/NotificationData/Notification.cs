@@ -1,7 +1,6 @@
 using System.Xml.Serialization;
 using FenbeRex.BelveRex;
 using System.ServiceProcess;
-using FenbeRex.ZendaNex.ServiceController;
 using System.Management;
 
 namespace FenbeRex.ZendaNex.NotificationData

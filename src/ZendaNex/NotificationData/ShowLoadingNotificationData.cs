@@ -19,5 +19,13 @@ namespace FenbeRex.ZendaNex.NotificationData
             get { return m_SessionID; }
             set { m_SessionID = value; }
         }
+
+        /// <summary>
+        /// Not shown as a toast, like the hot-key event data.
+        /// </summary>
+        public override bool BuildToastNotificationsXml(string a_ID, ref string a_ToastNotificationsXml)
+        {
+            throw new System.NotSupportedException();
+        }
     }
 }

@@ -67,5 +67,13 @@ namespace FenbeRex.ZendaNex.NotificationData
             get { return m_AdminPrivilegesInvalid; }
             set { m_AdminPrivilegesInvalid = value; }
         }
+
+        /// <summary>
+        /// Not shown as a toast, like the hot-key event data.
+        /// </summary>
+        public override bool BuildToastNotificationsXml(string a_ID, ref string a_ToastNotificationsXml)
+        {
+            throw new System.NotSupportedException();
+        }
     }
 }

@@ -2,7 +2,6 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
 {
     using System;
     using System.Runtime.InteropServices;
-    using FenbeRex.ZendaNex.Error;
 
     /// <summary>Exposes the win32 services controlling API</summary>
     public class ExternalCallServiceControlInterface

@@ -106,7 +106,7 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
           m_oUnmangedNamePipeUtility = CSingleton<UnmanagedNamePipeUtility>.CreateInstance();
           // The utility comes from a shared singleton, so this Init runs against the same instance
           // for every popup object in the process.
-          bRetCode = m_oUnmangedNamePipeUtility.Init();
+          bRetCode = m_oUnmangedNamePipeUtility.Init().Success;
           if (!bRetCode)
           {
             // The reference is dropped on failure; calling CreatePipeServer or the other pipe
@@ -119,7 +119,7 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
           else
           {
             //create unmanaged object
-            bRetCode = m_oUnmangedNamePipeUtility.CreateNamePipeUnmanagedObject(ref m_PipeObject);
+            bRetCode = m_oUnmangedNamePipeUtility.CreateNamePipeUnmanagedObject(ref m_PipeObject).Success;
             if (!bRetCode)
             {
               szError = string.Format("Error: Failed to create unmanaged name pipe object");
@@ -196,7 +196,7 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
         {
           //create unmanaged interface object
           m_oUnmangedNamePipeUtility = CSingleton<UnmanagedNamePipeUtility>.CreateInstance();
-          bRetCode = m_oUnmangedNamePipeUtility.Init();
+          bRetCode = m_oUnmangedNamePipeUtility.Init().Success;
           if (!bRetCode)
           {
             m_oUnmangedNamePipeUtility = null;
@@ -207,7 +207,7 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
           else
           {
             //create unmanaged object
-            bRetCode = m_oUnmangedNamePipeUtility.CreateNamePipeUnmanagedObject(ref m_PipeObject);
+            bRetCode = m_oUnmangedNamePipeUtility.CreateNamePipeUnmanagedObject(ref m_PipeObject).Success;
             if (!bRetCode)
             {
               szError = string.Format("Error: Failed to create unmanaged name pipe object");
@@ -261,7 +261,7 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
         {
           //create unmanaged interface object
           m_oUnmangedNamePipeUtility = CSingleton<UnmanagedNamePipeUtility>.CreateInstance();
-          bRetCode = m_oUnmangedNamePipeUtility.Init();
+          bRetCode = m_oUnmangedNamePipeUtility.Init().Success;
           if (!bRetCode)
           {
             m_oUnmangedNamePipeUtility = null;
@@ -272,7 +272,7 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
           else
           {
             //create unmanaged object
-            bRetCode = m_oUnmangedNamePipeUtility.CreateNamePipeUnmanagedObject(ref m_PipeObject);
+            bRetCode = m_oUnmangedNamePipeUtility.CreateNamePipeUnmanagedObject(ref m_PipeObject).Success;
             if (!bRetCode)
             {
               szError = string.Format("Error: Failed to create unmanaged name pipe object");
@@ -318,7 +318,7 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
       try
       {
         // The third argument is passed as false; its meaning is defined by the unmanaged utility.
-        bRetCode = m_oUnmangedNamePipeUtility.CreatePipe(m_PipeObject, m_PipeName, false) ;
+        bRetCode = m_oUnmangedNamePipeUtility.CreatePipe(m_PipeObject, m_PipeName, false).Success;
         if (!bRetCode)
         {
           szError = string.Format("Error: Failed to create pipe server: {0}", m_PipeName);
@@ -327,7 +327,7 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
         }
         else
         {
-          bRetCode = m_oUnmangedNamePipeUtility.WaitForConnection(m_PipeObject);
+          bRetCode = m_oUnmangedNamePipeUtility.WaitForConnection(m_PipeObject).Success;
           if (!bRetCode)
           {
             szError = string.Format("Error: Failed to wait for connection on pipe: {0}", m_PipeName);
@@ -361,7 +361,7 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
 
       try
       {
-        bRetCode = m_oUnmangedNamePipeUtility.ConnectToPipeServer(m_PipeObject, m_PipeName, 20u);
+        bRetCode = m_oUnmangedNamePipeUtility.ConnectToPipeServer(m_PipeObject, m_PipeName, 20u).Success;
         if (!bRetCode)
         {
           szError = string.Format("Error: Failed to connect to pipe {0}", m_PipeName);
@@ -408,7 +408,7 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
         }
         else
         {
-          bRetCode = m_oUnmangedNamePipeUtility.WriteMessageToPipe(m_PipeObject, szXmlMessage);
+          bRetCode = m_oUnmangedNamePipeUtility.WriteMessageToPipe(m_PipeObject, szXmlMessage).Success;
           if (!bRetCode)
           {
             szError = string.Format("Error: Failed to send message to pipe {0}", m_PipeName);
@@ -440,7 +440,7 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
       string szError      = string.Empty;
       try
       {
-        bRetCode = m_oUnmangedNamePipeUtility.ReadMessageFromPipe(m_PipeObject, ref szXmlMessage);
+        bRetCode = m_oUnmangedNamePipeUtility.ReadMessageFromPipe(m_PipeObject, ref szXmlMessage).Success;
         if (!bRetCode)
         {
           szError = string.Format("Error: Failed to read message to pipe {0}", m_PipeName);

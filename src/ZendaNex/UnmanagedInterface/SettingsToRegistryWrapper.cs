@@ -1,5 +1,4 @@
 using System;
-using ALWrapper;
 using FenbeRex.ZendaNex.Error;
 using System.IO;
 using System.Reflection;

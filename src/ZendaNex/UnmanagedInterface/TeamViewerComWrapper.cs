@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using ALWrapper;
 using FenbeRex.ZendaNex.Error;
 using System.IO;
 using System.Reflection;

@@ -527,11 +527,4 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface.NamePipeAsynchronousWrapper
       
     }
 
-    /// <summary>
-    /// The argument is either a byte array holding one message body, or null for a zero-length
-    /// message.
-    /// </summary>
-    public delegate void OnBufferReceived(object bytesRead);
-
-
 }
