@@ -242,8 +242,7 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
 				m_pAgentConfig.m_AgentCommunication.m_oAgentSettingsConfig.FirstTime = "Y";
 
 				//flush the configuration changes on the file
-				bRetval = string.IsNullOrEmpty(m_szAgentConfigPath);
-				if (bRetval)
+				if (string.IsNullOrEmpty(m_szAgentConfigPath))
 				{
 					pError = m_pAgentConfig.FlushConfig();
 				}
@@ -338,10 +337,8 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
 							a_eRequiredAgentActionAfterFeatureChange = RequiredAgentActionAfterFeatureChange.eForceUnInstallAgent;
 							break;
 						case AgentTypesSelectFeatureOperation.Item:
-							// Item can only change devices that an earlier Add or Remove operation
-							// in the same file already put into m_pDevicesDirectory. An Item that
-							// comes first in the file finds the dictionary empty and skips every
-							// device.
+							// Item sets each listed device that the agent knows to the Enable value
+							// given in the pack.
 							bRetval = UpdateNewDevicesInAgentConfig(a_pAgentUpdateParameters.FeaturesPack, ref a_eRequiredAgentActionAfterFeatureChange);
 							break;
 					}
@@ -388,8 +385,8 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
 		
 			catch (Exception e)
 			{
-				// This catch leaves bRetval as the last operation set it.
 				Log4cplus.ERROR_LogMessage(string.Format("Feature Pack, Exception: Occurred error Code {0}, System Description {1}", Marshal.GetLastWin32Error(), e.Message));
+				bRetval = false;
 			}
 
 			EXIT_POINT:
@@ -506,7 +503,7 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
 				foreach (AgentUpdateParametersDevice	pAgentUpdateParametersDevice in a_pFeaturesPack)
 				{
 					//check if this type support in the agent device support
-					if (!m_pDevicesDirectory.ContainsKey(pAgentUpdateParametersDevice.Name))
+					if (!pDevicesDir.ContainsKey(pAgentUpdateParametersDevice.Name))
 					{
 						Log4cplus.ERROR_LogMessage(string.Format("Feature Pack, Error: Unknown device name in agent update parameters device list {0}", pAgentUpdateParametersDevice.Name));
 						continue;
@@ -1142,9 +1139,16 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
 							//fix the configuration file 
 							pDeviceConfigDynamicConfiguration.Enable = 0;
 							pDeviceConfigSendAgentLogFiles.Enable = 0;
-							// Flushes at once with the parameterless overload, separately from the
-							// flush in ApplyDeviceInConfig. Its returned Error is not checked.
-							m_pAgentConfig.FlushConfig();
+							// Flushes at once to the same file as ApplyDeviceInConfig, separately
+							// from its flush. Its returned Error is not checked.
+							if (string.IsNullOrEmpty(m_szAgentConfigPath))
+							{
+								m_pAgentConfig.FlushConfig();
+							}
+							else
+							{
+								m_pAgentConfig.FlushConfig(m_szAgentConfigPath);
+							}
 							// With these two devices disabled, classic mode counts as off even if
 							// another device was found enabled earlier.
 							a_bIsClassicDeviceEnable = false;
