@@ -235,13 +235,14 @@ namespace FenbeRex.BelveRex
                 //Line breaks
                 do
                 {
+                    l_Index = -1;
                     for (int i = 0; i < stringSeparators.Length; i++)
                     {
-                        l_Index = l_Buffer.IndexOf(stringSeparators[i]);
-                        if (l_Index != -1)
+                        int l_Found = l_Buffer.IndexOf(stringSeparators[i]);
+                        if (l_Found != -1 && (l_Index == -1 || l_Found < l_Index))
                         {
+                            l_Index = l_Found;
                             l_Length = stringSeparators[i].Length;
-                            break;
                         }
                     }
 
