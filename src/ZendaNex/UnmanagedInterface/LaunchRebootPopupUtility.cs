@@ -16,7 +16,7 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
   public class LaunchRebootPopupUtility : LaunchPopupUtility
   {
 		#region class members
-		protected RebootFormLayout	 m_pRebootFormLayout;
+		protected NotificationData.RebootFormLayout	 m_pRebootFormLayout;
 		#endregion
 
 
@@ -28,7 +28,7 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
 
 			try
 			{
-				m_pRebootFormLayout						= new RebootFormLayout();
+				m_pRebootFormLayout						= new NotificationData.RebootFormLayout();
 				// Replaces the nulls set by the base constructor with empty strings, so every
 				// element is written. MessageHeader is left out here and stays null until set.
 				ClientResponse							= string.Empty ;
@@ -157,8 +157,8 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
 		/// The property name differs from the element name, so renaming the property does not
 		/// change the XML, but changing the attribute text does.
 		/// </summary>
-		[XmlElement("RebootFormLayout", typeof(RebootFormLayout))]
-    public RebootFormLayout RebootFormVaues 
+		[XmlElement("RebootFormLayout", typeof(NotificationData.RebootFormLayout))]
+    public NotificationData.RebootFormLayout RebootFormVaues 
     {
       get
       {
