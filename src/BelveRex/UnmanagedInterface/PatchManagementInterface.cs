@@ -154,7 +154,7 @@ namespace FenbeRex.BelveRex.UnmanagedInterface
 			try
 			{
 				// The native library is looked up beside this assembly.
-				ValidatePatchManagementInstallation(System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location),
+				error = ValidatePatchManagementInstallation(System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location),
 					ref a_bGfiPatchManagementInstalled);
 			}
 			catch (Exception ex)
