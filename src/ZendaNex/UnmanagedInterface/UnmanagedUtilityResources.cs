@@ -105,9 +105,7 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
 
         public void Start()
         {
-            // Start calls the native Run entry point, the same as Run; the resolved Start entry
-            // point is not used here.
-            m_RunProc(m_ObjectInstance);
+            m_StartProc(m_ObjectInstance);
         }
 
         public void Stop()
