@@ -22,9 +22,13 @@ typedef struct {
     char path[sizeof(((struct sockaddr_un *)0)->sun_path)];
 } pipe_object;
 
+/* Shuts the socket down first, so a call blocked on it in another thread returns. */
 static void close_fd(int *fd)
 {
-    if (*fd >= 0) close(*fd);
+    if (*fd >= 0) {
+        shutdown(*fd, SHUT_RDWR);
+        close(*fd);
+    }
     *fd = -1;
 }
 
