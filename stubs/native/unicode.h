@@ -1,6 +1,6 @@
 /* Shared by the stand-ins for the product's own DLLs: the managed side hands them UTF-16 strings (char16_t, as
  * on Windows). These copy such a string, or turn it into UTF-8 for the C library, or into a file path (a backslash is a
- * separator, as on Windows). The caller frees the result. */
+ * separator, as on Windows), or turn UTF-8 back into UTF-16. The caller frees the result. */
 #ifndef PRODUCT_STANDIN_UNICODE_H
 #define PRODUCT_STANDIN_UNICODE_H
 #include <iconv.h>
@@ -22,17 +22,26 @@ static inline char16_t *u16_copy(const char16_t *s)
     return memcpy(malloc(size), s, size);
 }
 
-static inline char *u16_to_utf8(const char16_t *s)
+static inline char *u16_convert(const char *to, const char *from, const char *in, size_t in_left, size_t out_size)
 {
-    if (!s) return NULL;
-    size_t in_left = u16_length(s) * 2, out_left = in_left * 2 + 1;
-    char *in = (char *)s, *out = malloc(out_left), *o = out;
-    iconv_t cd = iconv_open("UTF-8", "UTF-16LE");
-    size_t rc = iconv(cd, &in, &in_left, &o, &out_left);
+    size_t out_left = out_size;
+    char *out = malloc(out_size + 2), *o = out, *i = (char *)in;
+    iconv_t cd = iconv_open(to, from);
+    size_t rc = iconv(cd, &i, &in_left, &o, &out_left);
     iconv_close(cd);
     if (rc == (size_t)-1) { free(out); return NULL; }
-    *o = 0;
+    o[0] = o[1] = 0;
     return out;
+}
+
+static inline char *u16_to_utf8(const char16_t *s)
+{
+    return s ? u16_convert("UTF-8", "UTF-16LE", (const char *)s, u16_length(s) * 2, u16_length(s) * 4) : NULL;
+}
+
+static inline char16_t *u16_from_utf8(const char *s)
+{
+    return (char16_t *)u16_convert("UTF-16LE", "UTF-8", s, strlen(s), strlen(s) * 2);
 }
 
 static inline char *u16_to_path(const char16_t *s)

@@ -17,6 +17,7 @@
 #include <time.h>
 #include <uchar.h>
 #include <unistd.h>
+#include "../unicode.h"
 
 #define PM_VERSION "1.0"
 #define PM_BUILD "100"
@@ -39,38 +40,6 @@ typedef struct pm_instance {
     char *relay_cache;
     int relay_listen_port;
 } pm_instance;
-
-static char *pm_to_utf8(const char16_t *s)
-{
-    size_t n = 0, o = 0;
-    if (!s) return NULL;
-    while (s[n]) n++;
-    char *out = malloc(n * 3 + 1);
-    for (size_t i = 0; i < n; i++) {
-        uint32_t c = s[i];
-        if (c < 0x80) out[o++] = c;
-        else if (c < 0x800) { out[o++] = 0xC0 | (c >> 6); out[o++] = 0x80 | (c & 0x3F); }
-        else { out[o++] = 0xE0 | (c >> 12); out[o++] = 0x80 | ((c >> 6) & 0x3F); out[o++] = 0x80 | (c & 0x3F); }
-    }
-    out[o] = 0;
-    return out;
-}
-
-/* UTF-8 (up to 3-byte forms) to a malloc'ed UTF-16 string. */
-static char16_t *pm_to_utf16(const char *s)
-{
-    size_t n = strlen(s), o = 0;
-    char16_t *out = malloc((n + 1) * sizeof(char16_t));
-    for (size_t i = 0; i < n;) {
-        unsigned char c = s[i];
-        if (c < 0x80) { out[o++] = c; i++; }
-        else if ((c & 0xE0) == 0xC0 && i + 1 < n) { out[o++] = ((c & 0x1F) << 6) | (s[i + 1] & 0x3F); i += 2; }
-        else if (i + 2 < n) { out[o++] = ((c & 0x0F) << 12) | ((s[i + 1] & 0x3F) << 6) | (s[i + 2] & 0x3F); i += 3; }
-        else i++;
-    }
-    out[o] = 0;
-    return out;
-}
 
 static char *pm_join(const char *dir, const char *name)
 {
@@ -153,8 +122,8 @@ static int pm_patch_needs_reboot(pm_instance *pm, const char *digest)
 static int32_t pm_return_strings(char16_t **first, const char *a, char16_t **second, const char *b)
 {
     if (!first || !second) return 0;
-    *first = pm_to_utf16(a);
-    *second = pm_to_utf16(b);
+    *first = u16_from_utf8(a);
+    *second = u16_from_utf8(b);
     return 1;
 }
 
@@ -229,7 +198,7 @@ int32_t UpdateGFIAgentDefinitionsPM(void *instance)
 int32_t ScanForPatchPM(void *instance, const char16_t *result_file, char16_t **result_xml)
 {
     pm_instance *pm = instance;
-    char *path = pm_to_utf8(result_file), *xml = NULL;
+    char *path = u16_to_utf8(result_file), *xml = NULL;
     size_t xml_size = 0;
     int stopped = 0;
     FILE *out = NULL;
@@ -259,7 +228,7 @@ int32_t ScanForPatchPM(void *instance, const char16_t *result_file, char16_t **r
     if (!stopped) fputs(xml, out);
     fclose(out);
     if (stopped) unlink(path);
-    else if (result_xml) *result_xml = pm_to_utf16(xml);
+    else if (result_xml) *result_xml = u16_from_utf8(xml);
     free(xml);
     free(path);
     return !stopped;
@@ -280,7 +249,7 @@ int32_t InstallPatchPM(void *instance, const char16_t *digest_id, int32_t *state
 {
     pm_instance *pm = instance;
     if (!pm || !state) return 0;
-    char *digest = pm_to_utf8(digest_id);
+    char *digest = u16_to_utf8(digest_id);
     if (!digest || !*digest || strchr(digest, '/')) *state = PATCH_INVALID_INPUT;
     else {
         pthread_mutex_lock(&pm->lock);
@@ -313,7 +282,7 @@ static int32_t pm_set_relay(pm_instance *pm, char *address, int32_t port)
 int32_t SetRelayServerPM(void *instance, const char16_t *address, int32_t port)
 {
     if (!instance || !address || !address[0] || port <= 0 || port > 65535) return 0;
-    return pm_set_relay(instance, pm_to_utf8(address), port);
+    return pm_set_relay(instance, u16_to_utf8(address), port);
 }
 
 int32_t ResetRelayServerToDefaultPM(void *instance)
@@ -325,7 +294,7 @@ int32_t ResetRelayServerToDefaultPM(void *instance)
 int32_t EnableAgentAsRelayServerPM(void *instance, const char16_t *cache_folder, int32_t port)
 {
     pm_instance *pm = instance;
-    char *cache = pm_to_utf8(cache_folder);
+    char *cache = u16_to_utf8(cache_folder);
     if (!pm || !cache || !*cache || port <= 0 || port > 65535 || (mkdir(cache, 0755) != 0 && errno != EEXIST)) {
         free(cache);
         return 0;
