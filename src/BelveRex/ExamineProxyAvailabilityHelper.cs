@@ -234,7 +234,7 @@ namespace FenbeRex.BelveRex
                         pbyteRawProxyPasswod = pCryptoTransform.TransformFinalBlock(pbyteEncryptedProxyPassword, 0, pbyteEncryptedProxyPassword.Length);
                     }
                 }
-                a_szProxyPassword = Encoding.ASCII.GetString(pbyteRawProxyPasswod);
+                a_szProxyPassword = Encoding.Unicode.GetString(pbyteRawProxyPasswod);
             }
             catch (Exception e)
             {

@@ -24,6 +24,14 @@ namespace FenbeRex.ZendaNex
         public NetworkParameters CurrentParameters = new NetworkParameters();
 
         /// <summary>
+        /// A copy of these settings; the network parameters are shared, as nothing changes them.
+        /// </summary>
+        public CurrentServerRDSConf Copy()
+        {
+            return (CurrentServerRDSConf)MemberwiseClone();
+        }
+
+        /// <summary>
         /// Logs the settings.
         /// </summary>
         public void Print()

@@ -211,7 +211,7 @@ namespace FenbeRex.ZendaNex.Communication
                 {
                     // A failed direct send is final here. Only a relay attempt gets a second try
                     // against the server.
-                    if (!m_pCurrentServerRDSConf.m_UseRds)
+                    if (!bUseRdsUsed)
                     {
                         /// if fenberex server is connected the attempt to connect to server failed return false.
                         Log4cplus.ERROR_LogMessage(string.Format("Error: Failed to send request to : {0}", pCurrentNetworkParameters.URL));
@@ -307,10 +307,10 @@ namespace FenbeRex.ZendaNex.Communication
                 {
                     m_bFirstTime = false;
                     m_ForceCheckRDS = false;
-                    // This copies the reference, not the contents. Later writes to m_UseRds in
-                    // PostToServer also change the object that the caller passed to
+                    // This copies the contents, so later writes to m_UseRds in PostToServer change
+                    // neither the pending settings nor the object that the caller passed to
                     // FlipServerCommunicationSettings.
-                    m_pCurrentServerRDSConf = m_pCurrentServerRDSConfTemp;
+                    m_pCurrentServerRDSConf = m_pCurrentServerRDSConfTemp.Copy();
                     Log4cplus.INFO_LogMessage(string.Format("INFO: RDS/Server link has been changed: "));
                     m_pCurrentServerRDSConf.Print();
                 }
