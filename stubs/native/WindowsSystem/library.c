@@ -11,7 +11,8 @@
 
 static __thread uint32_t last_error;
 
-void set_last_error(uint32_t code) { last_error = code; }
+/* Mono reads errno for Marshal.GetLastWin32Error on Linux, so the code goes there too. */
+void set_last_error(uint32_t code) { last_error = code; errno = (int)code; }
 
 uint32_t GetLastError(void) { return last_error; }
 
@@ -32,6 +33,27 @@ char *utf16_to_utf8(const char16_t *s)
     }
     out[o] = 0;
     return out;
+}
+
+size_t utf8_to_utf16(const char *s, char16_t *out, size_t cap)
+{
+    const unsigned char *p = (const unsigned char *)s;
+    size_t n = 0;
+    while (*p) {
+        uint32_t c = *p++;
+        int more = c >= 0xF0 ? 3 : c >= 0xE0 ? 2 : c >= 0xC0 ? 1 : 0;
+        if (more) c &= 0x3F >> more;
+        while (more-- && (*p & 0xC0) == 0x80) c = c << 6 | (*p++ & 0x3F);
+        if (c >= 0x10000) {
+            if (out && n + 2 < cap) { out[n] = 0xD800 + ((c - 0x10000) >> 10); out[n + 1] = 0xDC00 + ((c - 0x10000) & 0x3FF); }
+            n += 2;
+        } else {
+            if (out && n + 1 < cap) out[n] = c;
+            n++;
+        }
+    }
+    if (out && cap) out[n < cap ? n : cap - 1] = 0;
+    return n;
 }
 
 static int is_system_dll(const char *name)

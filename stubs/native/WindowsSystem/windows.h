@@ -2,14 +2,29 @@
 #ifndef WINDOWS_SYSTEM_STANDIN_H
 #define WINDOWS_SYSTEM_STANDIN_H
 #include <stdint.h>
+#include <stddef.h>
 #include <uchar.h>
 
+#define ERROR_INVALID_FUNCTION 1
 #define ERROR_FILE_NOT_FOUND 2
+#define ERROR_PATH_NOT_FOUND 3
+#define ERROR_ACCESS_DENIED 5
+#define ERROR_INVALID_HANDLE 6
+#define ERROR_NOT_ENOUGH_MEMORY 8
 #define ERROR_INVALID_PARAMETER 87
+#define ERROR_INSUFFICIENT_BUFFER 122
+#define ERROR_INVALID_NAME 123
+#define ERROR_INVALID_LEVEL 124
 #define ERROR_MOD_NOT_FOUND 126
 #define ERROR_PROC_NOT_FOUND 127
 
 void set_last_error(uint32_t code);
 char *utf16_to_utf8(const char16_t *s);
+/* Writes s as UTF-16 into out (at most cap units with the terminator, none when out is NULL) and returns the
+ * number of units s needs, without the terminator. */
+size_t utf8_to_utf16(const char *s, char16_t *out, size_t cap);
+/* The folder that stands in for the system drive: $WINDOWS_STANDIN_ROOT (a relative value is taken from the
+ * current directory), or windows-standin under the temp folder when it is unset. Returns a malloc'd path. */
+char *standin_root(void);
 
 #endif
