@@ -4,6 +4,7 @@
 // on the 32-bit view, so SOFTWARE\... is SOFTWARE\Wow6432Node\... there, as WOW64 redirects it.
 using System;
 using System.IO;
+using System.Reflection;
 using Microsoft.Win32;
 
 static class Regedit
@@ -18,7 +19,9 @@ static class Regedit
             Console.Error.WriteLine("regedit: no .reg file to import");
             return 1;
         }
-        bool wow64 = string.Equals(Path.GetFileName(AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/', '\\')), "SysWOW64", StringComparison.OrdinalIgnoreCase);
+        // The caller may start it by a path with backslashes (MONO_IOMAP finds the file), so both separators count.
+        string folder = Path.GetFileName(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location.Replace('\\', '/')));
+        bool wow64 = string.Equals(folder, "SysWOW64", StringComparison.OrdinalIgnoreCase);
         foreach (string line in File.ReadAllLines(file))
         {
             string text = line.Trim();
