@@ -50,12 +50,14 @@ int32_t SHGetFolderPathW(void *hwnd, int32_t csidl, void *token, uint32_t flags,
     if (!root || asprintf(&full, "%s/%s", root, folder) < 0) full = NULL;
     free(root);
     if (!full) return E_FAIL;
-    if (utf8_to_utf16(full, NULL, 0) >= MAX_PATH) hr = E_FAIL;
+    char16_t *wide = u16_from_utf8(full);
+    if (!wide || u16_length(wide) >= MAX_PATH) hr = E_FAIL;
     else {
-        utf8_to_utf16(full, path, MAX_PATH);
+        memcpy(path, wide, (u16_length(wide) + 1) * sizeof(char16_t));
         /* As on Windows, a known folder that does not exist yet still gives its path, with S_FALSE. */
         if (stat(full, &st) != 0) hr = S_FALSE;
     }
+    free(wide);
     free(full);
     return hr;
 }

@@ -73,7 +73,7 @@ static char *ini_path(const char *name)
 
 int32_t WritePrivateProfileStringW(const char16_t *app, const char16_t *key, const char16_t *value, const char16_t *file)
 {
-    char *section = utf16_to_utf8(app), *k = utf16_to_utf8(key), *v = utf16_to_utf8(value), *name = utf16_to_utf8(file);
+    char *section = u16_to_utf8(app), *k = u16_to_utf8(key), *v = u16_to_utf8(value), *name = u16_to_utf8(file);
     char *path = NULL, *text = NULL;
     lines_t l = { 0 };
     size_t start = 0, end = 0, last = 0, i;

@@ -34,7 +34,7 @@ static int boot_time(long long *btime)
 
 uint32_t NetStatisticsGet(const char16_t *server, const char16_t *service, uint32_t level, uint32_t options, void **buffer)
 {
-    char *name = utf16_to_utf8(service);
+    char *name = u16_to_utf8(service);
     int workstation = name && strcasecmp(name, "LanmanWorkstation") == 0;
     long long btime = 0;
     STAT_WORKSTATION_0 *stat;

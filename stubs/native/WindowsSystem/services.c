@@ -130,7 +130,7 @@ static int save_service(const service_t *s)
 
 static void copy_utf16(char *out, const char16_t *in)
 {
-    char *text = utf16_to_utf8(in);
+    char *text = u16_to_utf8(in);
     snprintf(out, FIELD, "%s", text ? text : "");
     free(text);
 }
@@ -179,7 +179,7 @@ void *OpenSCManagerW(const char16_t *machine, const char16_t *database, uint32_t
 void *OpenServiceW(void *manager, const char16_t *name, uint32_t access)
 {
     sc_handle *m = manager;
-    char *text = utf16_to_utf8(name);
+    char *text = u16_to_utf8(name);
     service_t s;
     uint32_t error = 0;
     (void)access;
@@ -279,12 +279,14 @@ int32_t DeleteService(void *handle)
 /* Lays a string out at *next in the buffer (when it fits) and returns where it went. */
 static char16_t *place_string(const char *text, char16_t **next, size_t *needed, char *end)
 {
-    size_t units = utf8_to_utf16(text, NULL, 0) + 1;
-    char16_t *at = *next;
+    char16_t *wide = u16_from_utf8(text), *at = *next;
+    size_t units = u16_length(wide) + 1;
     *needed += units * sizeof(char16_t);
-    if (!at || (char *)(at + units) > end) return NULL;
-    utf8_to_utf16(text, at, units);
-    *next = at + units;
+    if (at && (char *)(at + units) <= end) {
+        memcpy(at, wide, units * sizeof(char16_t));
+        *next = at + units;
+    } else at = NULL;
+    free(wide);
     return at;
 }
 

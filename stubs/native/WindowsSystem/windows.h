@@ -4,6 +4,7 @@
 #include <stdint.h>
 #include <stddef.h>
 #include <uchar.h>
+#include "../unicode.h"
 
 #define ERROR_INVALID_FUNCTION 1
 #define ERROR_FILE_NOT_FOUND 2
@@ -19,10 +20,6 @@
 #define ERROR_PROC_NOT_FOUND 127
 
 void set_last_error(uint32_t code);
-char *utf16_to_utf8(const char16_t *s);
-/* Writes s as UTF-16 into out (at most cap units with the terminator, none when out is NULL) and returns the
- * number of units s needs, without the terminator. */
-size_t utf8_to_utf16(const char *s, char16_t *out, size_t cap);
 /* The folder that stands in for the system drive: $WINDOWS_STANDIN_ROOT (a relative value is taken from the
  * current directory), or windows-standin under the temp folder when it is unset. Returns a malloc'd path. */
 char *standin_root(void);
