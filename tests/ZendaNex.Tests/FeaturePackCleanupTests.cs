@@ -1,9 +1,6 @@
 using System;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
-using System.Threading.Tasks;
 using FenbeRex.BelveRex;
 using FenbeRex.ZendaNex.AgentConfiguration;
 using FenbeRex.ZendaNex.UnmanagedInterface;
@@ -137,31 +134,13 @@ namespace ZendaNex.Tests
             CreateKey(UNINSTALL + CLASSIC, "DisplayName");
             CreateKey(USER_DATA);
 
-            int iPort;
-            TcpListener pProbe = new TcpListener(IPAddress.Loopback, 0);
-            pProbe.Start();
-            iPort = ((IPEndPoint)pProbe.LocalEndpoint).Port;
-            pProbe.Stop();
-            string szCommandFile = Path.GetTempFileName();
-            File.WriteAllText(szCommandFile, "<AgentUpdateParameters><FeaturesPack />" +
-                "<RequiredAgentOperation><SelectFeatureOperation>RemoveClassic</SelectFeatureOperation></RequiredAgentOperation>" +
-                "<Uninstall>0</Uninstall><ReportProgressURL><ReportURL>http://127.0.0.1:" + iPort + "/report</ReportURL>" +
-                "<ProxyAddress /><ProxyPort /></ReportProgressURL><GeneratePackStateFile>0</GeneratePackStateFile></AgentUpdateParameters>");
-
-            using (HttpListener pServer = new HttpListener())
+            using (LocalHttpServer pServer = new LocalHttpServer())
             {
-                pServer.Prefixes.Add("http://127.0.0.1:" + iPort + "/report/");
-                pServer.Start();
-                Task<string> pReport = Task.Run(() =>
-                {
-                    HttpListenerContext pContext = pServer.GetContext();
-                    string szBody;
-                    using (StreamReader reader = new StreamReader(pContext.Request.InputStream))
-                        szBody = pContext.Request.Url.AbsolutePath + " " + reader.ReadToEnd();
-                    pContext.Response.StatusCode = 200;
-                    pContext.Response.Close();
-                    return szBody;
-                });
+                string szCommandFile = Path.GetTempFileName();
+                File.WriteAllText(szCommandFile, "<AgentUpdateParameters><FeaturesPack />" +
+                    "<RequiredAgentOperation><SelectFeatureOperation>RemoveClassic</SelectFeatureOperation></RequiredAgentOperation>" +
+                    "<Uninstall>0</Uninstall><ReportProgressURL><ReportURL>" + pServer.Url + "/report</ReportURL>" +
+                    "<ProxyAddress /><ProxyPort /></ReportProgressURL><GeneratePackStateFile>0</GeneratePackStateFile></AgentUpdateParameters>");
                 try
                 {
                     // The report's post reads its timeout from the process-wide config.
@@ -175,8 +154,7 @@ namespace ZendaNex.Tests
                     Assert.Equal(Engine.RequiredAgentActionAfterFeatureChange.eRestartWorker, eOperation);
 
                     Assert.True(pEngine.ApplyDeviceInConfig(eOperation, pReportProgress));
-                    Assert.True(pReport.Wait(10000));
-                    Assert.StartsWith("/report/snmperrorlog Agent configuration has been changed.", pReport.Result);
+                    Assert.StartsWith("POST /report/snmperrorlog Agent configuration has been changed.", Assert.Single(pServer.Requests));
                     Assert.False(File.Exists(szShortcut));
                     Assert.False(KeyExists(UNINSTALL + CLASSIC));
                 }

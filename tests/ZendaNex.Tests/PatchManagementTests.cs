@@ -1,8 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using FenbeRex.BelveRex;
 using FenbeRex.BelveRex.UnmanagedInterface;
@@ -69,15 +67,6 @@ namespace ZendaNex.Tests
         {
             Directory.CreateDirectory(Path.Combine(Target, "Signatures"));
             File.WriteAllText(Path.Combine(Target, "Signatures", a_szDigest), a_bReboot ? "reboot=1\n" : "reboot=0\n");
-        }
-
-        private static int FreePort()
-        {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
 
         [Fact]
@@ -231,25 +220,16 @@ namespace ZendaNex.Tests
         public void RelayClientGoesToAnAvailableRelayAndTheAgentRunsAsRelayServer()
         {
             CreateEngine();
-            int port = FreePort();
-            using (HttpListener relay = new HttpListener())
+            using (LocalProxy relay = new LocalProxy())
             {
-                relay.Prefixes.Add(string.Format("http://*:{0}/", port));
-                relay.Start();
-                relay.BeginGetContext(result =>
-                {
-                    HttpListenerResponse response = relay.EndGetContext(result).Response;
-                    response.OutputStream.Write(new byte[] { 0x6f, 0x6b }, 0, 2);
-                    response.Close();
-                }, null);
                 bool setToProxy = false;
-                Assert.True(m_Pm.SetRelayServerValues("127.0.0.1", port, true, ref setToProxy).Success);
+                Assert.True(m_Pm.SetRelayServerValues("127.0.0.1", relay.Port, true, ref setToProxy).Success);
                 Assert.True(setToProxy);
             }
 
             string cache = Path.Combine(m_Dir, "RelayCache");
             RelayState state = RelayState.eUnknown;
-            Assert.True(m_Pm.EnableAgentAsRelayServer(cache, FreePort()).Success);
+            Assert.True(m_Pm.EnableAgentAsRelayServer(cache, LocalHttpServer.FreePort()).Success);
             Assert.True(m_Pm.GetRelayServerState(ref state).Success);
             Assert.Equal(RelayState.eRunning, state);
             Assert.True(Directory.Exists(cache));
@@ -267,7 +247,7 @@ namespace ZendaNex.Tests
         {
             CreateEngine();
             bool setToProxy = !a_bSetToProxy;
-            Error error = m_Pm.SetRelayServerValues(a_bRelayGiven ? "127.0.0.1" : null, FreePort(), a_bInternet, ref setToProxy);
+            Error error = m_Pm.SetRelayServerValues(a_bRelayGiven ? "127.0.0.1" : null, LocalHttpServer.FreePort(), a_bInternet, ref setToProxy);
             Assert.Equal(a_bSuccess, error.Success);
             if (a_bSuccess)
             {
