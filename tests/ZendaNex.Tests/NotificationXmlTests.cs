@@ -91,6 +91,10 @@ namespace ZendaNex.Tests
             Assert.Equal("http://127.0.0.1/chat", read.ChatNotification.ChatURL);
             Assert.True(read.ChatNotification.RTL);
             Assert.False(ManagedToolLib.DeSerializeByteArrayToObject(Encoding.Unicode.GetBytes("<NotificationData>"), typeof(NotificationImp), ref read).Success);
+
+            buffer = Encoding.Unicode.GetBytes("<NotificationData><RemoteControlNotification><VncServerPort>40000</VncServerPort></RemoteControlNotification></NotificationData>");
+            Assert.True(ManagedToolLib.DeSerializeByteArrayToObject(buffer, typeof(NotificationImp), ref read).Success);
+            Assert.Equal(40000, read.RemoteControlNotification.VncServerPort);
         }
 
         [Fact]

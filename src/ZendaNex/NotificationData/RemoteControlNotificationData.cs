@@ -21,11 +21,7 @@ namespace FenbeRex.ZendaNex.NotificationData
         protected string m_AcceptString = string.Empty;
         protected string m_VncServerAddress = string.Empty;
         protected string m_VncRepeaterSessionGuid = string.Empty;
-        /// <summary>
-        /// Held as short, so a port above 32767 cannot be deserialized and makes the whole document
-        /// fail.
-        /// </summary>
-        protected short m_VncServerPort = 0;
+        protected int m_VncServerPort = 0;
         protected bool m_EnableSSL = false;
         protected string m_ClientName = string.Empty;
         protected string m_DomainName = string.Empty;
@@ -68,7 +64,7 @@ namespace FenbeRex.ZendaNex.NotificationData
         }
 
         [XmlElement( "VncServerPort" )]
-        public short VncServerPort
+        public int VncServerPort
         {
             get { return m_VncServerPort; }
             set { m_VncServerPort = value; }
