@@ -548,8 +548,9 @@ namespace FenbeRex.ZendaNex.NotificationData
             Log4cplus.DEBUG_LogMessage("Enter");
 
             // The ID is random rather than sequential, so two notifications can collide; a
-            // deserialized value overwrites it.
-            m_NotificationID = new Random().Next();
+            // deserialized value overwrites it. The seed comes from a new Guid, so notifications
+            // made within the same clock tick still get different IDs.
+            m_NotificationID = new Random(Guid.NewGuid().GetHashCode()).Next();
          
             Log4cplus.DEBUG_LogMessage("Leave");
         }
