@@ -268,7 +268,14 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface.ToastNotificationsEngineUtilities
                     Log4cplus.ERROR_LogMessage("Error: Failed to install shortcut in start menu");
                     bRetVal = false;
                 }
-
+            }
+            catch (Exception e)
+            {
+                Log4cplus.ERROR_LogMessage(string.Format("Exception Occurred, System Error {0}, System Description {1}", Marshal.GetLastWin32Error(), e.Message));
+                bRetVal = false;
+            }
+            finally
+            {
                 #region Cleanup Buffers
                 // deallocate unmanaged buffer if allocated
                 if (pszShortcutPath != System.IntPtr.Zero)
@@ -307,11 +314,6 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface.ToastNotificationsEngineUtilities
                 }
 
                 #endregion Cleanup Buffers
-            }
-            catch (Exception e)
-            {
-                Log4cplus.ERROR_LogMessage(string.Format("Exception Occurred, System Error {0}, System Description {1}", Marshal.GetLastWin32Error(), e.Message));
-                bRetVal = false;
             }
 
             Log4cplus.DEBUG_LogMessage("Leave");
@@ -391,7 +393,14 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface.ToastNotificationsEngineUtilities
                         bRetVal = false;
                     }
                 }
-
+            }
+            catch (Exception e)
+            {
+                Log4cplus.ERROR_LogMessage(string.Format("Exception Occurred, System Error {0}, System Description {1}", Marshal.GetLastWin32Error(), e.Message));
+                bRetVal = false;
+            }
+            finally
+            {
                 #region CleanUp Buffers
                 if (pszAppID != System.IntPtr.Zero)
                 {
@@ -404,11 +413,6 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface.ToastNotificationsEngineUtilities
                 }
 
                 #endregion CleanUp Buffers
-            }
-            catch (Exception e)
-            {
-                Log4cplus.ERROR_LogMessage(string.Format("Exception Occurred, System Error {0}, System Description {1}", Marshal.GetLastWin32Error(), e.Message));
-                bRetVal = false;
             }
 
             Log4cplus.DEBUG_LogMessage("Leave");
