@@ -272,7 +272,7 @@ namespace FenbeRex.ZendaNex.Heplers
                                                                     ref bDetectControlChars );
                         if ( false == err.Success )
                         {
-                            Log4cplus.ERROR_LogMessage( string.Format( "Failed to verify string not include control chars: {0}", a_szStringArrayToExamine ) );
+                            Log4cplus.ERROR_LogMessage( string.Format( "Failed to verify string not include control chars: {0}", szStringOrginalValue ) );
 
                             err.Reset();
                         }

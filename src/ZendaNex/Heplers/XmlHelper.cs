@@ -228,7 +228,7 @@ namespace FenbeRex.ZendaNex.Heplers
                             UnmanagedInterface.Log4cplus.WARN_LogMessage(
                                 string.Format("Failed to verify string not include control chars: {0}", nodeStringValue));
                             oErr.Reset();
-                            xmlNode.InnerText = string.Empty;
+                            nodeStringValue = string.Empty;
                         }
                         if (bControlCharFound)
                         {
@@ -252,7 +252,7 @@ namespace FenbeRex.ZendaNex.Heplers
                                     "Failed to verify string not include control chars: {0}",
                                     nodeStringValue));
                                 oErr.Reset();
-                                xmlAttribute.Value = string.Empty;
+                                nodeStringValue = string.Empty;
                             }
                             if (bControlCharFound)
                             {
