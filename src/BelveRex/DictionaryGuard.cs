@@ -59,7 +59,12 @@ namespace FenbeRex.BelveRex
 
         public ICollection<T1> Keys
         {
-            get { return m_DeviceOperationsCmdStr.Keys; }
+            get {
+                lock (m_Guard)
+                {
+                    return m_DeviceOperationsCmdStr.Keys.ToList();
+                }
+            }
         }
 
         public bool Remove(T1 Key)
@@ -83,7 +88,7 @@ namespace FenbeRex.BelveRex
             get {
                 lock (m_Guard)
                 {
-                    return m_DeviceOperationsCmdStr.Values;
+                    return m_DeviceOperationsCmdStr.Values.ToList();
                 }
             }
         }
@@ -173,7 +178,7 @@ namespace FenbeRex.BelveRex
         {
             lock (m_Guard)
             {
-                return (IEnumerator<KeyValuePair<T1, T2>>)m_DeviceOperationsCmdStr.GetEnumerator();
+                return (IEnumerator<KeyValuePair<T1, T2>>)m_DeviceOperationsCmdStr.ToList().GetEnumerator();
             }
         }
 
@@ -184,7 +189,7 @@ namespace FenbeRex.BelveRex
         {
             lock (m_Guard)
             {
-                return (System.Collections.IEnumerator)m_DeviceOperationsCmdStr.GetEnumerator();
+                return (System.Collections.IEnumerator)m_DeviceOperationsCmdStr.ToList().GetEnumerator();
             }
         }
 
