@@ -290,7 +290,10 @@ namespace FenbeRex.BelveRex
                 l_szOutBuffer = new StringBuilder();
                 foreach (System.Net.SecurityProtocolType l_pProtocolType in l_szProtocolTypes)
                 {
-                    l_ProtocolType |= (uint)l_pProtocolType;
+                    if (l_pProtocolType >= System.Net.SecurityProtocolType.Tls12)
+                    {
+                        l_ProtocolType |= (uint)l_pProtocolType;
+                    }
                     l_szOutBuffer.Append(String.Format("{0}, ", System.Enum.GetName(typeof(System.Net.SecurityProtocolType), l_pProtocolType)));
                 }
                 Log4cplus.INFO_LogMessage(String.Format("The .Net framework {0} Supports encryption Protocols: {1}", System.Environment.Version, l_szOutBuffer.ToString()));
