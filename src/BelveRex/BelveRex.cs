@@ -541,15 +541,13 @@ namespace FenbeRex.BelveRex
     public enum ePAtchMgmtTimeResolution
     {
         /// <summary>
-        /// Both monthly members end up as 3: the day-time member follows 2 implicitly and the
-        /// day-name member is set to 3, so they compare equal and a switch cannot have separate
-        /// cases for them.
+        /// The two monthly members are 3 (by day time) and 4 (by day name).
         /// </summary>
         PM_NO_OCCURANCE = 0,
         PM_DAILY_TIMERS,
         PM_WEEKLY_TIMERS,
         PM_MONTHLY_TIMERS_BY_DAY_TIME,
-        PM_MONTHLY_TIMERS_BY_DAY_NAME = 3
+        PM_MONTHLY_TIMERS_BY_DAY_NAME = 4
     }
 
     public enum ePatchMgmtCallBackEnum
