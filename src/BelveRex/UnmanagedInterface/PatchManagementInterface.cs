@@ -533,11 +533,11 @@ namespace FenbeRex.BelveRex.UnmanagedInterface
 						error.Reset();
 					}
 
-					// This argument string passes a_szTargetInstallionPath to /i, and the second
-					// format argument has no placeholder. REINSTALLMODE=vamus with REINSTALL=ALL
+					// This argument string passes a_szTargetInstallionPath to /i and the install ID
+					// as GFIINSTALLID, as the install does. REINSTALLMODE=vamus with REINSTALL=ALL
 					// makes Windows Installer recache the package and reinstall every feature.
 					// /norestart suppresses a reboot.
-					szMsiInstallationArgument = string.Format(@"/i ""{0}"" /qn  GFI_INSTALLDIR=""{1}"" /norestart REINSTALLMODE=vamus REINSTALL=ALL", a_szTargetInstallionPath, "FenbeRex");
+					szMsiInstallationArgument = string.Format(@"/i ""{0}"" /qn  GFIINSTALLID=""{1}"" /norestart REINSTALLMODE=vamus REINSTALL=ALL", a_szTargetInstallionPath, "FenbeRex");
 					if (string.IsNullOrEmpty(szInstallationLogsFilePath) == false)
 					{
 						szMsiInstallationArgument += string.Format(@" /L*v ""{0}""", szInstallationLogsFilePath);
@@ -678,6 +678,7 @@ namespace FenbeRex.BelveRex.UnmanagedInterface
 					{
 						Log4cplus.WARN_LogMessage(string.Format("Failed to build installation logs file path"));
 						szInstallationLogsFilePath = null;
+						error.Reset();
 					}
 
 					// The /x argument always uses the product code, whichever form the parameter
@@ -1670,7 +1671,7 @@ namespace FenbeRex.BelveRex.UnmanagedInterface
 					// with FreeCoTaskMem.
 					if (pszResultScanXML != IntPtr.Zero)
 					{
-						m_pFreeMemoryResourcesFunc(m_pUnmangedUtilitiesInstance, pszResultScanXML);
+						m_pFreeMemoryResourcesFunc(m_pPatchManagementInstance, pszResultScanXML);
 						pszResultScanXML = IntPtr.Zero;
 					}
 					if (pszResultFilePath != IntPtr.Zero)
