@@ -153,7 +153,7 @@ namespace FenbeRex.BelveRex
                     if( m_pWow64DisableWow64FsRedirection != null & bWow64DisableWow64FsRedirection)
                     {
                      //disable file system redirection for 32bit process
-                        Log4cplus.INFO_LogMessage(String.Format("Info: Using Disable Wow64 file system redirection to delete registry path {0}", bWow64DisableWow64FsRedirection));
+                        Log4cplus.INFO_LogMessage(String.Format("Info: Using Disable Wow64 file system redirection to delete registry path {0}", a_szRegistryPathToDelete));
                         // Redirection is turned off for this thread before regedit is started.
                         // This lets a 32-bit process start the native System32 regedit instead of
                         // being silently redirected to SysWOW64. It stays off until the restore
@@ -180,10 +180,12 @@ namespace FenbeRex.BelveRex
                     szArguments = String.Format("/s \"{0}\"", szAbsoluteFileToDelete);
 
                     // Wait for registry command execute.
-                    bRetVal = Process.Start(new ProcessStartInfo(szRegeditFullPath, szArguments) {CreateNoWindow = true, UseShellExecute = false }).WaitForExit((int)ApplicationDefinitions.REGEDIT_TIME_OUT);
+                    using (Process pRegeditProcess = Process.Start(new ProcessStartInfo(szRegeditFullPath, szArguments) {CreateNoWindow = true, UseShellExecute = false }))
+                    {
+                        bRetVal = pRegeditProcess.WaitForExit((int)ApplicationDefinitions.REGEDIT_TIME_OUT);
+                    }
 
-                    // The regedit process is not killed when it times out, and it is never
-                    // disposed.
+                    // The regedit process is not killed when it times out.
                     if (!bRetVal)
                     {
                         // regedit didn't close
