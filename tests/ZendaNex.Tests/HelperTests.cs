@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
 using System.Text;
 using System.Threading;
 using FenbeRex.BelveRex;
@@ -47,6 +48,16 @@ namespace ZendaNex.Tests
             bool isMac = false;
             Assert.Equal(a_Success, new ManagedToolLib().VerifyStringAsMacAddress(a_Text, a_Separator, ref isMac));
             Assert.Equal(a_IsMac, isMac);
+        }
+
+        [Fact]
+        public void SecurityProtocolLeavesOutSsl3AndTlsBelow12()
+        {
+            SecurityProtocolType old = ServicePointManager.SecurityProtocol;
+            ManagedToolLib.SetSecurityProtocol();
+            SecurityProtocolType set = ServicePointManager.SecurityProtocol;
+            ServicePointManager.SecurityProtocol = old;
+            Assert.Equal(SecurityProtocolType.Tls12, set & (SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12));
         }
 
         [Fact]
@@ -195,6 +206,14 @@ namespace ZendaNex.Tests
             Assert.True(guarded.TryGetValue("b", out value));
             Assert.Equal(2, value);
             Assert.Equal(new[] { "b" }, guarded.Keys);
+
+            ICollection<string> keys = guarded.Keys;
+            ICollection<int> values = guarded.Values;
+            IEnumerator<KeyValuePair<string, int>> entries = guarded.GetEnumerator();
+            guarded.Add("c", 3);
+            Assert.True(entries.MoveNext());
+            Assert.Equal(new[] { "b" }, keys);
+            Assert.Equal(new[] { 2 }, values);
         }
     }
 }

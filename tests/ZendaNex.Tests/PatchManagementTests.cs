@@ -90,6 +90,20 @@ namespace ZendaNex.Tests
         }
 
         [Fact]
+        public void UpgradePassesTheInstallIdAsTheInstallDoes()
+        {
+            File.WriteAllText(Msi, "package");
+            Assert.True(m_Pm.UpgradePatchManagement(Msi, new AutoResetEvent(false), false).Success);
+            Assert.Contains("GFIINSTALLID=FenbeRex", File.ReadAllLines(Path.Combine(m_Dir, "state", "installed")));
+        }
+
+        [Fact]
+        public void MonthlyScheduleKindsAreDistinct()
+        {
+            Assert.NotEqual(ePAtchMgmtTimeResolution.PM_MONTHLY_TIMERS_BY_DAY_TIME, ePAtchMgmtTimeResolution.PM_MONTHLY_TIMERS_BY_DAY_NAME);
+        }
+
+        [Fact]
         public void ValidateInstallationEndsInTheLicenceRefusalInBothForms()
         {
             Assert.True(Install().Success);
