@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using FenbeRex.ZendaNex.UnmanagedInterface;
 using Microsoft.Win32;
@@ -19,7 +20,7 @@ namespace ZendaNex.Tests
         {
             bool bCreated = false;
             string szError = null;
-            Assert.True(Scm.InstallServiceIfNotInstalled(a_szName, a_szName + " display", "/opt/agent/agent.exe", null, "-service", ref bCreated, ref szError), szError);
+            Assert.True(Scm.InstallServiceIfNotInstalled(a_szName, a_szName + " display", "/opt/my agent/agent.exe", null, "-service", ref bCreated, ref szError), szError);
             Assert.True(bCreated);
             return a_szName;
         }
@@ -54,7 +55,7 @@ namespace ZendaNex.Tests
                 Assert.Equal(Scm.ServiceState.SERVICE_RUNNING, Status(szName));
 
                 Assert.True(Scm.GetServiceBinPath(szName, ref szBinPath).Success);
-                Assert.Equal("/opt/agent/agent.exe -service", szBinPath);
+                Assert.Equal("\"/opt/my agent/agent.exe\" -service", szBinPath);
                 Assert.True(Scm.GetServiceDescription(szName, ref szDescription).Success);
                 Assert.Null(szDescription);
                 Assert.True(Scm.SetServiceDescription(szName, "Agent service").Success);
@@ -146,12 +147,14 @@ namespace ZendaNex.Tests
         [Fact]
         public void KillProcessListKillsProcessesByNameOnly()
         {
-            string szName = "znk" + Guid.NewGuid().ToString("N").Substring(0, 10);
+            string szName = "znki" + Guid.NewGuid().ToString("N").Substring(0, 9);
             string szProgram = Path.Combine(Path.GetTempPath(), szName);
             File.Copy("/bin/sleep", szProgram);
             Process pTarget = null, pOther = null;
+            CultureInfo oCulture = CultureInfo.CurrentCulture;
             try
             {
+                CultureInfo.CurrentCulture = new CultureInfo("tr-TR");
                 pTarget = Process.Start(new ProcessStartInfo(szProgram, "30") { UseShellExecute = false });
                 pOther = Process.Start(new ProcessStartInfo("/bin/sleep", "30") { UseShellExecute = false });
                 Assert.True(ServiceControlNetInterface.KillProcessList(new[] { "sleepless", szName.ToUpperInvariant() }));
@@ -164,6 +167,7 @@ namespace ZendaNex.Tests
                 foreach (Process p in new[] { pTarget, pOther })
                     if (p != null && !p.HasExited) p.Kill();
                 File.Delete(szProgram);
+                CultureInfo.CurrentCulture = oCulture;
             }
         }
     }

@@ -279,7 +279,7 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
         /// <param name="hService">Handle of the service or of the service control manager of interest</param>
         /// <param name="lpServiceStatus">Pointer to a SERVICE_STATUS structure</param>
         /// <returns>Non-zero value on success, others indicates a failure</returns>
-        [DllImport( "advapi32.dll", CharSet = CharSet.Unicode )]
+        [DllImport( "advapi32.dll", CharSet = CharSet.Unicode, SetLastError = true )]
         private static extern int QueryServiceStatus( IntPtr hService, SERVICE_STATUS lpServiceStatus );
 
         /// <summary>
@@ -438,11 +438,11 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
                 if ( service == IntPtr.Zero )
                 {
                     //Service does not exist install
-                    String szFilePath = FileName + " " + sz_ServiceParams;
+                    String szFilePath = "\"" + FileName + "\" " + sz_ServiceParams;
                     // The service is created as its own process with automatic start and normal
-                    // error control. The binary path is FileName followed by a space and the
-                    // parameters, with no quoting, so a FileName containing spaces is passed
-                    // through exactly as given. The null account runs the service as LocalSystem.
+                    // error control. The binary path is the quoted FileName followed by a space and
+                    // the parameters, so a FileName containing spaces is not split at a space.
+                    // The null account runs the service as LocalSystem.
                     service = CreateService( scman, ServiceName, DisplayName, ServiceRights.AllAccess, SERVICE_WIN32_OWN_PROCESS, ServiceBootFlag.AutoStart, ServiceError.Normal, szFilePath, null, IntPtr.Zero, null, null, null );
                     if ( IntPtr.Zero == service )
                     {
@@ -583,10 +583,11 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
                 if ( a_bSynchronizeStop )
                 {
                     uint dwWaitTime = 3000;//ms
-                    // A service handle is not a waitable object in the shown code's terms; this
-                    // call only bounds the pause to 3000 ms and does not confirm that the service
-                    // has stopped.
-                    WaitForSingleObject( service, dwWaitTime );
+                    // A service handle is not a waitable object, so the status is polled until the
+                    // service has stopped, for at most 3000 ms.
+                    for ( uint dwWaited = 0; dwWaited < dwWaitTime && 0 != QueryServiceStatus( service, tmpStatus ) &&
+                        tmpStatus.dwCurrentState != ServiceState.SERVICE_STOPPED; dwWaited += 100 )
+                        System.Threading.Thread.Sleep( 100 );
                 }
             }
             catch ( Exception ex )
@@ -661,13 +662,6 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
                 // this copy is done.
                 pQuerySvcConfig = ( QUERY_SERVICE_CONFIG )Marshal.PtrToStructure( pQueryConf, typeof( QUERY_SERVICE_CONFIG ) );
                 a_szServiceBinPath = pQuerySvcConfig.lpBinaryPathName;
-
-                if ( null != pQuerySvcConfig )
-                {
-                    // The buffer is freed only on this path; when PtrToStructure or the assignment
-                    // above throws, control skips this line.
-                    Marshal.FreeHGlobal( pQueryConf );
-                }
             }
             catch ( Exception ex )
             {
@@ -681,6 +675,9 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
                 {
                     Log4cplus.ERROR_LogMessage( String.Format( "Failed to close service handles" ) );
                 }
+
+                if ( IntPtr.Zero != pQueryConf )
+                    Marshal.FreeHGlobal( pQueryConf );
             }
         Cleanup:
             return Err;
@@ -704,25 +701,21 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
                 scman = OpenSCManager( null, null, ServiceManagerRights.AllAccess );
                 if ( scman == IntPtr.Zero )
                 {
-                    // The error code comes from ExternCalls.GetLastError rather than
-                    // Marshal.GetLastWin32Error, unlike the other methods.
-                    Err.SetError( ( int )ExternCalls.GetLastError(), string.Format( "Failed to open services manager" ) );
+                    Err.SetError( Marshal.GetLastWin32Error(), string.Format( "Failed to open services manager" ) );
                     Log4cplus.ERROR_LogMessage( Err.BuildErrorReport() );
                     goto Cleanup;
                 }
                 service = OpenService( scman, a_ServiceName, ServiceRights.AllAccess );
                 if ( service == IntPtr.Zero )
                 {
-                    Err.SetError( ( int )ExternCalls.GetLastError(), string.Format( "Failed to open service {0}", a_ServiceName ) );
+                    Err.SetError( Marshal.GetLastWin32Error(), string.Format( "Failed to open service {0}", a_ServiceName ) );
                     Log4cplus.ERROR_LogMessage( Err.BuildErrorReport() );
                     goto Cleanup;
                 }
                 tmpStatus = new SERVICE_STATUS();
-                // QueryServiceStatus is declared without SetLastError, so the error code read
-                // below may not come from this call.
                 if ( 0 == QueryServiceStatus( service, tmpStatus ) )
                 {
-                    Err.SetError( ( int )ExternCalls.GetLastError(), string.Format( "Failed to query service {0}", a_ServiceName ) );
+                    Err.SetError( Marshal.GetLastWin32Error(), string.Format( "Failed to query service {0}", a_ServiceName ) );
                     Log4cplus.ERROR_LogMessage( Err.BuildErrorReport() );
                     a_CurServiceStat = ServiceState.Unknown;
                     goto Cleanup;
@@ -764,10 +757,11 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
             {
                 IntPtr service = OpenService( scman, serviceName, ServiceRights.AllAccess );
 
-                // This early return leaves scman open, because CloseServiceAndScmGracefully is
-                // called only when the service exists.
                 if ( service == IntPtr.Zero )
+                {
+                    CloseServiceAndScmGracefully( ref scman, ref service );
                     return false;
+                }
 
                 // The result reflects whether the handles closed, so an installed service with a
                 // close failure is reported as false.
@@ -904,8 +898,8 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
                 // separately by StructureToPtr.
                 pQueryConf = Marshal.AllocCoTaskMem( Marshal.SizeOf( dscr ) );
                 // fDeleteOld is false because the block is freshly allocated and holds no earlier
-                // string to free. The unmanaged copy of the string created here is not released by
-                // FreeCoTaskMem on the block.
+                // string to free. The unmanaged copy of the string created here is released by
+                // DestroyStructure before the block is freed.
                 Marshal.StructureToPtr( dscr, pQueryConf, false );
 
                 // Level 1 is SERVICE_CONFIG_DESCRIPTION, matching the layout of
@@ -928,7 +922,10 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
                 CloseServiceAndScmGracefully( ref scman, ref service );
 
                 if ( IntPtr.Zero != pQueryConf )
+                {
+                    Marshal.DestroyStructure( pQueryConf, typeof( SERVICE_DESCRIPTION ) );
                     Marshal.FreeCoTaskMem( pQueryConf );
+                }
             }
 
         Cleanup:

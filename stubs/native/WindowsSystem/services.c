@@ -1,13 +1,15 @@
 /* Stand-in for the advapi32 service control manager calls and kernel32's WaitForSingleObject. The services are a
  * file-backed table: one file of Key=Value lines per service in <root>/Services (root as in windows.h), named by
  * the lower-cased service name, since service names match without regard to case. No process runs: starting a
- * service marks it running and stopping marks it stopped. Errors are the Windows codes the same calls give. */
+ * service marks it running; stopping marks it stop-pending, and it reports stopped STOP_DELAY_MS later, as a service
+ * that takes a moment to stop does. Errors are the Windows codes the same calls give. */
 #define _GNU_SOURCE
 #include <ctype.h>
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
 #include <sys/stat.h>
+#include <time.h>
 #include <unistd.h>
 #include "windows.h"
 
@@ -15,12 +17,15 @@
 #define ERROR_SERVICE_ALREADY_RUNNING 1056
 #define ERROR_SERVICE_DISABLED 1058
 #define ERROR_SERVICE_DOES_NOT_EXIST 1060
+#define ERROR_SERVICE_CANNOT_ACCEPT_CTRL 1061
 #define ERROR_SERVICE_NOT_ACTIVE 1062
 #define ERROR_SERVICE_MARKED_FOR_DELETE 1072
 #define ERROR_SERVICE_EXISTS 1073
 #define SERVICE_NO_CHANGE 0xFFFFFFFFu
 #define SERVICE_DISABLED 4
 #define SERVICE_STOPPED 1
+#define SERVICE_STOP_PENDING 3
+#define STOP_DELAY_MS 300
 #define SERVICE_RUNNING 4
 #define SERVICE_CONTROL_STOP 1
 #define SERVICE_CONTROL_INTERROGATE 4
@@ -35,6 +40,7 @@ typedef struct { uint32_t magic; int is_service; char name[FIELD]; } sc_handle;
 typedef struct {
     char name[FIELD], display[FIELD], binary[FIELD], group[FIELD], start_name[FIELD], description[FIELD];
     uint32_t type, start, error_control, state;
+    unsigned long long stop_due;
 } service_t;
 
 typedef struct {
@@ -50,6 +56,13 @@ typedef struct {
 } QUERY_SERVICE_CONFIGW;
 
 typedef struct { char16_t *lpDescription; } SERVICE_DESCRIPTIONW;
+
+static unsigned long long now_ms(void)
+{
+    struct timespec t;
+    clock_gettime(CLOCK_REALTIME, &t);
+    return (unsigned long long)t.tv_sec * 1000 + (unsigned long long)t.tv_nsec / 1000000;
+}
 
 static char *service_file(const char *name)
 {
@@ -106,9 +119,11 @@ static int load_service(const char *name, service_t *s)
         else if (!strcmp(line, "Start")) s->start = strtoul(value, NULL, 10);
         else if (!strcmp(line, "ErrorControl")) s->error_control = strtoul(value, NULL, 10);
         else if (!strcmp(line, "State")) s->state = strtoul(value, NULL, 10);
+        else if (!strcmp(line, "StopDue")) s->stop_due = strtoull(value, NULL, 10);
     }
     free(line);
     fclose(f);
+    if (s->state == SERVICE_STOP_PENDING && now_ms() >= s->stop_due) s->state = SERVICE_STOPPED;
     return 1;
 }
 
@@ -124,7 +139,8 @@ static int save_service(const service_t *s)
     put_field(f, "LoadOrderGroup", s->group);
     put_field(f, "ServiceStartName", s->start_name);
     put_field(f, "Description", s->description);
-    fprintf(f, "Type=%u\nStart=%u\nErrorControl=%u\nState=%u\n", s->type, s->start, s->error_control, s->state);
+    fprintf(f, "Type=%u\nStart=%u\nErrorControl=%u\nState=%u\nStopDue=%llu\n", s->type, s->start, s->error_control,
+            s->state, s->stop_due);
     return fclose(f) == 0;
 }
 
@@ -244,7 +260,8 @@ int32_t StartServiceW(void *handle, uint32_t argc, const void *argv)
     return save_or_fail(&s);
 }
 
-/* Stop ends a running service; on a stopped one it fails and still reports the status, as Windows does. */
+/* Stop asks a running service to stop (it is stop-pending until STOP_DELAY_MS have passed); on a service that is not
+ * running it fails and still reports the status, as Windows does. */
 int32_t ControlService(void *handle, uint32_t control, SERVICE_STATUS *status)
 {
     service_t s;
@@ -254,9 +271,11 @@ int32_t ControlService(void *handle, uint32_t control, SERVICE_STATUS *status)
         return 0;
     }
     fill_status(&s, status);
+    if (s.state == SERVICE_STOP_PENDING) { set_last_error(ERROR_SERVICE_CANNOT_ACCEPT_CTRL); return 0; }
     if (s.state != SERVICE_RUNNING) { set_last_error(ERROR_SERVICE_NOT_ACTIVE); return 0; }
     if (control == SERVICE_CONTROL_STOP) {
-        s.state = SERVICE_STOPPED;
+        s.state = SERVICE_STOP_PENDING;
+        s.stop_due = now_ms() + STOP_DELAY_MS;
         if (!save_or_fail(&s)) return 0;
         fill_status(&s, status);
     }
