@@ -142,7 +142,7 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
             String l_szRegKeyBase = "SYSTEM\\CurrentControlSet\\services\\" + a_szServiceName;
             try
                 {
-                using (l_RegServiceKey = Registry.LocalMachine.OpenSubKey(l_szRegKeyBase, true))
+                using (l_RegServiceKey = Registry.LocalMachine.OpenSubKey(l_szRegKeyBase))
                 {
 
                     if (l_RegServiceKey == null)
@@ -193,9 +193,9 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
 
                 foreach (ServiceController service in services)
                     {
-                    // ToLower uses the current culture, so in some cultures names with letters
-                    // such as 'I' may fail to match.
-                    if (service.ServiceName.ToLower() == a_szServiceName.ToLower())
+                    // The invariant culture keeps names with letters such as 'I' matching in
+                    // every culture.
+                    if (service.ServiceName.ToLowerInvariant() == a_szServiceName.ToLowerInvariant())
                         {
                         l_ServiceController = service;
                         break;
@@ -441,12 +441,12 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
                 {
                     // Process names carry no ".exe". GetFileNameWithoutExtension drops whatever
                     // follows the last dot, so "doit.906" matches the entry "doit".
-                    processedName = Path.GetFileNameWithoutExtension(process.ProcessName).ToLower();
+                    processedName = Path.GetFileNameWithoutExtension(process.ProcessName).ToLowerInvariant();
                     // A list entry that is null throws on ToLower, and that ends the whole scan
                     // with false.
                     foreach (String p in l_processToKillList)
                     {
-                        if (processedName != p.ToLower())
+                        if (processedName != p.ToLowerInvariant())
                             continue;
 
                         try
