@@ -97,13 +97,14 @@ namespace FenbeRex.ZendaNex.Heplers
                 // which makes the caller fall back.
                 if ( true == PerformanceCounterCategory.Exists( "System" ) )
                 {
-                    PerformanceCounter upTime = new PerformanceCounter( "System", "System Up Time" );
+                    using ( PerformanceCounter upTime = new PerformanceCounter( "System", "System Up Time" ) )
+                    {
+                        // The first NextValue of a counter returns 0, so only the second reading
+                        // holds the real uptime.
+                        upTime.NextValue();
 
-                    // The first NextValue of a counter returns 0, so only the second reading holds
-                    // the real uptime.
-                    upTime.NextValue();
-
-                    SystemUptime = TimeSpan.FromSeconds( upTime.NextValue() );
+                        SystemUptime = TimeSpan.FromSeconds( upTime.NextValue() );
+                    }
 
                     // Boot time is now minus uptime; for example, 3600 s of uptime at 10:00 gives
                     // 09:00 local time.
@@ -152,24 +153,28 @@ namespace FenbeRex.ZendaNex.Heplers
             try
             {
                 using ( MOReturn = new ManagementObjectSearcher( new SelectQuery( "SELECT LastBootUpTime FROM Win32_OperatingSystem" ) ) )
+                using ( ManagementObjectCollection MOResults = MOReturn.Get() )
                 {
                     // Only the first instance with a usable value is taken.
-                    foreach ( ManagementObject wmi_HD in MOReturn.Get() )
+                    foreach ( ManagementObject wmi_HD in MOResults )
                     {
-                        if ( null != wmi_HD.Properties["LastBootUpTime"] && null != wmi_HD.Properties["LastBootUpTime"].Value )
+                        using ( wmi_HD )
                         {
-                            lastBootUpStr = wmi_HD.Properties["LastBootUpTime"].Value.ToString();
-
-                            if ( false == string.IsNullOrEmpty( lastBootUpStr ) )
+                            if ( null != wmi_HD.Properties["LastBootUpTime"] && null != wmi_HD.Properties["LastBootUpTime"].Value )
                             {
-                                // Converts the CIM datetime string to local time, taking its UTC
-                                // offset into account.
-                                SystemBootTime = ManagementDateTimeConverter.ToDateTime( lastBootUpStr );
+                                lastBootUpStr = wmi_HD.Properties["LastBootUpTime"].Value.ToString();
 
-                                a_pBootTime = string.Format( a_szFormatString, SystemBootTime.Year, SystemBootTime.Month, SystemBootTime.Day,
-                                                    SystemBootTime.Hour, SystemBootTime.Minute, SystemBootTime.Second, SystemBootTime.Millisecond );
+                                if ( false == string.IsNullOrEmpty( lastBootUpStr ) )
+                                {
+                                    // Converts the CIM datetime string to local time, taking its
+                                    // UTC offset into account.
+                                    SystemBootTime = ManagementDateTimeConverter.ToDateTime( lastBootUpStr );
 
-                                break;
+                                    a_pBootTime = string.Format( a_szFormatString, SystemBootTime.Year, SystemBootTime.Month, SystemBootTime.Day,
+                                                        SystemBootTime.Hour, SystemBootTime.Minute, SystemBootTime.Second, SystemBootTime.Millisecond );
+
+                                    break;
+                                }
                             }
                         }
                     }
