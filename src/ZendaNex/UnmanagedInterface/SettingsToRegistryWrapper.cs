@@ -99,8 +99,8 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
                     else
                         {
                         // A missing export returns a zero pointer, and
-                        // GetDelegateForFunctionPointer throws on it. The error is reported, but
-                        // the library stays loaded and a retry skips loading.
+                        // GetDelegateForFunctionPointer throws on it. The error is reported and the
+                        // library is freed, so a retry loads it again.
                         l_ProcAddress = ExternCalls.GetProcAddress(m_pUnmangedUtilitiesInstance, "AgentConfigFileToRegistry");
                         m_AgentConfigFileToRegistryProc = (AgentConfigFileToRegistryDelegate)Marshal.GetDelegateForFunctionPointer(l_ProcAddress, typeof(AgentConfigFileToRegistryDelegate));
                         l_ProcAddress = ExternCalls.GetProcAddress(m_pUnmangedUtilitiesInstance, "RegistryToAgentConfigFile");
@@ -112,6 +112,11 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
                 {
                 l_Error.SetError(e);
                 Log4cplus.ERROR_LogMessage(l_Error.BuildErrorReport());
+                if (m_pUnmangedUtilitiesInstance != IntPtr.Zero)
+                    {
+                    ExternCalls.FreeLibrary(m_pUnmangedUtilitiesInstance);
+                    m_pUnmangedUtilitiesInstance = IntPtr.Zero;
+                    }
                 }
 
             Log4cplus.DEBUG_LogMessage("Leave");
@@ -119,8 +124,7 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
             }
 
         /// <summary>
-        /// When the object is not initialized this only logs, and the returned Error is left in its
-        /// default state.
+        /// When the object is not initialized nothing is copied and the returned Error says so.
         /// </summary>
         public Error.Error AgentSettingFronConfigToRegistry(String a_AgentConfigFilePath)
             {
@@ -133,7 +137,8 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
                 {
                 if (m_bIsBeenInitialize == false)
                     {
-                    Log4cplus.ERROR_LogMessage("The object not initialize");
+                    l_Error.SetError(0, "The object not initialize");
+                    Log4cplus.ERROR_LogMessage(l_Error.BuildErrorReport());
                     }
                 else
                     {
@@ -174,7 +179,8 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
                 {
                 if (m_bIsBeenInitialize == false)
                     {
-                    Log4cplus.ERROR_LogMessage("The object not initialize");
+                    l_Error.SetError(0, "The object not initialize");
+                    Log4cplus.ERROR_LogMessage(l_Error.BuildErrorReport());
                     }
                 else
                     {
