@@ -125,8 +125,8 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
                         l_ProcAddress = ExternCalls.GetProcAddress(m_pUnmangedUtilitiesInstance, "CreateTeamViewerComWrapperInterface");
                         m_CreateTeamViewerComWrapperInterfaceProc = (CreateTeamViewerComWrapperInterfaceDelegate)Marshal.GetDelegateForFunctionPointer(l_ProcAddress, typeof(CreateTeamViewerComWrapperInterfaceDelegate));
 
-                        // All four exports are bound together; any missing one throws, and
-                        // delegates bound before it stay set.
+                        // All four exports are bound together; any missing one throws, and the
+                        // library is freed so that a later Init loads and binds it again.
                         l_ProcAddress = ExternCalls.GetProcAddress(m_pUnmangedUtilitiesInstance, "FreeInstanceTeamViewer");
                         m_FreeTeamViewerComWrapperInterfacProc = (FreeTeamViewerComWrapperInterfacDelegate)Marshal.GetDelegateForFunctionPointer(l_ProcAddress, typeof(FreeTeamViewerComWrapperInterfacDelegate));
 
@@ -143,6 +143,11 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
                 {
                 l_Error.SetError(e);
                 Log4cplus.ERROR_LogMessage(l_Error.BuildErrorReport());
+                if (m_pUnmangedUtilitiesInstance != IntPtr.Zero)
+                    {
+                    ExternCalls.FreeLibrary(m_pUnmangedUtilitiesInstance);
+                    m_pUnmangedUtilitiesInstance = IntPtr.Zero;
+                    }
                 }
 
             Log4cplus.DEBUG_LogMessage("Leave");
@@ -296,10 +301,10 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
 
                 if (m_pUnmangedUtilitiesInstance != IntPtr.Zero)
                     {
-                    // Unlike the settings wrapper, this leaves m_IsInitialized true, so Init after
-                    // Dispose skips setup and the calls then fail on the zero wrapper.
+                    // Resetting the flag makes Init load the library and create the wrapper again.
                     ExternCalls.FreeLibrary(m_pUnmangedUtilitiesInstance);
                     m_pUnmangedUtilitiesInstance = IntPtr.Zero;
+                    m_IsInitialized = false;
                     }
                 }
             catch (Exception e)
