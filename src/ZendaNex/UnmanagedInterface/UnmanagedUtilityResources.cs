@@ -149,8 +149,8 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
 
         public void Dispose()
         {
-            // Everything is released only if an object instance exists, so calling Dispose again,
-            // or before CreateInstance, does nothing.
+            // The object is released only if an instance exists, and the manager library only if
+            // it is loaded, so calling Dispose again, or before CreateInstance, does nothing.
             if (m_ObjectInstance != System.IntPtr.Zero)
             {
                 // Release the resources
@@ -161,7 +161,10 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
                 // The library instance is passed to ReleaseResources above before being cleared
                 // here.
                 m_LibraryInstance = System.IntPtr.Zero;
+            }
 
+            if (m_UnmanagedUtilityManagerInst != System.IntPtr.Zero)
+            {
                 // Free the unamanged utility manager library
                 ExternCalls.FreeLibrary(m_UnmanagedUtilityManagerInst);
 
