@@ -367,6 +367,10 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface.NamePipeAsynchronousWrapper
 
             Int32 l_BufferLength = 0;
 
+            Int32 l_Read = 0;
+
+            Int32 l_More = 0;
+
             try
             {
 
@@ -379,13 +383,18 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface.NamePipeAsynchronousWrapper
                     return;
                 }
 
-                // The byte count returned by EndRead is not checked, so a short read or end of
-                // stream leaves the remaining prefix bytes at zero.
-                m_NamePipeStream.EndRead(a_SynchronizationObject);               
+                // EndRead may return fewer than 4 bytes, so the rest of the prefix is read here; a
+                // zero read means the pipe closed, which is handled like a zero length.
+                l_Read = m_NamePipeStream.EndRead(a_SynchronizationObject);               
                 
 				l_Buffer = (Byte[])a_SynchronizationObject.AsyncState; 
+
+                for (l_More = l_Read; l_More > 0 && l_Read < 4; l_Read += l_More)
+                {
+                    l_More = m_NamePipeStream.Read(l_Buffer, l_Read, 4 - l_Read);
+                }
                 
-                l_BufferLength = BitConverter.ToInt32(l_Buffer, 0);
+                l_BufferLength = (l_Read < 4) ? 0 : BitConverter.ToInt32(l_Buffer, 0);
 
                 // A negative length is logged and no further read is started, so receiving on this
                 // pipe stops.
@@ -395,11 +404,12 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface.NamePipeAsynchronousWrapper
                     Log4cplus.ERROR_LogMessage(String.Format("Error: Invalid buffer length {0} received from pipe {1}", l_BufferLength, m_PipeName));
 
                 }
-                else if (l_BufferLength == 0)
+                else if (l_BufferLength == 0 || (l_Buffer = ReadMessageBody(l_BufferLength)) == null)
                 {
 
-                    // A zero-length message raises the event with null and also starts no new
-                    // read, so it ends the receive loop.
+                    // A zero-length message, or a pipe that closed before the whole message came,
+                    // raises the event with null and also starts no new read, so it ends the
+                    // receive loop.
                     if (OnBufferReceivedEvent != null)
                     {
                         OnBufferReceivedEvent(null);
@@ -409,9 +419,7 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface.NamePipeAsynchronousWrapper
                 else
                 {
 
-                    // read the message body as it arrives
-                   l_Buffer = ReadMessageBody(l_BufferLength);
-
+                    // the message body was read as it arrived, in the condition above
                    Log4cplus.INFO_LogMessage(String.Format("Info: Received Data:\r\n {0}", System.Text.Encoding.Unicode.GetString(l_Buffer)));
 
                    Log4cplus.INFO_LogMessage(String.Format("Info: Read {0} byte from pipe {1}", l_Buffer.Length, m_PipeName));
@@ -440,7 +448,7 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface.NamePipeAsynchronousWrapper
             
         }
 
-        //reads up to a_Length bytes from the pipe, growing the buffer only with the data received
+        //reads a_Length bytes from the pipe, growing the buffer only with the data received; null if the pipe closes first
         private Byte[] ReadMessageBody(Int32 a_Length)
         {
             using (MemoryStream l_MessageStream = new MemoryStream())
@@ -453,11 +461,11 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface.NamePipeAsynchronousWrapper
                 {
                     Int32 l_Read = m_NamePipeStream.Read(l_Chunk, 0, Math.Min(l_Remaining, l_Chunk.Length));
 
-                    // Read returns 0 when the pipe is closed; the loop stops and returns only the
-                    // bytes received so far.
+                    // Read returns 0 when the pipe is closed; the message is incomplete, so none
+                    // of it is returned.
                     if (l_Read <= 0)
                     {
-                        break;
+                        return null;
                     }
 
                     l_MessageStream.Write(l_Chunk, 0, l_Read);
