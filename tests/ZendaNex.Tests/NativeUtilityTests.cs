@@ -70,6 +70,16 @@ namespace ZendaNex.Tests
         }
 
         [Fact]
+        public void TheConverterCopiesNothingBeforeInit()
+        {
+            using (SettingsToRegistryWrapper converter = new SettingsToRegistryWrapper())
+            {
+                Assert.False(converter.AgentSettingFronConfigToRegistry(AgentConfig.GetFilePath()).Success);
+                Assert.False(converter.RegistryToAgentConfigFile(AgentConfig.GetFilePath()).Success);
+            }
+        }
+
+        [Fact]
         public void ToastEngineShowsABroadcastAndReportsTheChosenAction()
         {
             string shortcut = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".lnk");
@@ -140,6 +150,10 @@ namespace ZendaNex.Tests
                 Assert.True(teamViewer.GetTeamViewerClientID(ref clientId).Success);
                 Assert.NotEqual(0, clientId);
                 Assert.True(teamViewer.SetTeamViewerPassword(encrypted).Success);
+
+                teamViewer.Dispose();
+                Assert.True(teamViewer.Init("agent-token").Success);
+                Assert.True(teamViewer.GetTeamViewerClientID(ref clientId).Success);
             }
         }
 
@@ -227,6 +241,7 @@ namespace ZendaNex.Tests
             Assert.False(finished);
             Assert.ThrowsAny<ArgumentException>(() => utility.GetResult());
             utility.Dispose();
+            Assert.DoesNotContain("UnmanagedUtilitiesManager.dll", File.ReadAllText("/proc/self/maps"));
             GC.KeepAlive(onFinish);
         }
     }

@@ -1,9 +1,13 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Runtime.InteropServices;
+using System.Threading;
 using System.Threading.Tasks;
 using FenbeRex.ZendaNex.UnmanagedInterface;
 using FenbeRex.ZendaNex.UnmanagedInterface.NamePipeDataObject;
 using Xunit;
+using AsynchronousPipe = FenbeRex.ZendaNex.UnmanagedInterface.NamePipeAsynchronousWrapper.NamePipeAsynchronousWrapper;
 
 namespace ZendaNex.Tests
 {
@@ -161,6 +165,55 @@ namespace ZendaNex.Tests
                 utility.ReleaseResources(client);
                 utility.Dispose();
             }
+        }
+
+        /// <summary>
+        /// The asynchronous endpoint reading a file that ends where the pipe closes (Mono wraps no native pipe handle);
+        /// each asynchronous read gets one byte, as a pipe may deliver the length prefix in pieces.
+        /// </summary>
+        private class FileEndpoint : AsynchronousPipe
+        {
+            private class OneByteReads : FileStream
+            {
+                public OneByteReads(string path) : base(path, FileMode.Open, FileAccess.Read, FileShare.Read, 2048, true) { }
+
+                public override IAsyncResult BeginRead(byte[] array, int offset, int count, AsyncCallback callback, object state)
+                {
+                    return base.BeginRead(array, offset, 1, callback, state);
+                }
+            }
+
+            public FileEndpoint(string path)
+            {
+                m_NamePipeStream = new OneByteReads(path);
+            }
+        }
+
+        [Theory]
+        [InlineData(260)]
+        [InlineData(6)]
+        public void AMessageIsDeliveredOnlyWhenAllOfItArrives(int sentBytes)
+        {
+            string path = Path.GetTempFileName();
+            byte[] sent = new byte[sentBytes];
+            Array.Copy(BitConverter.GetBytes(256), sent, Math.Min(4, sentBytes));
+            List<byte[]> received = new List<byte[]>();
+            ManualResetEventSlim ended = new ManualResetEventSlim();
+            try
+            {
+                File.WriteAllBytes(path, sent);
+                using (FileEndpoint endpoint = new FileEndpoint(path))
+                {
+                    endpoint.OnBufferReceivedEvent += buffer => { received.Add(buffer); if (buffer == null) ended.Set(); };
+                    endpoint.StartReadFromPipe();
+                    Assert.True(ended.Wait(10000));
+                }
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+            Assert.Equal(sentBytes == 260 ? new byte[][] { new byte[256], null } : new byte[][] { null }, received);
         }
     }
 }
