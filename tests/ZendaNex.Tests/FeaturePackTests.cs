@@ -104,6 +104,14 @@ namespace ZendaNex.Tests
             {
                 using (AgentConfigFolder folder = new AgentConfigFolder("<Device Name=\"Inventory\" Enable=\"1\">", "<Device Name=\"Inventory\" Enable=\"0\">"))
                 {
+                    // a pack that adds the classic devices again keeps the agent
+                    FeatureDevicePackManagerEngine adding = new FeatureDevicePackManagerEngine();
+                    adding.Init(folder.Load(), folder.Root);
+                    Action action = Action.eNoAction;
+                    ReportProgressParameters progress = null;
+                    Assert.True(adding.AnalysisAgentUpdateModuleParamSchema(WritePack(folder, "AddClassic", "", 1, 0), ref action, ref progress));
+                    Assert.Equal(Action.eRestartWorker, action);
+
                     FeatureDevicePackManagerEngine engine = new FeatureDevicePackManagerEngine();
                     engine.Init(folder.Load(), folder.Root);
                     bool enabled = true;

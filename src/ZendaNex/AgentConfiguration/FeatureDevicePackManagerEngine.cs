@@ -1120,6 +1120,9 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
 			Error.Error pError = new Error.Error();
 			DeviceConfig	pDeviceConfigDynamicConfiguration = null;
 			DeviceConfig	pDeviceConfigSendAgentLogFiles = null;
+			int				iInventoryEnable = 0;
+			int				iDynamicConfigurationEnable = 0;
+			int				iSendAgentLogFilesEnable = 0;
 			
 			try
 			{
@@ -1133,8 +1136,14 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
 						pDeviceConfigDynamicConfiguration = a_pClassicDevicesDirectory["DynamicConfiguration"];
 						pDeviceConfigSendAgentLogFiles = a_pClassicDevicesDirectory["SendAgentLogFiles"];
 
-						//inventory is disable 
-						if (a_pClassicDevicesDirectory["Inventory"].Enable == 0 && pDeviceConfigDynamicConfiguration.Enable == 1 && pDeviceConfigSendAgentLogFiles.Enable == 1)
+						//a pending value of the pack replaces the value in the configuration file
+						iInventoryEnable = m_pDevicesDirectory.ContainsKey("Inventory") ? m_pDevicesDirectory["Inventory"] : a_pClassicDevicesDirectory["Inventory"].Enable;
+						iDynamicConfigurationEnable = m_pDevicesDirectory.ContainsKey("DynamicConfiguration") ? m_pDevicesDirectory["DynamicConfiguration"] : pDeviceConfigDynamicConfiguration.Enable;
+						iSendAgentLogFilesEnable = m_pDevicesDirectory.ContainsKey("SendAgentLogFiles") ? m_pDevicesDirectory["SendAgentLogFiles"] : pDeviceConfigSendAgentLogFiles.Enable;
+
+						//inventory is disable, in the configuration file and after the pack
+						if (a_pClassicDevicesDirectory["Inventory"].Enable == 0 && pDeviceConfigDynamicConfiguration.Enable == 1 && pDeviceConfigSendAgentLogFiles.Enable == 1 &&
+							iInventoryEnable == 0 && iDynamicConfigurationEnable == 1 && iSendAgentLogFilesEnable == 1)
 						{
 							//fix the configuration file 
 							pDeviceConfigDynamicConfiguration.Enable = 0;
