@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 using FenbeRex.BelveRex;
 using FenbeRex.ZendaNex.AgentConfiguration;
 using Xunit;
@@ -26,6 +27,24 @@ namespace ZendaNex.Tests
                 Assert.Equal(0, AgentConfigFolder.DeviceEnable(reloaded, "HotKey"));
                 Assert.Equal(config.Handlers.Count, reloaded.Handlers.Count);
             }
+        }
+
+        [Fact]
+        public void MutexAbandonedByItsOwnerIsTakenAndReleased()
+        {
+            const string name = @"Global\FenbeRexAgentConfigurationFileMutex";
+            Thread owner = new Thread(() => new Mutex(false, name).WaitOne());
+            owner.Start();
+            owner.Join();
+            using (AgentConfigFolder folder = new AgentConfigFolder())
+            {
+                Assert.True(new AgentConfig().LoadConf(folder.ConfigPath).Success);
+            }
+            bool free = false;
+            Thread other = new Thread(() => { using (Mutex mutex = new Mutex(false, name)) { free = mutex.WaitOne(0); if (free) mutex.ReleaseMutex(); } });
+            other.Start();
+            other.Join();
+            Assert.True(free);
         }
 
         [Theory]
