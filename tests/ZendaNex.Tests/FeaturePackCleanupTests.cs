@@ -137,10 +137,11 @@ namespace ZendaNex.Tests
             using (LocalHttpServer pServer = new LocalHttpServer())
             {
                 string szCommandFile = Path.GetTempFileName();
-                File.WriteAllText(szCommandFile, "<AgentUpdateParameters><FeaturesPack />" +
+                string szCommand = "<AgentUpdateParameters><FeaturesPack />" +
                     "<RequiredAgentOperation><SelectFeatureOperation>RemoveClassic</SelectFeatureOperation></RequiredAgentOperation>" +
                     "<Uninstall>0</Uninstall><ReportProgressURL><ReportURL>" + pServer.Url + "/report</ReportURL>" +
-                    "<ProxyAddress /><ProxyPort /></ReportProgressURL><GeneratePackStateFile>0</GeneratePackStateFile></AgentUpdateParameters>");
+                    "<ProxyAddress /><ProxyPort /></ReportProgressURL><GeneratePackStateFile>0</GeneratePackStateFile></AgentUpdateParameters>";
+                File.WriteAllText(szCommandFile, szCommand);
                 try
                 {
                     // The report's post reads its timeout from the process-wide config.
@@ -157,6 +158,12 @@ namespace ZendaNex.Tests
                     Assert.StartsWith("POST /report/snmperrorlog Agent configuration has been changed.", Assert.Single(pServer.Requests));
                     Assert.False(File.Exists(szShortcut));
                     Assert.False(KeyExists(UNINSTALL + CLASSIC));
+
+                    // a failed classic removal is not hidden by a successful relay removal
+                    DeleteKeys(USER_DATA);
+                    File.WriteAllText(szCommandFile, szCommand.Replace("<Uninstall>", "<RequiredAgentOperation><SelectFeatureOperation>RemoveP.GFI</SelectFeatureOperation></RequiredAgentOperation><Uninstall>"));
+                    Assert.True(pEngine.AnalysisAgentUpdateModuleParamSchema(szCommandFile, ref eOperation, ref pReportProgress));
+                    Assert.False(pEngine.ApplyDeviceInConfig(eOperation, pReportProgress));
                 }
                 finally
                 {

@@ -698,14 +698,13 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
 				{
 					//report the change to the server, a failure here is not fatal
 					szReportLogMessage = FEATURE_PACK_RECONFIGURER_PACK_MESSAGE;
-					bRetval = pSendSnmpErrorLogHelper.SendLogToServerSnmpServlet(szReportLogMessage, a_pReportProgressParameters);
-					if (!bRetval)
+					if (!pSendSnmpErrorLogHelper.SendLogToServerSnmpServlet(szReportLogMessage, a_pReportProgressParameters))
 					{
 						Log4cplus.WARN_LogMessage(string.Format("Warning: Feature Pack, Failed send log to server snmp servlet"));
-						bRetval = true;
 					}
 				
-					bRetval = RemoveAgentProxyPatchManagementRecord();
+					//a failed classic removal above stays a failure
+					bRetval = RemoveAgentProxyPatchManagementRecord() && bRetval;
 				}
 
 				// Only the in-memory config is changed here. Nothing in this method writes it to
