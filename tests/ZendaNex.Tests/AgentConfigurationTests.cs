@@ -110,7 +110,7 @@ namespace ZendaNex.Tests
         [InlineData("hotkey", "ShortcutHandler", true, true)]
         [InlineData("CredentialProviders", "NoSuchHandler", true, false)]
         [InlineData("Inventory", "CredentialProviderHandler", true, false)]
-        [InlineData("HotKey", "NoSuchHandler", false, true)]
+        [InlineData("HotKey", "NoSuchHandler", false, false)]
         [InlineData("NoSuchDevice", "ShortcutHandler", false, false)]
         public void FeatureStateNeedsDeviceAndHandlerEnabled(string a_Device, string a_Handler, bool a_Success, bool a_Enabled)
         {

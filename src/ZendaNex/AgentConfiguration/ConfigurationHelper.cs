@@ -157,10 +157,8 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
                 }
                 else
                 {
-                    // The value is set to true before the handler lookup. If the handler is
-                    // missing, the method returns true and an error together, so callers must
-                    // check the Error before they trust the flag.
-                    a_FeatureStateValue = true;
+                    // A missing handler is an error, and the feature stays reported as
+                    // disabled.
                     _HandlerConfig = FindHandler(a_szHandlerName, a_pAgentConfig);
                     if (_HandlerConfig == null)
                     {
@@ -170,6 +168,7 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
                     }
                     else
                     {
+                        a_FeatureStateValue = true;
                         if (_HandlerConfig.Enable == 0)
                         {
                             a_FeatureStateValue = false;
