@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using FenbeRex.AgentObjectsManager.Helpers;
@@ -28,9 +29,11 @@ namespace ZendaNex.Tests
             m_Files["pkg.bin.MD5"] = Md5("package-bytes-123") + "\r\n";
             m_Files["bad.bin"] = "tampered-bytes";
             m_Files["bad.bin.MD5"] = Md5("original-bytes");
-            // Serves the files above under /download/<name>; "short.bin" announces more bytes than it sends.
+            // Serves the files above under /download/<name> after 100 ms (past a timeout of 10 taken as ms); "short.bin"
+            // announces more bytes than it sends.
             m_Server.Handler = (ctx, line) =>
             {
+                Thread.Sleep(100);
                 string name = ctx.Request.Url.AbsolutePath.Replace("/download/", string.Empty);
                 if (name == "short.bin")
                 {
@@ -65,7 +68,7 @@ namespace ZendaNex.Tests
             command.FileName = name;
             command.TargetPath = Path.Combine(m_Folder, name);
             command.DownloadFileRetries = 1;
-            command.DownloadFileTimeOut = 10000;
+            command.DownloadFileTimeOut = 10;
             command.FenbeRexServerNetworkParameters = new NetworkParameters { URL = m_Server.Url };
             command.FenbeRexRdsNetworkParameters = new NetworkParameters { URL = m_Relay.Url };
             command.m_AccountId = "ACC1";
@@ -74,21 +77,26 @@ namespace ZendaNex.Tests
             return command;
         }
 
-        private FenbeRex.ZendaNex.Error.Error Run(TransactionFileCommand command)
+        private FenbeRex.ZendaNex.Error.Error Run(TransactionFileCommand command, bool stop = false)
         {
-            return new TransactionFileFactory().CreateInstance().TransactionFileManager(new AutoResetEvent(false), command);
+            return new TransactionFileFactory().CreateInstance().TransactionFileManager(new AutoResetEvent(stop), command);
         }
 
-        private bool RunOld(string name, string target)
+        private bool RunOld(string name, string target, bool stop = false)
         {
             DowLoadFileCommand command = new DowLoadFileCommand();
             command.DownloadFileName = name;
             command.TargetPath = Path.Combine(m_Folder, target);
             command.DownloadFileRetries = 1;
-            command.DownloadFileTimeOut = 10000;
+            command.DownloadFileTimeOut = 10;
             command.FenbeRexServerNetworkParameters = new NetworkParameters { URL = m_Server.Url };
             command.FenbeRexRdsNetworkParameters = new NetworkParameters();
-            return new DownloadFileHelper().DownloadFileManager(new AutoResetEvent(false), command);
+            return new DownloadFileHelper().DownloadFileManager(new AutoResetEvent(stop), command);
+        }
+
+        private class OldHelper : DownloadFileHelper
+        {
+            public bool Md5Of(string path, ref string md5) { return GenerateFileSignatureMD5(path, ref md5); }
         }
 
         /// <summary>
@@ -111,6 +119,43 @@ namespace ZendaNex.Tests
             Assert.Equal("package-bytes-123", File.ReadAllText(Path.Combine(m_Folder, "old-pkg.bin")));
             Assert.False(oldShort.Result);
             Assert.Equal(new[] { "old-pkg.bin", "pkg.bin" }, Directory.GetFiles(m_Folder).Select(Path.GetFileName).OrderBy(n => n));
+        }
+
+        [Fact]
+        public void StopBeforeADownloadFailsItWithoutRetrying()
+        {
+            TransactionFileCommand command = Command(TransactionFileCommand.eActionType.DownloadFile, "pkg.bin");
+            command.DownloadFileRetries = 2;
+            Assert.False(Run(command, true).Success);
+            Assert.False(RunOld("pkg.bin", "old-pkg.bin", true));
+            Assert.Empty(m_Server.Requests);
+        }
+
+        [Fact]
+        public void Md5OfAFileLeavesTheFileFree()
+        {
+            string path = Path.Combine(m_Folder, "pkg.bin");
+            File.WriteAllText(path, "package-bytes-123");
+            string md5 = null;
+            Assert.True(new OldHelper().Md5Of(path, ref md5));
+            Assert.Equal(Md5("package-bytes-123"), md5);
+            File.WriteAllText(path, "replaced");
+        }
+
+        [Fact]
+        public void ParametersLogPutsTheRelayOnItsOwnLineWhenTheServerHasNone()
+        {
+            TransactionFileCommand command = Command(TransactionFileCommand.eActionType.DownloadFile, Guid.NewGuid().ToString("N"));
+            command.FenbeRexServerNetworkParameters = new NetworkParameters();
+            DowLoadFileCommand old = new DowLoadFileCommand { FenbeRexServerNetworkParameters = new NetworkParameters(), FenbeRexRdsNetworkParameters = new NetworkParameters() };
+            Assert.True(command.PrintDownloadParametersLogInformation().Success);
+            Assert.True(old.PrintDownloadParametersLogInformation());
+            string log = Path.Combine(Path.GetDirectoryName(typeof(DownloadFileHelper).Assembly.Location), "logs", "ZendaNex.log");
+            using (StreamReader reader = new StreamReader(new FileStream(log, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+            {
+                log = reader.ReadToEnd();
+            }
+            Assert.Equal(2, Regex.Matches(log.Substring(log.IndexOf(command.FileName)), "server communication parameters" + Environment.NewLine + "\tFenbeRex Rds").Count);
         }
 
         [Fact]
@@ -152,6 +197,19 @@ namespace ZendaNex.Tests
 
             Assert.False(Run(service).Success);
             Assert.False(File.Exists(service.TargetPath));
+        }
+
+        [Fact]
+        public void TransactionsTimeOutAfterTheConfiguredSeconds()
+        {
+            m_Server.Handler = (ctx, line) => { Thread.Sleep(2000); LocalHttpServer.Answer(ctx, 200, "late"); };
+            TransactionFileCommand service = Command(TransactionFileCommand.eActionType.eDownloadEmbeddedServices, "service.zip");
+            service.DownloadFileTimeOut = 1;
+            Assert.False(Run(service).Success);
+            TransactionFileCommand upload = Command(TransactionFileCommand.eActionType.UploadFile, "video.bin");
+            File.WriteAllText(upload.TargetPath, "upload-body-123");
+            upload.DownloadFileTimeOut = 1;
+            Assert.False(Run(upload).Success);
         }
     }
 }

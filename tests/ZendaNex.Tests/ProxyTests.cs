@@ -20,6 +20,7 @@ namespace ZendaNex.Tests
         public void Dispose()
         {
             m_Proxy.Dispose();
+            TestConfig.Reload();
         }
 
         [Fact]
@@ -38,6 +39,26 @@ namespace ZendaNex.Tests
             Assert.Equal(new[] { "GET http://example.invalid/agentmsg?x=1 agent:pa55 word", "GET http://example.invalid/index.txt agent:pa55 word" }, m_Proxy.Requests);
             Assert.True(m_Helper.ExamineProxyAvailability("127.0.0.1", LocalHttpServer.FreePort(), "agent", "pa55 word", "http://example.invalid/index.txt", ref available).Success);
             Assert.False(available);
+        }
+
+        /// <summary>
+        /// More requests than the per-host connection limit (2) all reach the server only if each failed one is closed.
+        /// </summary>
+        [Fact]
+        public void AnswersOtherThan200FailAndFreeTheConnection()
+        {
+            using (LocalHttpServer server = new LocalHttpServer())
+            {
+                server.Handler = (ctx, line) => LocalHttpServer.Answer(ctx, 202, "accepted");
+                TestConfig.Load(server.Url, server.Url).HttpTimeOut = 3000;
+                string answer = null;
+                for (int i = 0; i < 3; i++)
+                {
+                    Assert.False(new HttpGetAndPostMethods().GetRequest(server.Url + "/agentmsg", new NetworkParameters(), ref answer).Success);
+                    Assert.False(new HttpGetAndPostMethods().PostToServer(server.Url + "/agentmsg", new NetworkParameters(), "text/plain", new byte[] { 65 }, ref answer).Success);
+                }
+                Assert.Equal(6, server.Requests.Length);
+            }
         }
 
         [Fact]

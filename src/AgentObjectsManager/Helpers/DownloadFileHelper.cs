@@ -73,7 +73,7 @@ namespace FenbeRex.AgentObjectsManager.Helpers
                if (l_bRetVal)
                {
                    m_szInformationBufferTemp += String.Format(" No FenbeRex server communication parameters");
-                   m_szInformationBuffer.Append(m_szInformationBufferTemp);
+                   m_szInformationBuffer.AppendLine(m_szInformationBufferTemp);
 
                }
                else
@@ -306,7 +306,9 @@ namespace FenbeRex.AgentObjectsManager.Helpers
 		        {
 			        m_szEvenBuffer = String.Format ("Download File, Info: Stop event occurred");
 			        Log4cplus.INFO_LogMessage(m_szEvenBuffer);	
-			        l_bRetVal = true;
+			        l_bRetVal = false;
+			        // Keep the stop signaled, so the next retries and the caller see it too
+			        a_StopEvent.Set();
 			        goto Leave_Function;
 		        }
                 l_bRetVal = true;
@@ -415,7 +417,7 @@ namespace FenbeRex.AgentObjectsManager.Helpers
             ExamineProxyAvailabilityHelper l_pExamineProxyAvailabilityHelper = null;
             try
             {
-                l_iTimeOutConvertedValueMilliSeconds = a_pDowLoadFileCommand.DownloadFileTimeOut;
+                l_iTimeOutConvertedValueMilliSeconds = a_pDowLoadFileCommand.DownloadFileTimeOut * 1000;
 
                 m_szEvenBuffer = String.Format("Download File, Info: Download file, File URL: {0}, Download time out: {1}", a_szDownLoadURL, l_iTimeOutConvertedValueMilliSeconds);
  
@@ -607,9 +609,11 @@ namespace FenbeRex.AgentObjectsManager.Helpers
 
             try
             {
-                l_pMD5 = MD5.Create();
-                l_pFilestream = new FileStream(a_FilePath, FileMode.Open, FileAccess.Read);
-                l_HashData = l_pMD5.ComputeHash(l_pFilestream);
+                using (l_pMD5 = MD5.Create())
+                using (l_pFilestream = new FileStream(a_FilePath, FileMode.Open, FileAccess.Read))
+                {
+                    l_HashData = l_pMD5.ComputeHash(l_pFilestream);
+                }
                 a_MD5eSignatur = BitConverter.ToString(l_HashData);
                 a_MD5eSignatur = a_MD5eSignatur.Replace("-", "").ToLower();
             }

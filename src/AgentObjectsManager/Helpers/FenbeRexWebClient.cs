@@ -54,6 +54,7 @@ namespace FenbeRex.AgentObjectsManager.Helpers
             {
                 m_szlogMsgBuffer = String.Format("Exception: Occurred errCode {0}, System Description {1}", Marshal.GetLastWin32Error(), ex.Message);
                 Log4cplus.ERROR_LogMessage(m_szlogMsgBuffer);
+                throw;
             }
             Log4cplus.DEBUG_LogMessage("Leave");
             return web_req_New;

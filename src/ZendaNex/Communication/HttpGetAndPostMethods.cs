@@ -87,6 +87,7 @@ namespace FenbeRex.ZendaNex.Communication
                     {
                     m_oError.SetError(0, string.Format("The HTTP post have failed, StatusCode {0}, Description {1}", (int)l_oResponse.StatusCode, Enum.GetName(typeof(HttpStatusCode), l_oResponse.StatusCode)));
                     Log4cplus.ERROR_LogMessage(m_oError.BuildErrorReport());
+                    l_oResponse.Close();
                     return m_oError;
                     }
                 else
@@ -172,6 +173,7 @@ namespace FenbeRex.ZendaNex.Communication
                     {
                     m_oError.SetError(0, string.Format("The HTTP get have failed, StatusCode {0}, Description {1}", (int)l_oResponse.StatusCode, Enum.GetName(typeof(HttpStatusCode), l_oResponse.StatusCode)));
                     Log4cplus.ERROR_LogMessage(m_oError.BuildErrorReport());
+                    l_oResponse.Close();
                     return m_oError;
                     }
 
@@ -181,8 +183,6 @@ namespace FenbeRex.ZendaNex.Communication
                     pResponse = l_Reader.ReadToEnd();
                     }
 
-                // The response is closed only on this success path. It is not closed when an
-                // exception is thrown or the status is not 200.
                 l_oResponse.Close();
                 myWebRequest = null;
 

@@ -190,10 +190,7 @@ namespace FenbeRex.ZendaNex.TransactionFileHelper
 
                     l_ErrorMessage = l_ErrorMessage + String.Format(" No FenbeRex server communication parameters");
 
-                    // Append, not AppendLine: the server section is not terminated by a newline,
-                    // so the Rds header follows on the same line unless the parameter text ends
-                    // with one.
-                    l_InformationBuffer.Append(l_ErrorMessage);
+                    l_InformationBuffer.AppendLine(l_ErrorMessage);
 
                 }
                 else

@@ -110,6 +110,9 @@ namespace FenbeRex.ZendaNex.TransactionFileHelper
                     if (a_StopEvent.WaitOne(l_WaitTime))
                     {
                         Log4cplus.INFO_LogMessage(string.Format("Download File, Info: Stop event occurred"));
+                        l_pError.SetError(0, string.Format("Download of file {0} stopped before it started", a_TransactionFileCommand.FileName));
+                        // Keep the stop signaled, so the next retries and the caller see it too
+                        a_StopEvent.Set();
                         Log4cplus.DEBUG_LogMessage("Leave");
                         return l_pError;
                     }
@@ -181,7 +184,7 @@ namespace FenbeRex.ZendaNex.TransactionFileHelper
                 switch (a_TransactionFileCommand.ActionType)
                 {
                     case TransactionFileCommand.eActionType.DownloadFile:
-                        l_pError = DownloadFileAndCheck(a_TransactionFileCommand, a_szURL, a_pCommunicationParameters);
+                        l_pError = DownloadFileAndCheck(a_TransactionFileCommand, a_szURL, a_pCommunicationParameters, a_StopEvent);
                         break;
                     case TransactionFileCommand.eActionType.UploadFile:
                         l_pError = UploadFile(a_TransactionFileCommand, a_szURL, a_pCommunicationParameters, a_StopEvent);
@@ -215,10 +218,10 @@ namespace FenbeRex.ZendaNex.TransactionFileHelper
         /// <param name="a_TransactionFileCommand">Contain Information about the file</param>
         /// <param name="a_URL">File URL</param>
         /// <param name="a_CommunicationParameters">Network parameters</param>
+        /// <param name="a_StopEvent">Stop thread event</param>
         /// <returns>Return object type of Error</returns>
-        private Error.Error DownloadFileAndCheck(TransactionFileCommand a_TransactionFileCommand, string a_URL, NetworkParameters a_CommunicationParameters)
+        private Error.Error DownloadFileAndCheck(TransactionFileCommand a_TransactionFileCommand, string a_URL, NetworkParameters a_CommunicationParameters, AutoResetEvent a_StopEvent)
         {
-            AutoResetEvent l_StopEvent = new AutoResetEvent(false);
             string l_DownloadMD5eSignature = string.Empty;
             string l_FileRealMD5eSignature = string.Empty;
             Error.Error l_pError = new FenbeRex.ZendaNex.Error.Error();
@@ -231,7 +234,7 @@ namespace FenbeRex.ZendaNex.TransactionFileHelper
                 }
                 else
                 {
-                    l_pError = DownloadFileSignatureMD5(l_StopEvent, a_TransactionFileCommand, a_CommunicationParameters, ref l_DownloadMD5eSignature);
+                    l_pError = DownloadFileSignatureMD5(a_StopEvent, a_TransactionFileCommand, a_CommunicationParameters, ref l_DownloadMD5eSignature);
                     if (l_pError.Success)
                     {
                         //Calculate MD5 of file
@@ -309,6 +312,7 @@ namespace FenbeRex.ZendaNex.TransactionFileHelper
                     l_pHttpWebRequest.Credentials = CredentialCache.DefaultCredentials;
                     l_pHttpWebRequest.KeepAlive = false;
                     l_pHttpWebRequest.Method = "GET";
+                    l_pHttpWebRequest.Timeout = l_DownloadFileTimeOut * 1000;
 
                     Log4cplus.INFO_LogMessage(string.Format("Download EmbeddedServices,  URL: {0}, Download time out: {1}", a_DownLoadURL, l_DownloadFileTimeOut));
 
@@ -588,6 +592,7 @@ namespace FenbeRex.ZendaNex.TransactionFileHelper
                     l_pHttpWebRequest.KeepAlive = false;
                     l_pHttpWebRequest.ContentLength = new FileInfo(a_TransactionFileCommand.TargetPath).Length;
                     l_pHttpWebRequest.Method = "POST";
+                    l_pHttpWebRequest.Timeout = l_UploadFileTimeOut * 1000;
                     Log4cplus.Persistent_LogMessage(string.Format("Upload file, URL: {0}, File Path: {1} file size {2} ,Time out: {3}",
                          a_szUploadURL, a_TransactionFileCommand.TargetPath, (long)l_pHttpWebRequest.ContentLength, l_UploadFileTimeOut));
                     l_Buffer = new byte[512 * 1024];
