@@ -273,18 +273,8 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
 					Log4cplus.DEBUG_LogMessage("Before trying to lock the mutex");
 
 					// WaitOne(10000) waits 10 seconds; a timeout leaves bMutexLocked false so
-					// finally does not release a mutex it does not own. A mutex abandoned by a
-					// process that died holding it is owned by this thread now.
-					try
-					{
-						bMutexLocked = m_pGlobalMutex.WaitOne(10000);
-					}
-					catch (System.Threading.AbandonedMutexException)
-					{
-						bMutexLocked = true;
-					}
-
-					if (bMutexLocked == false)
+					// finally does not release a mutex it does not own.
+					if (LockGlobalMutex() == false)
 					{
 						oOperationError.SetError(0, string.Format("Mutex wait timeout occurred, Failed to load config file {0}", szFilePath));
 						Log4cplus.ERROR_LogMessage(oOperationError.BuildErrorReport());
@@ -293,6 +283,7 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
 					else
 					{
 						Log4cplus.DEBUG_LogMessage("The global mutex is lock and config file is safe for read and write");
+						bMutexLocked = true;
 					}
 				}
 				else
@@ -444,18 +435,8 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
 				if (m_pGlobalMutex != null)
 				{
 					// On a 10 second timeout nothing is written, yet finally still pushes the
-					// untouched empty temp file to the registry. As in LoadConf, an abandoned
-					// mutex is owned by this thread now.
-					try
-					{
-						bMutexLocked = m_pGlobalMutex.WaitOne(10000);
-					}
-					catch (System.Threading.AbandonedMutexException)
-					{
-						bMutexLocked = true;
-					}
-
-					if (bMutexLocked == false)
+					// untouched empty temp file to the registry.
+					if (LockGlobalMutex() == false)
 					{
 						oOperationError.SetError(0, string.Format("Mutex wait timeout occurred , Failed to flush config file {0}", szFilePath));
 						Log4cplus.ERROR_LogMessage(oOperationError.BuildErrorReport());
@@ -465,6 +446,7 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
 					else
 					{
 						Log4cplus.DEBUG_LogMessage(string.Format("The global mutex is lock and config file is safe for read and write"));
+						bMutexLocked = true;
 					}
 				}
 				else
@@ -585,6 +567,23 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
 		#endregion
 
 		#region Helper
+
+		/// <summary>
+		/// Waits up to 10 seconds for the global mutex. A mutex abandoned by a process that died
+		/// holding it is owned by this thread now, so it counts as locked.
+		/// </summary>
+		/// <returns>true when this thread owns the mutex</returns>
+		protected bool LockGlobalMutex()
+		{
+			try
+			{
+				return m_pGlobalMutex.WaitOne(10000);
+			}
+			catch (System.Threading.AbandonedMutexException)
+			{
+				return true;
+			}
+		}
 
 		/// <summary>
 		/// Creates the global mutex.
