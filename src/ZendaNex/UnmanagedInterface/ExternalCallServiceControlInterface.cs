@@ -305,9 +305,6 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
         [DllImport( "advapi32.dll", CharSet = CharSet.Unicode, SetLastError = true )]
         private static extern int QueryServiceConfig( IntPtr hService, IntPtr intPtrQueryConfig, uint cbBufSize, out uint pcbBytesNeeded );
 
-        [DllImport( "Kernel32.dll", CharSet = CharSet.Unicode, SetLastError = true )]
-        private static extern uint WaitForSingleObject( IntPtr hHandle, uint dwMilliseconds );
-
         [DllImport( "Advapi32.dll", CharSet = CharSet.Unicode, SetLastError = true )]
         private static extern int ChangeServiceConfig( IntPtr hService, uint dwServiceType, uint dwStartType, uint dwErrorControl, IntPtr lpBinaryPathName, IntPtr lpLoadOrderGroup, IntPtr lpdwTagId, IntPtr lpDependencies, IntPtr lpServiceStartName, IntPtr lpPassWord, IntPtr lpDisplayName );
 

@@ -1,4 +1,4 @@
-/* Stand-in for the advapi32 service control manager calls and kernel32's WaitForSingleObject. The services are a
+/* Stand-in for the advapi32 service control manager calls. The services are a
  * file-backed table: one file of Key=Value lines per service in <root>/Services (root as in windows.h), named by
  * the lower-cased service name, since service names match without regard to case. No process runs: starting a
  * service marks it running; stopping marks it stop-pending, and it reports stopped STOP_DELAY_MS later, as a service
@@ -31,7 +31,6 @@
 #define SERVICE_CONTROL_INTERROGATE 4
 #define SERVICE_ACCEPT_STOP 1
 #define SERVICE_CONFIG_DESCRIPTION 1
-#define WAIT_FAILED 0xFFFFFFFFu
 #define HANDLE_MAGIC 0x53434D48u
 #define FIELD 2048
 
@@ -372,12 +371,4 @@ int32_t ChangeServiceConfig2W(void *handle, uint32_t level, const SERVICE_DESCRI
     if (!info || !info->lpDescription) return 1;
     copy_utf16(s.description, info->lpDescription);
     return save_or_fail(&s);
-}
-
-/* No handle of this stand-in is a waitable object (a service handle is not one on Windows either). */
-uint32_t WaitForSingleObject(void *handle, uint32_t milliseconds)
-{
-    (void)handle; (void)milliseconds;
-    set_last_error(ERROR_INVALID_HANDLE);
-    return WAIT_FAILED;
 }
