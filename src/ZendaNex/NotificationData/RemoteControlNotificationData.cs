@@ -210,7 +210,7 @@ namespace FenbeRex.ZendaNex.NotificationData
                     ManagedToolLib.SerializeObjectToByteArray<toast>( ref ToastNotificationsByteBuffer, ToastHelper, typeof( toast ) );
 
                     // Reading index 1 assumes the buffer holds at least two bytes.
-                    if ( byte.MaxValue == ToastNotificationsByteBuffer[0] && byte.MaxValue - 1 == ToastNotificationsByteBuffer[1] )
+                    if ( 0xFF == ToastNotificationsByteBuffer[0] && 0xFE == ToastNotificationsByteBuffer[1] )
                     {
                         a_ToastNotificationsXml = System.Text.Encoding.Unicode.GetString( ToastNotificationsByteBuffer, 2, ToastNotificationsByteBuffer.Length - 2 );
                     }
