@@ -119,28 +119,28 @@ namespace FenbeRex.ZendaNex.NotificationData
 
             bool AddToToastNotificationsSuccess = true;
 
-            toast ToastHelper = null;
-            string[] ToastBinding = null;
+            toast ToastData = null;
+            string[] ToastText = null;
             byte[] ToastNotificationsByteBuffer = null;
             string[] DescriptionArray = null;
             List<toastActionsAction> lToastActions = null;
 
             try
             {
-                ToastHelper = new toast();
+                ToastData = new toast();
 
                 // Each button's arguments use the same "{ID}_{value}" shape, so the ID must not
                 // depend on text after the first underscore if a handler splits on it.
-                ToastHelper.launch = string.Format( "{0}_{1}", a_ID, "app-defined-string" );
+                ToastData.launch = string.Format( "{0}_{1}", a_ID, "app-defined-string" );
 
                 // The reminder scenario keeps the toast on screen until the user acts on it.
-                ToastHelper.scenario = "reminder";
+                ToastData.scenario = "reminder";
 
-                ToastHelper.visual = new toastVisual();
+                ToastData.visual = new toastVisual();
 
-                ToastHelper.visual.binding = new toastVisualBinding();
+                ToastData.visual.binding = new toastVisualBinding();
 
-                ToastHelper.visual.binding.template = "ToastGeneric";
+                ToastData.visual.binding.template = "ToastGeneric";
 
                 // get each line on the string array.
                 DescriptionArray = MessageBody.Split( new string[] { System.Environment.NewLine }, StringSplitOptions.None );
@@ -154,16 +154,16 @@ namespace FenbeRex.ZendaNex.NotificationData
                 else
                 {
                     // the text of the toast is Message Header + description strings
-                    ToastBinding = new string[DescriptionArray.Length + 1];
+                    ToastText = new string[DescriptionArray.Length + 1];
 
-                    ToastBinding[0] = MessageHeader;
+                    ToastText[0] = MessageHeader;
 
                     // Copies every body line, starting at index 1, after the header.
-                    Array.Copy( DescriptionArray, 0, ToastBinding, 1, ToastBinding.Length - 1 );
+                    Array.Copy( DescriptionArray, 0, ToastText, 1, ToastText.Length - 1 );
 
-                    ToastHelper.visual.binding.text = ToastBinding;
+                    ToastData.visual.binding.text = ToastText;
 
-                    ToastHelper.actions = new toastActions();
+                    ToastData.actions = new toastActions();
 
                     lToastActions = new List<toastActionsAction>();
 
@@ -202,12 +202,12 @@ namespace FenbeRex.ZendaNex.NotificationData
                         lToastActions.Add( ToastActionDenyButton );
                     }
 
-                    ToastHelper.actions.action = lToastActions.ToArray();
+                    ToastData.actions.action = lToastActions.ToArray();
 
                     // The serialized bytes are UTF-16; the check below removes a leading byte
                     // order mark, FF FE, so it does not appear as a character in the resulting
                     // string.
-                    ManagedToolLib.SerializeObjectToByteArray<toast>( ref ToastNotificationsByteBuffer, ToastHelper, typeof( toast ) );
+                    ManagedToolLib.SerializeObjectToByteArray<toast>( ref ToastNotificationsByteBuffer, ToastData, typeof( toast ) );
 
                     // Reading index 1 assumes the buffer holds at least two bytes.
                     if ( 0xFF == ToastNotificationsByteBuffer[0] && 0xFE == ToastNotificationsByteBuffer[1] )
