@@ -36,7 +36,7 @@ namespace FenbeRex.ZendaNex.NotificationData
         {
             Log4cplus.DEBUG_LogMessage("Enter");
 
-            bool nReturnValue = true;
+            bool bReturnValue = true;
             toast pToastData = null;
             string[] pTostBodyMessages = null;
             byte[] buffer = null;
@@ -56,7 +56,7 @@ namespace FenbeRex.ZendaNex.NotificationData
                 if (null == pMessageLines || pMessageLines.Length == 0)
                 {
                     Log4cplus.ERROR_LogMessage("The toast notifications have no data to show");
-                    nReturnValue = false;
+                    bReturnValue = false;
                 }
                 else
                 {
@@ -106,10 +106,10 @@ namespace FenbeRex.ZendaNex.NotificationData
                 // GetLastWin32Error reports the last failed native call on this thread, which may
                 // be unrelated to the managed exception being logged.
                 Log4cplus.ERROR_LogMessage(string.Format("Exception Occurred, System Error {0}, System Description {1}", Marshal.GetLastWin32Error(), pException.Message));
-                nReturnValue = false;
+                bReturnValue = false;
             }
             Log4cplus.DEBUG_LogMessage("Leave");
-            return nReturnValue;
+            return bReturnValue;
         }
 
         [XmlElement("ButtonValue")]
@@ -182,7 +182,7 @@ namespace FenbeRex.ZendaNex.NotificationData
          {
              Log4cplus.DEBUG_LogMessage("Enter");
 
-             bool nReturnValue = true;
+             bool bReturnValue = true;
              toast pToastData = null;
              string[] pTostBodyMessages = null;
              byte[] buffer = null;
@@ -200,7 +200,7 @@ namespace FenbeRex.ZendaNex.NotificationData
                  if (null == pMessageLines || pMessageLines.Length == 0)
                  {
                      Log4cplus.ERROR_LogMessage("The toast notifications have no data to show");
-                     nReturnValue = false;
+                     bReturnValue = false;
                  }
                  else
                  {
@@ -253,11 +253,11 @@ namespace FenbeRex.ZendaNex.NotificationData
              catch (Exception pException)
              {
                  Log4cplus.ERROR_LogMessage(string.Format("Exception Occurred, System Error {0}, System Description {1}", Marshal.GetLastWin32Error(), pException.Message));             
-                 nReturnValue = false;
+                 bReturnValue = false;
              }
              Log4cplus.DEBUG_LogMessage("Leave");
 
-             return nReturnValue;
+             return bReturnValue;
              
          }
     }
@@ -685,7 +685,7 @@ namespace FenbeRex.ZendaNex.NotificationData
         {
             Log4cplus.DEBUG_LogMessage("Enter");
 
-            bool nReturnValue = true;
+            bool bReturnValue = true;
             toast pToastData = null;
             string[] pTostBodyMessages = null;
             byte[] buffer = null;
@@ -705,7 +705,7 @@ namespace FenbeRex.ZendaNex.NotificationData
                 if (null == pMessageLines || pMessageLines.Length == 0)
                 {
                     Log4cplus.ERROR_LogMessage("The toast notifications have no data to show");
-                    nReturnValue = false;
+                    bReturnValue = false;
                 }
                 else
                 {
@@ -731,11 +731,11 @@ namespace FenbeRex.ZendaNex.NotificationData
             catch (Exception pException)
             {
                 Log4cplus.ERROR_LogMessage(string.Format("Exception Occurred, System Error {0}, System Description {1}", Marshal.GetLastWin32Error(), pException.Message));
-                nReturnValue = false;
+                bReturnValue = false;
             }
             Log4cplus.DEBUG_LogMessage("Leave");
 
-            return nReturnValue;
+            return bReturnValue;
 
         }
 
