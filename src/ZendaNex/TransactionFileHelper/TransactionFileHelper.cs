@@ -570,7 +570,7 @@ namespace FenbeRex.ZendaNex.TransactionFileHelper
             byte[] l_Buffer = null;
             int l_BufferBytesRead = 0;
             int l_NumberOfbytesSend = 0;
-            double a_UnitOfTransferedMB = 0;
+            double l_ProgressPercent = 0;
 
             try
             {
@@ -612,13 +612,13 @@ namespace FenbeRex.ZendaNex.TransactionFileHelper
                                     l_NumberOfbytesSend += l_BufferBytesRead;
 
                                     // Show progress
-                                    a_UnitOfTransferedMB = 0;
-                                    a_UnitOfTransferedMB = ((double)l_NumberOfbytesSend / (double)l_pHttpWebRequest.ContentLength);
-                                    a_UnitOfTransferedMB *= 100f;
-                                    Log4cplus.INFO_LogMessage(string.Format("Upload {0} out of {1} {2}%", l_NumberOfbytesSend, l_pHttpWebRequest.ContentLength, a_UnitOfTransferedMB));
+                                    l_ProgressPercent = 0;
+                                    l_ProgressPercent = ((double)l_NumberOfbytesSend / (double)l_pHttpWebRequest.ContentLength);
+                                    l_ProgressPercent *= 100f;
+                                    Log4cplus.INFO_LogMessage(string.Format("Upload {0} out of {1} {2}%", l_NumberOfbytesSend, l_pHttpWebRequest.ContentLength, l_ProgressPercent));
                                     if (a_TransactionFileCommand.ProgressChangedEvent != null)
                                     {
-                                        a_TransactionFileCommand.ProgressChangedEvent(a_UnitOfTransferedMB);
+                                        a_TransactionFileCommand.ProgressChangedEvent(l_ProgressPercent);
                                     }
                                 }
                             } while (l_BufferBytesRead > 0); // Until the stream receive the last bytes
