@@ -289,7 +289,7 @@ namespace FenbeRex.ZendaNex.TransactionFileHelper
             FileInfo l_pDownloadFileInfo = null;
             int l_DownloadFileTimeOut = 0;
             byte[] l_Buffer = null;
-            int l_BufferSize = 0;
+            int l_BufferBytesRead = 0;
             int l_TotalBytesRecived = 0;
 
             try
@@ -338,14 +338,14 @@ namespace FenbeRex.ZendaNex.TransactionFileHelper
                                 {
                                     do
                                     {
-                                        l_BufferSize = l_pHttpResponseStream.Read(l_Buffer, 0, l_Buffer.Length);
-                                        if (l_BufferSize > 0)
+                                        l_BufferBytesRead = l_pHttpResponseStream.Read(l_Buffer, 0, l_Buffer.Length);
+                                        if (l_BufferBytesRead > 0)
                                         {
-                                            l_pFileStream.Write(l_Buffer, 0, l_BufferSize);
+                                            l_pFileStream.Write(l_Buffer, 0, l_BufferBytesRead);
                                             l_pFileStream.Flush();
-                                            l_TotalBytesRecived += l_BufferSize;
+                                            l_TotalBytesRecived += l_BufferBytesRead;
                                         }
-                                    } while (l_BufferSize > 0); // Until the stream receive the last bytes
+                                    } while (l_BufferBytesRead > 0); // Until the stream receive the last bytes
                                     l_pHttpResponseStream.Close();
                                 }//Parse int of Content-Length
                             }// Get Response stream
