@@ -519,13 +519,13 @@ namespace FenbeRex.ZendaNex.TransactionFileHelper
         protected string BuildURL(TransactionFileCommand a_TransactionFileCommand,NetworkParameters a_pCommunicationParameters, bool a_UseRDS)
         {
             Log4cplus.DEBUG_LogMessage("Enter");
-            string l_EscapeDataStringLocal = null;
+            string l_EscapedUrlPart = null;
             string l_URL = null;
             switch (a_TransactionFileCommand.ActionType)
             {
                 case TransactionFileCommand.eActionType.DownloadFile:
-                    l_EscapeDataStringLocal = Uri.EscapeDataString(a_TransactionFileCommand.FileName);
-                    l_URL = string.Format("{0}/download/{1}", a_pCommunicationParameters.URL, l_EscapeDataStringLocal);
+                    l_EscapedUrlPart = Uri.EscapeDataString(a_TransactionFileCommand.FileName);
+                    l_URL = string.Format("{0}/download/{1}", a_pCommunicationParameters.URL, l_EscapedUrlPart);
                     break;
                 case TransactionFileCommand.eActionType.UploadFile:
                     l_URL = string.Format("{0}/{1}", a_pCommunicationParameters.URL, a_TransactionFileCommand.UploadUrlParameters);
@@ -533,13 +533,13 @@ namespace FenbeRex.ZendaNex.TransactionFileHelper
                 case TransactionFileCommand.eActionType.eDownloadEmbeddedServices:
                     if (a_UseRDS)
                     {//rdsgetEmbeddedServicesInstallation?accountId={AccountId}&embeddedServiceType={EmbeddedServiceType}&embeddedServiceVersion={EmbeddedServiceVersion}&embeddedServiceOs={EmbeddedServiceOs}
-                        l_EscapeDataStringLocal = string.Format("rdsgetEmbeddedServicesInstallation?accountId={0}&embeddedServiceType={1}&embeddedServiceVersion={2}&embeddedServiceOs={3}", Uri.EscapeDataString(a_TransactionFileCommand.m_AccountId), Uri.EscapeDataString(a_TransactionFileCommand.EmbeddedServiceInformation.Name), Uri.EscapeDataString(a_TransactionFileCommand.EmbeddedServiceInformation.EmbeddedServiceVersion), Uri.EscapeDataString(a_TransactionFileCommand.EmbeddedServicePlatformType.ToString()));
+                        l_EscapedUrlPart = string.Format("rdsgetEmbeddedServicesInstallation?accountId={0}&embeddedServiceType={1}&embeddedServiceVersion={2}&embeddedServiceOs={3}", Uri.EscapeDataString(a_TransactionFileCommand.m_AccountId), Uri.EscapeDataString(a_TransactionFileCommand.EmbeddedServiceInformation.Name), Uri.EscapeDataString(a_TransactionFileCommand.EmbeddedServiceInformation.EmbeddedServiceVersion), Uri.EscapeDataString(a_TransactionFileCommand.EmbeddedServicePlatformType.ToString()));
                     }
                     else 
                     {
-                        l_EscapeDataStringLocal = string.Format("getEmbeddedServicesInstallation?accountId={0}&embeddedServiceType={1}&embeddedServiceVersion={2}&embeddedServiceOs={3}", Uri.EscapeDataString(a_TransactionFileCommand.m_AccountId), Uri.EscapeDataString(a_TransactionFileCommand.EmbeddedServiceInformation.Name), Uri.EscapeDataString(a_TransactionFileCommand.EmbeddedServiceInformation.EmbeddedServiceVersion), Uri.EscapeDataString(a_TransactionFileCommand.EmbeddedServicePlatformType.ToString()));
+                        l_EscapedUrlPart = string.Format("getEmbeddedServicesInstallation?accountId={0}&embeddedServiceType={1}&embeddedServiceVersion={2}&embeddedServiceOs={3}", Uri.EscapeDataString(a_TransactionFileCommand.m_AccountId), Uri.EscapeDataString(a_TransactionFileCommand.EmbeddedServiceInformation.Name), Uri.EscapeDataString(a_TransactionFileCommand.EmbeddedServiceInformation.EmbeddedServiceVersion), Uri.EscapeDataString(a_TransactionFileCommand.EmbeddedServicePlatformType.ToString()));
                     }
-                    l_URL = string.Format("{0}/{1}", a_pCommunicationParameters.URL, l_EscapeDataStringLocal);
+                    l_URL = string.Format("{0}/{1}", a_pCommunicationParameters.URL, l_EscapedUrlPart);
                     break;
                 default:
                     break;
