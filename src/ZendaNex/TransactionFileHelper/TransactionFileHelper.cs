@@ -594,7 +594,7 @@ namespace FenbeRex.ZendaNex.TransactionFileHelper
                     l_pHttpWebRequest.Method = "POST";
                     l_pHttpWebRequest.Timeout = l_UploadFileTimeOut * 1000;
                     Log4cplus.Persistent_LogMessage(string.Format("Upload file, URL: {0}, File Path: {1} file size {2} ,Time out: {3}",
-                         a_szUploadURL, a_TransactionFileCommand.TargetPath, (long)l_pHttpWebRequest.ContentLength, l_UploadFileTimeOut));
+                         a_szUploadURL, a_TransactionFileCommand.TargetPath, l_pHttpWebRequest.ContentLength, l_UploadFileTimeOut));
                     l_Buffer = new byte[512 * 1024];
 
                     // read the file and send it
