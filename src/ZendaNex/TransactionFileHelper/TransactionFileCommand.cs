@@ -102,7 +102,7 @@ namespace FenbeRex.ZendaNex.TransactionFileHelper
 
             StringBuilder l_InformationBuffer = null;
 
-            String l_ErrorMessage = null,
+            String l_InformationLine = null,
                 l_NetworkParameters = null;
 
             try
@@ -113,40 +113,39 @@ namespace FenbeRex.ZendaNex.TransactionFileHelper
 
                 l_InformationBuffer.AppendLine("Info: Transaction parameters:");
 
-                // Each line is built in l_ErrorMessage and appended; the name is reused for plain
-                // information text.
-                l_ErrorMessage = String.Format("\tTransaction type {0}", ActionType.ToString());
+                // Each line is built in l_InformationLine and appended.
+                l_InformationLine = String.Format("\tTransaction type {0}", ActionType.ToString());
 
-                l_InformationBuffer.AppendLine(l_ErrorMessage);
+                l_InformationBuffer.AppendLine(l_InformationLine);
 
-                l_ErrorMessage = String.Format("\tFile Name: {0}", FileName);
+                l_InformationLine = String.Format("\tFile Name: {0}", FileName);
 
-                l_InformationBuffer.AppendLine(l_ErrorMessage);
+                l_InformationBuffer.AppendLine(l_InformationLine);
 
-                l_ErrorMessage = String.Format("\tTarget path: {0}", TargetPath);
+                l_InformationLine = String.Format("\tTarget path: {0}", TargetPath);
 
-                l_InformationBuffer.AppendLine(l_ErrorMessage);
+                l_InformationBuffer.AppendLine(l_InformationLine);
 
-                l_ErrorMessage = String.Format("\tTotal retries: {0}", DownloadFileRetries);
+                l_InformationLine = String.Format("\tTotal retries: {0}", DownloadFileRetries);
 
-                l_InformationBuffer.AppendLine(l_ErrorMessage);
+                l_InformationBuffer.AppendLine(l_InformationLine);
 
-                l_ErrorMessage = String.Format("\tTime out: {0}", DownloadFileTimeOut);
+                l_InformationLine = String.Format("\tTime out: {0}", DownloadFileTimeOut);
 
-                l_InformationBuffer.AppendLine(l_ErrorMessage);
+                l_InformationBuffer.AppendLine(l_InformationLine);
 
-                l_ErrorMessage = String.Format("\tUse Flipping mechanism: {0}", UseFlippingMechanism);
+                l_InformationLine = String.Format("\tUse Flipping mechanism: {0}", UseFlippingMechanism);
 
-                l_InformationBuffer.AppendLine(l_ErrorMessage);
+                l_InformationBuffer.AppendLine(l_InformationLine);
 
                 // Upload URL parameters are logged only when present, so a download log has no
                 // such line.
                 if (string.IsNullOrEmpty(UploadUrlParameters) == false)
                 {
 
-                    l_ErrorMessage = String.Format("\tupload url parameters: {0}", UploadUrlParameters);
+                    l_InformationLine = String.Format("\tupload url parameters: {0}", UploadUrlParameters);
 
-                    l_InformationBuffer.AppendLine(l_ErrorMessage);
+                    l_InformationBuffer.AppendLine(l_InformationLine);
 
                 }
 
@@ -154,13 +153,13 @@ namespace FenbeRex.ZendaNex.TransactionFileHelper
                 // the platform type alone is never logged.
                 if (EmbeddedServiceInformation != null)
                 {
-                    l_ErrorMessage = String.Format("\tDownload Embedded Service {0} version {1}, Platform Type {2}"
+                    l_InformationLine = String.Format("\tDownload Embedded Service {0} version {1}, Platform Type {2}"
                                                    , EmbeddedServiceInformation.Name
                                                    , EmbeddedServiceInformation.EmbeddedServiceVersion
                                                    , EmbeddedServicePlatformType.ToString());
 
 
-                    l_InformationBuffer.AppendLine(l_ErrorMessage);
+                    l_InformationBuffer.AppendLine(l_InformationLine);
                 }
                
 
@@ -183,21 +182,21 @@ namespace FenbeRex.ZendaNex.TransactionFileHelper
                    
                 }
 
-                l_ErrorMessage = String.Format("\tFenbeRex server communication parameters:");
+                l_InformationLine = String.Format("\tFenbeRex server communication parameters:");
 
                 if (string.IsNullOrEmpty(l_NetworkParameters) == true)
                 {
 
-                    l_ErrorMessage = l_ErrorMessage + String.Format(" No FenbeRex server communication parameters");
+                    l_InformationLine = l_InformationLine + String.Format(" No FenbeRex server communication parameters");
 
-                    l_InformationBuffer.AppendLine(l_ErrorMessage);
+                    l_InformationBuffer.AppendLine(l_InformationLine);
 
                 }
                 else
                 {
-                    l_ErrorMessage = l_ErrorMessage + "\n" + l_NetworkParameters;
+                    l_InformationLine = l_InformationLine + "\n" + l_NetworkParameters;
 
-                    l_InformationBuffer.Append(l_ErrorMessage);
+                    l_InformationBuffer.Append(l_InformationLine);
                 }
 
 
@@ -222,21 +221,21 @@ namespace FenbeRex.ZendaNex.TransactionFileHelper
 
                 }
 
-                l_ErrorMessage = String.Format("\tFenbeRex Rds communication parameters:");
+                l_InformationLine = String.Format("\tFenbeRex Rds communication parameters:");
 
                 if (string.IsNullOrEmpty(l_NetworkParameters) == true)
                 {
 
-                    l_ErrorMessage = l_ErrorMessage + String.Format(" No FenbeRex Rds communication parameters");
+                    l_InformationLine = l_InformationLine + String.Format(" No FenbeRex Rds communication parameters");
 
-                    l_InformationBuffer.Append(l_ErrorMessage);
+                    l_InformationBuffer.Append(l_InformationLine);
 
                 }
                 else
                 {
-                    l_ErrorMessage = l_ErrorMessage + "\n" + l_NetworkParameters;
+                    l_InformationLine = l_InformationLine + "\n" + l_NetworkParameters;
 
-                    l_InformationBuffer.Append(l_ErrorMessage);
+                    l_InformationBuffer.Append(l_InformationLine);
                 }
 
 
@@ -278,7 +277,7 @@ namespace FenbeRex.ZendaNex.TransactionFileHelper
 
             StringBuilder l_NetworkParametersStringBuilder = null;
 
-            String l_ErrorMessage = null;
+            String l_InformationLine = null;
           
             try
             {
@@ -289,29 +288,29 @@ namespace FenbeRex.ZendaNex.TransactionFileHelper
                 //start prepering information about the communication parameters
                 if (!String.IsNullOrEmpty(a_pNetworkParameters.URL))
                 {
-                    l_ErrorMessage = String.Format("\t\tURL: {0}", a_pNetworkParameters.URL);
+                    l_InformationLine = String.Format("\t\tURL: {0}", a_pNetworkParameters.URL);
 
-                    l_NetworkParametersStringBuilder.AppendLine(l_ErrorMessage);
+                    l_NetworkParametersStringBuilder.AppendLine(l_InformationLine);
 
 
                     if (!String.IsNullOrEmpty(a_pNetworkParameters.ProxyAddress) && 
                         a_pNetworkParameters.ProxyPort != 0 )
                     {
                         
-                        l_ErrorMessage = String.Format("\t\tProxy address: {0}", a_pNetworkParameters.ProxyAddress);
+                        l_InformationLine = String.Format("\t\tProxy address: {0}", a_pNetworkParameters.ProxyAddress);
 
-                        l_NetworkParametersStringBuilder.AppendLine(l_ErrorMessage);
+                        l_NetworkParametersStringBuilder.AppendLine(l_InformationLine);
 
 
-                        l_ErrorMessage = String.Format("\t\tProxy prot: {0}", a_pNetworkParameters.ProxyPort);
+                        l_InformationLine = String.Format("\t\tProxy prot: {0}", a_pNetworkParameters.ProxyPort);
 
-                        l_NetworkParametersStringBuilder.AppendLine(l_ErrorMessage);
+                        l_NetworkParametersStringBuilder.AppendLine(l_InformationLine);
 
                         if (!String.IsNullOrEmpty(a_pNetworkParameters.ProxyUserName))
                         {
-                            l_ErrorMessage = String.Format("\t\tProxy user name: {0}", a_pNetworkParameters.ProxyUserName);
+                            l_InformationLine = String.Format("\t\tProxy user name: {0}", a_pNetworkParameters.ProxyUserName);
 
-                            l_NetworkParametersStringBuilder.AppendLine(l_ErrorMessage);
+                            l_NetworkParametersStringBuilder.AppendLine(l_InformationLine);
                         }
 
 
