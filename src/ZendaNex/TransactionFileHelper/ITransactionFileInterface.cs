@@ -19,5 +19,5 @@ namespace FenbeRex.ZendaNex.TransactionFileHelper
     /// <summary>
     /// Carries upload progress as a percentage in a double.
     /// </summary>
-    public delegate void UploadProgressDelegate(double l_ProgressPercent);
+    public delegate void UploadProgressDelegate(double a_ProgressPercent);
 }
