@@ -289,7 +289,7 @@ namespace FenbeRex.ZendaNex.TransactionFileHelper
             FileInfo l_pDownloadFileInfo = null;
             int l_DownloadFileTimeOut = 0;
             byte[] l_Buffer = null;
-            int l_BufferSize = 0;
+            int l_BufferBytesRead = 0;
             int l_TotalBytesRecived = 0;
 
             try
@@ -338,14 +338,14 @@ namespace FenbeRex.ZendaNex.TransactionFileHelper
                                 {
                                     do
                                     {
-                                        l_BufferSize = l_pHttpResponseStream.Read(l_Buffer, 0, l_Buffer.Length);
-                                        if (l_BufferSize > 0)
+                                        l_BufferBytesRead = l_pHttpResponseStream.Read(l_Buffer, 0, l_Buffer.Length);
+                                        if (l_BufferBytesRead > 0)
                                         {
-                                            l_pFileStream.Write(l_Buffer, 0, l_BufferSize);
+                                            l_pFileStream.Write(l_Buffer, 0, l_BufferBytesRead);
                                             l_pFileStream.Flush();
-                                            l_TotalBytesRecived += l_BufferSize;
+                                            l_TotalBytesRecived += l_BufferBytesRead;
                                         }
-                                    } while (l_BufferSize > 0); // Until the stream receive the last bytes
+                                    } while (l_BufferBytesRead > 0); // Until the stream receive the last bytes
                                     l_pHttpResponseStream.Close();
                                 }//Parse int of Content-Length
                             }// Get Response stream
@@ -519,13 +519,13 @@ namespace FenbeRex.ZendaNex.TransactionFileHelper
         protected string BuildURL(TransactionFileCommand a_TransactionFileCommand,NetworkParameters a_pCommunicationParameters, bool a_UseRDS)
         {
             Log4cplus.DEBUG_LogMessage("Enter");
-            string l_EscapeDataStringLocal = null;
+            string l_EscapedUrlPart = null;
             string l_URL = null;
             switch (a_TransactionFileCommand.ActionType)
             {
                 case TransactionFileCommand.eActionType.DownloadFile:
-                    l_EscapeDataStringLocal = Uri.EscapeDataString(a_TransactionFileCommand.FileName);
-                    l_URL = string.Format("{0}/download/{1}", a_pCommunicationParameters.URL, l_EscapeDataStringLocal);
+                    l_EscapedUrlPart = Uri.EscapeDataString(a_TransactionFileCommand.FileName);
+                    l_URL = string.Format("{0}/download/{1}", a_pCommunicationParameters.URL, l_EscapedUrlPart);
                     break;
                 case TransactionFileCommand.eActionType.UploadFile:
                     l_URL = string.Format("{0}/{1}", a_pCommunicationParameters.URL, a_TransactionFileCommand.UploadUrlParameters);
@@ -533,13 +533,13 @@ namespace FenbeRex.ZendaNex.TransactionFileHelper
                 case TransactionFileCommand.eActionType.eDownloadEmbeddedServices:
                     if (a_UseRDS)
                     {//rdsgetEmbeddedServicesInstallation?accountId={AccountId}&embeddedServiceType={EmbeddedServiceType}&embeddedServiceVersion={EmbeddedServiceVersion}&embeddedServiceOs={EmbeddedServiceOs}
-                        l_EscapeDataStringLocal = string.Format("rdsgetEmbeddedServicesInstallation?accountId={0}&embeddedServiceType={1}&embeddedServiceVersion={2}&embeddedServiceOs={3}", Uri.EscapeDataString(a_TransactionFileCommand.m_AccountId), Uri.EscapeDataString(a_TransactionFileCommand.EmbeddedServiceInformation.Name), Uri.EscapeDataString(a_TransactionFileCommand.EmbeddedServiceInformation.EmbeddedServiceVersion), Uri.EscapeDataString(a_TransactionFileCommand.EmbeddedServicePlatformType.ToString()));
+                        l_EscapedUrlPart = string.Format("rdsgetEmbeddedServicesInstallation?accountId={0}&embeddedServiceType={1}&embeddedServiceVersion={2}&embeddedServiceOs={3}", Uri.EscapeDataString(a_TransactionFileCommand.m_AccountId), Uri.EscapeDataString(a_TransactionFileCommand.EmbeddedServiceInformation.Name), Uri.EscapeDataString(a_TransactionFileCommand.EmbeddedServiceInformation.EmbeddedServiceVersion), Uri.EscapeDataString(a_TransactionFileCommand.EmbeddedServicePlatformType.ToString()));
                     }
                     else 
                     {
-                        l_EscapeDataStringLocal = string.Format("getEmbeddedServicesInstallation?accountId={0}&embeddedServiceType={1}&embeddedServiceVersion={2}&embeddedServiceOs={3}", Uri.EscapeDataString(a_TransactionFileCommand.m_AccountId), Uri.EscapeDataString(a_TransactionFileCommand.EmbeddedServiceInformation.Name), Uri.EscapeDataString(a_TransactionFileCommand.EmbeddedServiceInformation.EmbeddedServiceVersion), Uri.EscapeDataString(a_TransactionFileCommand.EmbeddedServicePlatformType.ToString()));
+                        l_EscapedUrlPart = string.Format("getEmbeddedServicesInstallation?accountId={0}&embeddedServiceType={1}&embeddedServiceVersion={2}&embeddedServiceOs={3}", Uri.EscapeDataString(a_TransactionFileCommand.m_AccountId), Uri.EscapeDataString(a_TransactionFileCommand.EmbeddedServiceInformation.Name), Uri.EscapeDataString(a_TransactionFileCommand.EmbeddedServiceInformation.EmbeddedServiceVersion), Uri.EscapeDataString(a_TransactionFileCommand.EmbeddedServicePlatformType.ToString()));
                     }
-                    l_URL = string.Format("{0}/{1}", a_pCommunicationParameters.URL, l_EscapeDataStringLocal);
+                    l_URL = string.Format("{0}/{1}", a_pCommunicationParameters.URL, l_EscapedUrlPart);
                     break;
                 default:
                     break;
@@ -570,7 +570,7 @@ namespace FenbeRex.ZendaNex.TransactionFileHelper
             byte[] l_Buffer = null;
             int l_BufferBytesRead = 0;
             int l_NumberOfbytesSend = 0;
-            double a_UnitOfTransferedMB = 0;
+            double l_ProgressPercent = 0;
 
             try
             {
@@ -594,7 +594,7 @@ namespace FenbeRex.ZendaNex.TransactionFileHelper
                     l_pHttpWebRequest.Method = "POST";
                     l_pHttpWebRequest.Timeout = l_UploadFileTimeOut * 1000;
                     Log4cplus.Persistent_LogMessage(string.Format("Upload file, URL: {0}, File Path: {1} file size {2} ,Time out: {3}",
-                         a_szUploadURL, a_TransactionFileCommand.TargetPath, (long)l_pHttpWebRequest.ContentLength, l_UploadFileTimeOut));
+                         a_szUploadURL, a_TransactionFileCommand.TargetPath, l_pHttpWebRequest.ContentLength, l_UploadFileTimeOut));
                     l_Buffer = new byte[512 * 1024];
 
                     // read the file and send it
@@ -612,13 +612,13 @@ namespace FenbeRex.ZendaNex.TransactionFileHelper
                                     l_NumberOfbytesSend += l_BufferBytesRead;
 
                                     // Show progress
-                                    a_UnitOfTransferedMB = 0;
-                                    a_UnitOfTransferedMB = ((double)l_NumberOfbytesSend / (double)l_pHttpWebRequest.ContentLength);
-                                    a_UnitOfTransferedMB *= 100f;
-                                    Log4cplus.INFO_LogMessage(string.Format("Upload {0} out of {1} {2}%", l_NumberOfbytesSend, l_pHttpWebRequest.ContentLength, a_UnitOfTransferedMB));
+                                    l_ProgressPercent = 0;
+                                    l_ProgressPercent = ((double)l_NumberOfbytesSend / (double)l_pHttpWebRequest.ContentLength);
+                                    l_ProgressPercent *= 100f;
+                                    Log4cplus.INFO_LogMessage(string.Format("Upload {0} out of {1} {2}%", l_NumberOfbytesSend, l_pHttpWebRequest.ContentLength, l_ProgressPercent));
                                     if (a_TransactionFileCommand.ProgressChangedEvent != null)
                                     {
-                                        a_TransactionFileCommand.ProgressChangedEvent(a_UnitOfTransferedMB);
+                                        a_TransactionFileCommand.ProgressChangedEvent(l_ProgressPercent);
                                     }
                                 }
                             } while (l_BufferBytesRead > 0); // Until the stream receive the last bytes
