@@ -29,19 +29,19 @@ namespace FenbeRex.AgentObjectsManager.Helpers
               
         protected override WebRequest GetWebRequest(Uri address)
         {
-            WebRequest web_req_New = null;
+            WebRequest l_pWebRequest = null;
             string m_szlogMsgBuffer = null;
             string m_szEvenBuffer = null;
             Log4cplus.DEBUG_LogMessage("Enter");
             try
             {
-                web_req_New = base.GetWebRequest(address);
+                l_pWebRequest = base.GetWebRequest(address);
 
-                if (web_req_New != null)
+                if (l_pWebRequest != null)
                 {
                     m_szEvenBuffer = String.Format("Download File, Info: Setting Download file time out value {0}", m_iTimeOut);
 			        Log4cplus.INFO_LogMessage(m_szEvenBuffer);
-                    web_req_New.Timeout = m_iTimeOut;
+                    l_pWebRequest.Timeout = m_iTimeOut;
                 }
                 else
                 {
@@ -57,7 +57,7 @@ namespace FenbeRex.AgentObjectsManager.Helpers
                 throw;
             }
             Log4cplus.DEBUG_LogMessage("Leave");
-            return web_req_New;
+            return l_pWebRequest;
         }   
     
     }
