@@ -12,15 +12,15 @@ namespace FenbeRex.AgentObjectsManager.Helpers
         public FenbeRexWebClient(int a_iTimeOut)
         {
             Log4cplus.DEBUG_LogMessage("Enter");
-            string m_szlogMsgBuffer = null;
+            string l_szLogMsgBuffer = null;
             try
             {
                 m_iTimeOut = a_iTimeOut;
             }
             catch(Exception ex)
             {
-                m_szlogMsgBuffer = String.Format("Exception: Occurred errCode {0}, System Description {1}", Marshal.GetLastWin32Error(), ex.Message);
-                Log4cplus.ERROR_LogMessage(m_szlogMsgBuffer);
+                l_szLogMsgBuffer = String.Format("Exception: Occurred errCode {0}, System Description {1}", Marshal.GetLastWin32Error(), ex.Message);
+                Log4cplus.ERROR_LogMessage(l_szLogMsgBuffer);
             }
 
             Log4cplus.DEBUG_LogMessage("Leave");
@@ -30,8 +30,8 @@ namespace FenbeRex.AgentObjectsManager.Helpers
         protected override WebRequest GetWebRequest(Uri address)
         {
             WebRequest l_pWebRequest = null;
-            string m_szlogMsgBuffer = null;
-            string m_szEvenBuffer = null;
+            string l_szLogMsgBuffer = null;
+            string l_szEventBuffer = null;
             Log4cplus.DEBUG_LogMessage("Enter");
             try
             {
@@ -39,21 +39,21 @@ namespace FenbeRex.AgentObjectsManager.Helpers
 
                 if (l_pWebRequest != null)
                 {
-                    m_szEvenBuffer = String.Format("Download File, Info: Setting Download file time out value {0}", m_iTimeOut);
-			        Log4cplus.INFO_LogMessage(m_szEvenBuffer);
+                    l_szEventBuffer = String.Format("Download File, Info: Setting Download file time out value {0}", m_iTimeOut);
+			        Log4cplus.INFO_LogMessage(l_szEventBuffer);
                     l_pWebRequest.Timeout = m_iTimeOut;
                 }
                 else
                 {
-                    m_szEvenBuffer = String.Format("Download File, Info: Can not setting  Download file time out using system default");
-			        Log4cplus.INFO_LogMessage(m_szEvenBuffer);
+                    l_szEventBuffer = String.Format("Download File, Info: Can not setting  Download file time out using system default");
+			        Log4cplus.INFO_LogMessage(l_szEventBuffer);
                 }
 
             }
             catch (Exception ex)
             {
-                m_szlogMsgBuffer = String.Format("Exception: Occurred errCode {0}, System Description {1}", Marshal.GetLastWin32Error(), ex.Message);
-                Log4cplus.ERROR_LogMessage(m_szlogMsgBuffer);
+                l_szLogMsgBuffer = String.Format("Exception: Occurred errCode {0}, System Description {1}", Marshal.GetLastWin32Error(), ex.Message);
+                Log4cplus.ERROR_LogMessage(l_szLogMsgBuffer);
                 throw;
             }
             Log4cplus.DEBUG_LogMessage("Leave");
