@@ -31,92 +31,92 @@ namespace FenbeRex.AgentObjectsManager.Helpers
        {
            Log4cplus.DEBUG_LogMessage("Enter");
 	       bool l_bRetVal = true;
-           string m_szlogMsgBuffer = null;
-           string m_szEvenBuffer = null;
-           StringBuilder m_szInformationBuffer = null;
-           string m_szInformationBufferTemp = null;
-           string m_szInformationBufferSA = null;
+           string l_szLogMsgBuffer = null;
+           string l_szEventBuffer = null;
+           StringBuilder l_pInformationBuffer = null;
+           string l_szInformationBufferTemp = null;
+           string l_szInformationBufferSA = null;
         
            try
 	       {
 
-               m_szInformationBuffer = new StringBuilder();
+               l_pInformationBuffer = new StringBuilder();
 
-               m_szInformationBuffer.AppendLine("Info: Download parameters:");
+               l_pInformationBuffer.AppendLine("Info: Download parameters:");
 
-               m_szInformationBufferTemp = String.Format("\tDownload File Name: {0}", DownloadFileName);
-               m_szInformationBuffer.AppendLine(m_szInformationBufferTemp);
+               l_szInformationBufferTemp = String.Format("\tDownload File Name: {0}", DownloadFileName);
+               l_pInformationBuffer.AppendLine(l_szInformationBufferTemp);
 
-               m_szInformationBufferTemp = String.Format("\tTarget path: {0}", TargetPath);
-               m_szInformationBuffer.AppendLine(m_szInformationBufferTemp);
+               l_szInformationBufferTemp = String.Format("\tTarget path: {0}", TargetPath);
+               l_pInformationBuffer.AppendLine(l_szInformationBufferTemp);
 
-               m_szInformationBufferTemp = String.Format("\tTotal retries: {0}", DownloadFileRetries);
-               m_szInformationBuffer.AppendLine(m_szInformationBufferTemp);
+               l_szInformationBufferTemp = String.Format("\tTotal retries: {0}", DownloadFileRetries);
+               l_pInformationBuffer.AppendLine(l_szInformationBufferTemp);
 
-               m_szInformationBufferTemp = String.Format("\tDownload time out: {0}", DownloadFileTimeOut);
-               m_szInformationBuffer.AppendLine(m_szInformationBufferTemp);
+               l_szInformationBufferTemp = String.Format("\tDownload time out: {0}", DownloadFileTimeOut);
+               l_pInformationBuffer.AppendLine(l_szInformationBufferTemp);
 
-               m_szInformationBufferTemp = String.Format("\tUse Flipping mechanism: {0}", UseFlippingMechanism);
-               m_szInformationBuffer.AppendLine(m_szInformationBufferTemp);
+               l_szInformationBufferTemp = String.Format("\tUse Flipping mechanism: {0}", UseFlippingMechanism);
+               l_pInformationBuffer.AppendLine(l_szInformationBufferTemp);
 
-               l_bRetVal = BuildCommunicationParametersLogInformation(FenbeRexServerNetworkParameters, ref m_szInformationBufferSA);
+               l_bRetVal = BuildCommunicationParametersLogInformation(FenbeRexServerNetworkParameters, ref l_szInformationBufferSA);
                if (!l_bRetVal)
                {
-                   m_szEvenBuffer = String.Format("Warning: Failed to build FenbeRex server communication parameters log information");
-                   Log4cplus.WARN_LogMessage(m_szEvenBuffer);
-                   m_szInformationBufferSA = String.Empty;
+                   l_szEventBuffer = String.Format("Warning: Failed to build FenbeRex server communication parameters log information");
+                   Log4cplus.WARN_LogMessage(l_szEventBuffer);
+                   l_szInformationBufferSA = String.Empty;
                }
                
                l_bRetVal = true;
-               m_szInformationBufferTemp = String.Format("\tFenbeRex server communication parameters:");
-               l_bRetVal = String.IsNullOrEmpty(m_szInformationBufferSA);
+               l_szInformationBufferTemp = String.Format("\tFenbeRex server communication parameters:");
+               l_bRetVal = String.IsNullOrEmpty(l_szInformationBufferSA);
                if (l_bRetVal)
                {
-                   m_szInformationBufferTemp += String.Format(" No FenbeRex server communication parameters");
-                   m_szInformationBuffer.AppendLine(m_szInformationBufferTemp);
+                   l_szInformationBufferTemp += String.Format(" No FenbeRex server communication parameters");
+                   l_pInformationBuffer.AppendLine(l_szInformationBufferTemp);
 
                }
                else
                {
-                   m_szInformationBufferTemp = m_szInformationBufferTemp + "\n" + m_szInformationBufferSA;
-                   m_szInformationBuffer.Append(m_szInformationBufferTemp);
+                   l_szInformationBufferTemp = l_szInformationBufferTemp + "\n" + l_szInformationBufferSA;
+                   l_pInformationBuffer.Append(l_szInformationBufferTemp);
                    l_bRetVal = true;
                }
 
-               l_bRetVal = BuildCommunicationParametersLogInformation(FenbeRexRdsNetworkParameters, ref m_szInformationBufferSA);
+               l_bRetVal = BuildCommunicationParametersLogInformation(FenbeRexRdsNetworkParameters, ref l_szInformationBufferSA);
                if (!l_bRetVal)
                {
-                   m_szEvenBuffer = String.Format("Warning: Failed to build FenbeRex Rds communication parameters log information");
-                   Log4cplus.WARN_LogMessage(m_szEvenBuffer);
-                   m_szInformationBufferSA = String.Empty;
+                   l_szEventBuffer = String.Format("Warning: Failed to build FenbeRex Rds communication parameters log information");
+                   Log4cplus.WARN_LogMessage(l_szEventBuffer);
+                   l_szInformationBufferSA = String.Empty;
                }
 
 
 
-               m_szInformationBufferTemp = String.Format("\tFenbeRex Rds communication parameters:");
-               l_bRetVal = String.IsNullOrEmpty(m_szInformationBufferSA);
+               l_szInformationBufferTemp = String.Format("\tFenbeRex Rds communication parameters:");
+               l_bRetVal = String.IsNullOrEmpty(l_szInformationBufferSA);
                if (l_bRetVal)
                {
-                   m_szInformationBufferTemp += String.Format(" No FenbeRex Rds communication parameters");
-                   m_szInformationBuffer.Append(m_szInformationBufferTemp);
+                   l_szInformationBufferTemp += String.Format(" No FenbeRex Rds communication parameters");
+                   l_pInformationBuffer.Append(l_szInformationBufferTemp);
 
                }
                else
                {
-                   m_szInformationBufferTemp = m_szInformationBufferTemp + "\n" + m_szInformationBufferSA;
-                   m_szInformationBuffer.Append(m_szInformationBufferTemp);
+                   l_szInformationBufferTemp = l_szInformationBufferTemp + "\n" + l_szInformationBufferSA;
+                   l_pInformationBuffer.Append(l_szInformationBufferTemp);
                    l_bRetVal = true;
                }
 
 
-               Log4cplus.INFO_LogMessage(m_szInformationBuffer.ToString());
+               Log4cplus.INFO_LogMessage(l_pInformationBuffer.ToString());
 		
            }
 	       catch(Exception ex)
 	       {	
-		         m_szlogMsgBuffer = String.Format("Download File, Exception: Occurred errCode {0},System Description {1}", 
+		         l_szLogMsgBuffer = String.Format("Download File, Exception: Occurred errCode {0},System Description {1}", 
 			         Marshal.GetLastWin32Error(),ex.Message) ;
-		         Log4cplus.ERROR_LogMessage(m_szlogMsgBuffer);
+		         Log4cplus.ERROR_LogMessage(l_szLogMsgBuffer);
 		         l_bRetVal = false;
 	       }
            Log4cplus.DEBUG_LogMessage("Leave");
@@ -126,12 +126,12 @@ namespace FenbeRex.AgentObjectsManager.Helpers
        {
            Log4cplus.DEBUG_LogMessage("Enter");
            bool l_bRetVal = true;
-           string m_szlogMsgBuffer = null;
-           StringBuilder m_szInformationBuffer = null;
-           string m_szInformationBufferTemp = null;
+           string l_szLogMsgBuffer = null;
+           StringBuilder l_pInformationBuffer = null;
+           string l_szInformationBufferTemp = null;
            try
            {
-               m_szInformationBuffer = new StringBuilder();
+               l_pInformationBuffer = new StringBuilder();
 
                l_bRetVal = String.IsNullOrEmpty(a_pNetworkParameters.URL);
                if (l_bRetVal)
@@ -140,8 +140,8 @@ namespace FenbeRex.AgentObjectsManager.Helpers
                    goto Leave_Function;
                }
                l_bRetVal = true;
-               m_szInformationBufferTemp = String.Format("\t\tURL: {0}", a_pNetworkParameters.URL);
-               m_szInformationBuffer.AppendLine(m_szInformationBufferTemp);
+               l_szInformationBufferTemp = String.Format("\t\tURL: {0}", a_pNetworkParameters.URL);
+               l_pInformationBuffer.AppendLine(l_szInformationBufferTemp);
 
                l_bRetVal = (String.IsNullOrEmpty(a_pNetworkParameters.ProxyAddress) || (a_pNetworkParameters.ProxyPort == 0));
                if (l_bRetVal)
@@ -150,11 +150,11 @@ namespace FenbeRex.AgentObjectsManager.Helpers
                    goto Leave_Function;
                }
                l_bRetVal = true;
-               m_szInformationBufferTemp = String.Format("\t\tProxy address: {0}", a_pNetworkParameters.ProxyAddress);
-               m_szInformationBuffer.AppendLine(m_szInformationBufferTemp);
+               l_szInformationBufferTemp = String.Format("\t\tProxy address: {0}", a_pNetworkParameters.ProxyAddress);
+               l_pInformationBuffer.AppendLine(l_szInformationBufferTemp);
 
-               m_szInformationBufferTemp = String.Format("\t\tProxy prot: {0}", a_pNetworkParameters.ProxyPort);
-               m_szInformationBuffer.AppendLine(m_szInformationBufferTemp);
+               l_szInformationBufferTemp = String.Format("\t\tProxy prot: {0}", a_pNetworkParameters.ProxyPort);
+               l_pInformationBuffer.AppendLine(l_szInformationBufferTemp);
 
                l_bRetVal = String.IsNullOrEmpty(a_pNetworkParameters.ProxyUserName);
                if (l_bRetVal)
@@ -163,20 +163,20 @@ namespace FenbeRex.AgentObjectsManager.Helpers
                    goto Leave_Function;
                }
                l_bRetVal = true;
-               m_szInformationBufferTemp = String.Format("\t\tProxy user name: {0}", a_pNetworkParameters.ProxyUserName);
-               m_szInformationBuffer.AppendLine(m_szInformationBufferTemp);
+               l_szInformationBufferTemp = String.Format("\t\tProxy user name: {0}", a_pNetworkParameters.ProxyUserName);
+               l_pInformationBuffer.AppendLine(l_szInformationBufferTemp);
 
            Leave_Function:
 
-               a_szInformationBuffer = m_szInformationBuffer.ToString();
+               a_szInformationBuffer = l_pInformationBuffer.ToString();
     
 
            }
            catch (Exception ex)
            {
-               m_szlogMsgBuffer = String.Format("Download File, Exception: Occurred errCode {0},System Description {1}",
+               l_szLogMsgBuffer = String.Format("Download File, Exception: Occurred errCode {0},System Description {1}",
                    Marshal.GetLastWin32Error(), ex.Message);
-               Log4cplus.ERROR_LogMessage(m_szlogMsgBuffer);
+               Log4cplus.ERROR_LogMessage(l_szLogMsgBuffer);
                l_bRetVal = false;
            }
            Log4cplus.DEBUG_LogMessage("Leave");
@@ -198,8 +198,8 @@ namespace FenbeRex.AgentObjectsManager.Helpers
         {
             Log4cplus.DEBUG_LogMessage("Enter");
             bool l_bRetVal = true;
-            string m_szlogMsgBuffer = null;
-            string m_szEvenBuffer = null;
+            string l_szLogMsgBuffer = null;
+            string l_szEventBuffer = null;
             const Int32 c_DefaultRetries = 1;
             Int32 l_iRetries = c_DefaultRetries;
             string l_szFileMD5 = String.Empty;
@@ -210,8 +210,8 @@ namespace FenbeRex.AgentObjectsManager.Helpers
                 l_bRetVal = a_pDowLoadFileCommand.PrintDownloadParametersLogInformation();
                 if (!l_bRetVal)
                 {
-                    m_szlogMsgBuffer = String.Format("Warning: Failed to print download parameters information in the log");
-                    Log4cplus.WARN_LogMessage(m_szlogMsgBuffer);
+                    l_szLogMsgBuffer = String.Format("Warning: Failed to print download parameters information in the log");
+                    Log4cplus.WARN_LogMessage(l_szLogMsgBuffer);
                     l_bRetVal = true;
                 }
                 
@@ -219,8 +219,8 @@ namespace FenbeRex.AgentObjectsManager.Helpers
                 l_iRetries = a_pDowLoadFileCommand.DownloadFileRetries;
                 if (l_iRetries <= 0)
                 {
-                    m_szlogMsgBuffer = String.Format("Warning: Download file retries value is not valid {0} use default {1}", l_iRetries,c_DefaultRetries);
-                    Log4cplus.WARN_LogMessage(m_szlogMsgBuffer);
+                    l_szLogMsgBuffer = String.Format("Warning: Download file retries value is not valid {0} use default {1}", l_iRetries,c_DefaultRetries);
+                    Log4cplus.WARN_LogMessage(l_szLogMsgBuffer);
                     l_iRetries = c_DefaultRetries;
                 
                 }
@@ -228,19 +228,19 @@ namespace FenbeRex.AgentObjectsManager.Helpers
                 for (Int32 Count = 0; Count < l_iRetries; Count++)
                 {
 //*******************************************************Download******************************************************
-                    m_szEvenBuffer = String.Format("Info: Starting to download file {0} retry {1} of {2}", a_pDowLoadFileCommand.DownloadFileName,(Count + 1),l_iRetries);
-                    Log4cplus.INFO_LogMessage(m_szEvenBuffer);
+                    l_szEventBuffer = String.Format("Info: Starting to download file {0} retry {1} of {2}", a_pDowLoadFileCommand.DownloadFileName,(Count + 1),l_iRetries);
+                    Log4cplus.INFO_LogMessage(l_szEventBuffer);
                 
                     l_bRetVal = FlippingDownloadFile(a_StopEvent, a_pDowLoadFileCommand);
                     if (!l_bRetVal)
                     {
-                        m_szEvenBuffer = String.Format("Error: Failed to download file {0} retry {1} of {2}", a_pDowLoadFileCommand.DownloadFileName, (Count + 1), l_iRetries);
-                        Log4cplus.ERROR_LogMessage(m_szEvenBuffer);
+                        l_szEventBuffer = String.Format("Error: Failed to download file {0} retry {1} of {2}", a_pDowLoadFileCommand.DownloadFileName, (Count + 1), l_iRetries);
+                        Log4cplus.ERROR_LogMessage(l_szEventBuffer);
                         continue;
                     }
 
-                    m_szEvenBuffer = String.Format("Info: The file {0} was successfully download  after {1} retry", a_pDowLoadFileCommand.DownloadFileName, (Count + 1));
-                    Log4cplus.INFO_LogMessage(m_szEvenBuffer);
+                    l_szEventBuffer = String.Format("Info: The file {0} was successfully download  after {1} retry", a_pDowLoadFileCommand.DownloadFileName, (Count + 1));
+                    Log4cplus.INFO_LogMessage(l_szEventBuffer);
                     break;
                 
                 
@@ -253,9 +253,9 @@ namespace FenbeRex.AgentObjectsManager.Helpers
             }
             catch (Exception ex)
             {
-                m_szlogMsgBuffer = String.Format("Download File, Exception: Occurred errCode {0},System Description {1}",
+                l_szLogMsgBuffer = String.Format("Download File, Exception: Occurred errCode {0},System Description {1}",
                     Marshal.GetLastWin32Error(), ex.Message);
-                Log4cplus.ERROR_LogMessage(m_szlogMsgBuffer);
+                Log4cplus.ERROR_LogMessage(l_szLogMsgBuffer);
                 l_bRetVal = false;
             }
             Log4cplus.DEBUG_LogMessage("Leave");
@@ -285,8 +285,8 @@ namespace FenbeRex.AgentObjectsManager.Helpers
             Int32 l_iRandomOffset = 0;
             NetworkParameters l_pCommunicationParameters;
             
-            string m_szlogMsgBuffer = null;
-            string m_szEvenBuffer = null;
+            string l_szLogMsgBuffer = null;
+            string l_szEventBuffer = null;
             string l_szEscapedName = null;
 
 
@@ -298,14 +298,14 @@ namespace FenbeRex.AgentObjectsManager.Helpers
                 l_iRandomOffset = l_pRandom.Next(60);
                 l_pRandomTimeToWait = TimeSpan.FromSeconds(l_iRandomOffset);
 
-                m_szEvenBuffer = String.Format ("Download File, Info: Agent wait for {0} seconds before start to download file", l_pRandomTimeToWait);
-		        Log4cplus.INFO_LogMessage(m_szEvenBuffer);
+                l_szEventBuffer = String.Format ("Download File, Info: Agent wait for {0} seconds before start to download file", l_pRandomTimeToWait);
+		        Log4cplus.INFO_LogMessage(l_szEventBuffer);
 
                 l_bWaitForStopEvent = a_StopEvent.WaitOne(l_pRandomTimeToWait);
 		        if (l_bWaitForStopEvent)
 		        {
-			        m_szEvenBuffer = String.Format ("Download File, Info: Stop event occurred");
-			        Log4cplus.INFO_LogMessage(m_szEvenBuffer);	
+			        l_szEventBuffer = String.Format ("Download File, Info: Stop event occurred");
+			        Log4cplus.INFO_LogMessage(l_szEventBuffer);	
 			        l_bRetVal = false;
 			        // Keep the stop signaled, so the next retries and the caller see it too
 			        a_StopEvent.Set();
@@ -333,16 +333,16 @@ namespace FenbeRex.AgentObjectsManager.Helpers
                 {
                     if (!l_bHasRDS)
                     {
-                        m_szEvenBuffer = String.Format("Error: Download File, Failed to to download file {0} from {1},", a_pDowLoadFileCommand.DownloadFileName, l_szDowadLoadURL);
-                        Log4cplus.ERROR_LogMessage(m_szEvenBuffer);
+                        l_szEventBuffer = String.Format("Error: Download File, Failed to to download file {0} from {1},", a_pDowLoadFileCommand.DownloadFileName, l_szDowadLoadURL);
+                        Log4cplus.ERROR_LogMessage(l_szEventBuffer);
                         l_bRetVal = false;
                         goto Leave_Function;
                     }
                     
                     if (!a_pDowLoadFileCommand.UseFlippingMechanism)
                     {
-                        m_szEvenBuffer = String.Format("Error: Download File: Failed to download file {0} from {1}, Can't use flipping mechanism for downloading from FenbeRex server", a_pDowLoadFileCommand.DownloadFileName, l_szDowadLoadURL);
-                        Log4cplus.ERROR_LogMessage(m_szEvenBuffer);
+                        l_szEventBuffer = String.Format("Error: Download File: Failed to download file {0} from {1}, Can't use flipping mechanism for downloading from FenbeRex server", a_pDowLoadFileCommand.DownloadFileName, l_szDowadLoadURL);
+                        Log4cplus.ERROR_LogMessage(l_szEventBuffer);
                         l_bRetVal = false;
                         goto Leave_Function;
                     
@@ -352,8 +352,8 @@ namespace FenbeRex.AgentObjectsManager.Helpers
 
 
 //*******************************************************Start Flipping download (from server with RDS in to Server without RDS)
-                    m_szEvenBuffer = String.Format("Info: Download File, download file from RDS failed, flipping to fenberex server");
-                    Log4cplus.Persistent_LogMessage(m_szEvenBuffer);
+                    l_szEventBuffer = String.Format("Info: Download File, download file from RDS failed, flipping to fenberex server");
+                    Log4cplus.Persistent_LogMessage(l_szEventBuffer);
                     
                     l_pCommunicationParameters = a_pDowLoadFileCommand.FenbeRexServerNetworkParameters;
                     l_bHasRDS = false;
@@ -363,8 +363,8 @@ namespace FenbeRex.AgentObjectsManager.Helpers
                     l_bRetVal = DowadLoadFile(a_pDowLoadFileCommand, l_szDowadLoadURL, l_pCommunicationParameters);
                     if(!l_bRetVal)
                     {
-                        m_szEvenBuffer = String.Format("Download File, Error when try to download file {0} from {1}", a_pDowLoadFileCommand.DownloadFileName, l_szDowadLoadURL);
-                        Log4cplus.ERROR_LogMessage(m_szEvenBuffer);
+                        l_szEventBuffer = String.Format("Download File, Error when try to download file {0} from {1}", a_pDowLoadFileCommand.DownloadFileName, l_szDowadLoadURL);
+                        Log4cplus.ERROR_LogMessage(l_szEventBuffer);
                         l_bRetVal = false;
                         goto Leave_Function;
                     }
@@ -379,9 +379,9 @@ namespace FenbeRex.AgentObjectsManager.Helpers
             }
             catch (Exception ex)
             {
-                m_szlogMsgBuffer = String.Format("Download File, Exception: Occurred errCode {0},System Description {1}",
+                l_szLogMsgBuffer = String.Format("Download File, Exception: Occurred errCode {0},System Description {1}",
                     Marshal.GetLastWin32Error(), ex.Message);
-                Log4cplus.ERROR_LogMessage(m_szlogMsgBuffer);
+                Log4cplus.ERROR_LogMessage(l_szLogMsgBuffer);
                 l_bRetVal = false;
             }
             Leave_Function:
@@ -407,8 +407,8 @@ namespace FenbeRex.AgentObjectsManager.Helpers
             String l_szContentLength = null;
             Int64 l_lContentLength = 0L;
             double l_dMB = 0.0d;
-            string m_szlogMsgBuffer = null;
-            string m_szEvenBuffer = null;
+            string l_szLogMsgBuffer = null;
+            string l_szEventBuffer = null;
             FileInfo l_pDowLoadFileInfo = null;
             DateTime l_pStartTime = DateTime.MinValue;
             DateTime l_pStopTime = DateTime.MinValue;
@@ -419,9 +419,9 @@ namespace FenbeRex.AgentObjectsManager.Helpers
             {
                 l_iTimeOutConvertedValueMilliSeconds = a_pDowLoadFileCommand.DownloadFileTimeOut * 1000;
 
-                m_szEvenBuffer = String.Format("Download File, Info: Download file, File URL: {0}, Download time out: {1}", a_szDownLoadURL, l_iTimeOutConvertedValueMilliSeconds);
+                l_szEventBuffer = String.Format("Download File, Info: Download file, File URL: {0}, Download time out: {1}", a_szDownLoadURL, l_iTimeOutConvertedValueMilliSeconds);
  
-                Log4cplus.INFO_LogMessage(m_szEvenBuffer);
+                Log4cplus.INFO_LogMessage(l_szEventBuffer);
 
                 using (l_pFenbeRexWebClient = new FenbeRexWebClient(l_iTimeOutConvertedValueMilliSeconds))
                 {
@@ -429,8 +429,8 @@ namespace FenbeRex.AgentObjectsManager.Helpers
                     l_bRetVal = l_pExamineProxyAvailabilityHelper.BuildProxyObjectHelper(a_pCommunicationParameters, ref l_pWebProxy).Success;
                     if (!l_bRetVal)
                     {
-                        m_szlogMsgBuffer = String.Format("Error: Failed to build proxy object");
-                        Log4cplus.ERROR_LogMessage(m_szlogMsgBuffer);
+                        l_szLogMsgBuffer = String.Format("Error: Failed to build proxy object");
+                        Log4cplus.ERROR_LogMessage(l_szLogMsgBuffer);
                         l_bRetVal = false;
                         goto Leave_Function;
 
@@ -438,8 +438,8 @@ namespace FenbeRex.AgentObjectsManager.Helpers
                     
                     l_pFenbeRexWebClient.Proxy = l_pWebProxy;
 
-                    m_szEvenBuffer = String.Format("Download File , Info: Prepares to download file, Getting The file Size before starting to download the file from {0}", a_szDownLoadURL);
-                    Log4cplus.INFO_LogMessage(m_szEvenBuffer);
+                    l_szEventBuffer = String.Format("Download File , Info: Prepares to download file, Getting The file Size before starting to download the file from {0}", a_szDownLoadURL);
+                    Log4cplus.INFO_LogMessage(l_szEventBuffer);
                     using (l_pFenbeRexWebClient.OpenRead(a_szDownLoadURL))
                     {
 
@@ -449,8 +449,8 @@ namespace FenbeRex.AgentObjectsManager.Helpers
                     l_bRetVal = String.IsNullOrEmpty(l_szContentLength);
                     if(l_bRetVal)
                     {
-                        m_szlogMsgBuffer = String.Format("Download File, Errro: Failed to get Content-Length of the File {0}", a_szDownLoadURL);
-                        Log4cplus.ERROR_LogMessage(m_szlogMsgBuffer);
+                        l_szLogMsgBuffer = String.Format("Download File, Errro: Failed to get Content-Length of the File {0}", a_szDownLoadURL);
+                        Log4cplus.ERROR_LogMessage(l_szLogMsgBuffer);
                         l_bRetVal = false; 
                         goto Leave_Function;
 
@@ -459,16 +459,16 @@ namespace FenbeRex.AgentObjectsManager.Helpers
                     l_bRetVal = Int64.TryParse(l_szContentLength, out l_lContentLength);
                     if (!l_bRetVal)
                     {
-                        m_szlogMsgBuffer = String.Format("Download File , Error: Failed to convert Content-Length buffer into int type: {0}", l_szContentLength);
-                        Log4cplus.ERROR_LogMessage(m_szlogMsgBuffer);
+                        l_szLogMsgBuffer = String.Format("Download File , Error: Failed to convert Content-Length buffer into int type: {0}", l_szContentLength);
+                        Log4cplus.ERROR_LogMessage(l_szLogMsgBuffer);
                         l_bRetVal = false;
                         goto Leave_Function;
                     }
 
                     ConvertBytesToMegabytes(l_lContentLength, ref l_dMB);
 			
-                    m_szEvenBuffer = String.Format("Download File ,==========> Download File {0}, File Size {1:00} MB <==========", a_szDownLoadURL, l_dMB);
-                    Log4cplus.INFO_LogMessage(m_szEvenBuffer);
+                    l_szEventBuffer = String.Format("Download File ,==========> Download File {0}, File Size {1:00} MB <==========", a_szDownLoadURL, l_dMB);
+                    Log4cplus.INFO_LogMessage(l_szEventBuffer);
 
                     l_pStartTime = DateTime.Now;
                     l_pFenbeRexWebClient.DownloadFile(a_szDownLoadURL, a_pDowLoadFileCommand.TargetPath);
@@ -479,18 +479,18 @@ namespace FenbeRex.AgentObjectsManager.Helpers
                     l_pDowLoadFileInfo = new FileInfo(a_pDowLoadFileCommand.TargetPath);
                     if (l_pDowLoadFileInfo.Length != l_lContentLength)
                     {
-                        m_szEvenBuffer = String.Format("Download File , Error: ==========> Failed to Download file {0}, files size are not match : Will not save corrupted files, Expected size {1}, Existing download file size {2}, Total download time {3:00}:{4:00}:{5:00}:{6:000} <==========",
+                        l_szEventBuffer = String.Format("Download File , Error: ==========> Failed to Download file {0}, files size are not match : Will not save corrupted files, Expected size {1}, Existing download file size {2}, Total download time {3:00}:{4:00}:{5:00}:{6:000} <==========",
                 a_szDownLoadURL,l_lContentLength, l_pDowLoadFileInfo.Length, l_pElaspedTime.Hours, l_pElaspedTime.Minutes, l_pElaspedTime.Seconds, l_pElaspedTime.Milliseconds);
-                    Log4cplus.ERROR_LogMessage(m_szEvenBuffer);
+                    Log4cplus.ERROR_LogMessage(l_szEventBuffer);
                         File.Delete(a_pDowLoadFileCommand.TargetPath);
 
                         l_bRetVal = false;
                         goto Leave_Function;
                     }
                 }
-                m_szEvenBuffer = String.Format("Download File ,Info:  ==========> The File downloaded successfully  {0}  ,File Size {1:00} MB ,Total download time {2:00}:{3:00}:{4:00}:{5:000} <==========",
+                l_szEventBuffer = String.Format("Download File ,Info:  ==========> The File downloaded successfully  {0}  ,File Size {1:00} MB ,Total download time {2:00}:{3:00}:{4:00}:{5:000} <==========",
     a_szDownLoadURL, l_dMB, l_pElaspedTime.Hours, l_pElaspedTime.Minutes, l_pElaspedTime.Seconds, l_pElaspedTime.Milliseconds);
-                Log4cplus.INFO_LogMessage(m_szEvenBuffer);
+                Log4cplus.INFO_LogMessage(l_szEventBuffer);
 
 
 
@@ -499,9 +499,9 @@ namespace FenbeRex.AgentObjectsManager.Helpers
             }
             catch (Exception ex)
             {
-                m_szlogMsgBuffer = String.Format("Dowadload File , Exception: Occurred errCode {0},System Description {1}",
+                l_szLogMsgBuffer = String.Format("Dowadload File , Exception: Occurred errCode {0},System Description {1}",
                     Marshal.GetLastWin32Error(), ex.Message);
-                Log4cplus.ERROR_LogMessage(m_szlogMsgBuffer);
+                Log4cplus.ERROR_LogMessage(l_szLogMsgBuffer);
                 l_bRetVal = false;
             }
             Leave_Function:
@@ -513,7 +513,7 @@ namespace FenbeRex.AgentObjectsManager.Helpers
         protected bool ConvertBytesToMegabytes(Int64 a_Btes, ref double a_MB)
         {
             Log4cplus.DEBUG_LogMessage("Enter");
-            string m_szlogMsgBuffer = null;
+            string l_szLogMsgBuffer = null;
             bool l_bRetVal = true;
 
             try
@@ -523,9 +523,9 @@ namespace FenbeRex.AgentObjectsManager.Helpers
             }
             catch (Exception ex)
             {
-                m_szlogMsgBuffer = String.Format("Download File , Exception: Occurred errCode {0},System Description {1}",
+                l_szLogMsgBuffer = String.Format("Download File , Exception: Occurred errCode {0},System Description {1}",
                     Marshal.GetLastWin32Error(), ex.Message);
-                Log4cplus.ERROR_LogMessage(m_szlogMsgBuffer);
+                Log4cplus.ERROR_LogMessage(l_szLogMsgBuffer);
                 l_bRetVal = false;
 
             
@@ -545,7 +545,7 @@ namespace FenbeRex.AgentObjectsManager.Helpers
         {
             Log4cplus.DEBUG_LogMessage("Enter");
             bool l_bRetVal = true;
-            string m_szEvenBuffer = null;
+            string l_szEventBuffer = null;
             
 
             try
@@ -586,9 +586,9 @@ namespace FenbeRex.AgentObjectsManager.Helpers
             }
             catch (Exception ex)
             {
-                m_szEvenBuffer = String.Format("Download File, Exception: Occurred errCode {0},System Description {1}",
+                l_szEventBuffer = String.Format("Download File, Exception: Occurred errCode {0},System Description {1}",
                     Marshal.GetLastWin32Error(), ex.Message);
-                Log4cplus.ERROR_LogMessage(m_szEvenBuffer);
+                Log4cplus.ERROR_LogMessage(l_szEventBuffer);
                 l_bRetVal = false;
             }
             Log4cplus.DEBUG_LogMessage("Leave");
@@ -602,7 +602,7 @@ namespace FenbeRex.AgentObjectsManager.Helpers
             bool l_bRetVal = true;
 
 
-            string m_szEvenBuffer = null;
+            string l_szEventBuffer = null;
             MD5 l_pMD5 = null;
             FileStream l_pFilestream = null;
             Byte[] l_HashData = null;
@@ -619,9 +619,9 @@ namespace FenbeRex.AgentObjectsManager.Helpers
             }
             catch (Exception ex)
             {
-                m_szEvenBuffer = String.Format("Download File, Exception: Occurred errCode {0},System Description {1}",
+                l_szEventBuffer = String.Format("Download File, Exception: Occurred errCode {0},System Description {1}",
                     Marshal.GetLastWin32Error(), ex.Message);
-                Log4cplus.ERROR_LogMessage(m_szEvenBuffer);
+                Log4cplus.ERROR_LogMessage(l_szEventBuffer);
                 l_bRetVal = false;
             }
             Log4cplus.DEBUG_LogMessage("Leave");
