@@ -35,7 +35,7 @@ namespace FenbeRex.AgentObjectsManager.Helpers
            string l_szEventBuffer = null;
            StringBuilder l_pInformationBuffer = null;
            string l_szInformationBufferTemp = null;
-           string l_szInformationBufferSA = null;
+           string l_szCommunicationInformation = null;
         
            try
 	       {
@@ -59,17 +59,17 @@ namespace FenbeRex.AgentObjectsManager.Helpers
                l_szInformationBufferTemp = String.Format("\tUse Flipping mechanism: {0}", UseFlippingMechanism);
                l_pInformationBuffer.AppendLine(l_szInformationBufferTemp);
 
-               l_bRetVal = BuildCommunicationParametersLogInformation(FenbeRexServerNetworkParameters, ref l_szInformationBufferSA);
+               l_bRetVal = BuildCommunicationParametersLogInformation(FenbeRexServerNetworkParameters, ref l_szCommunicationInformation);
                if (!l_bRetVal)
                {
                    l_szEventBuffer = String.Format("Warning: Failed to build FenbeRex server communication parameters log information");
                    Log4cplus.WARN_LogMessage(l_szEventBuffer);
-                   l_szInformationBufferSA = String.Empty;
+                   l_szCommunicationInformation = String.Empty;
                }
                
                l_bRetVal = true;
                l_szInformationBufferTemp = String.Format("\tFenbeRex server communication parameters:");
-               l_bRetVal = String.IsNullOrEmpty(l_szInformationBufferSA);
+               l_bRetVal = String.IsNullOrEmpty(l_szCommunicationInformation);
                if (l_bRetVal)
                {
                    l_szInformationBufferTemp += String.Format(" No FenbeRex server communication parameters");
@@ -78,23 +78,23 @@ namespace FenbeRex.AgentObjectsManager.Helpers
                }
                else
                {
-                   l_szInformationBufferTemp = l_szInformationBufferTemp + "\n" + l_szInformationBufferSA;
+                   l_szInformationBufferTemp = l_szInformationBufferTemp + "\n" + l_szCommunicationInformation;
                    l_pInformationBuffer.Append(l_szInformationBufferTemp);
                    l_bRetVal = true;
                }
 
-               l_bRetVal = BuildCommunicationParametersLogInformation(FenbeRexRdsNetworkParameters, ref l_szInformationBufferSA);
+               l_bRetVal = BuildCommunicationParametersLogInformation(FenbeRexRdsNetworkParameters, ref l_szCommunicationInformation);
                if (!l_bRetVal)
                {
                    l_szEventBuffer = String.Format("Warning: Failed to build FenbeRex Rds communication parameters log information");
                    Log4cplus.WARN_LogMessage(l_szEventBuffer);
-                   l_szInformationBufferSA = String.Empty;
+                   l_szCommunicationInformation = String.Empty;
                }
 
 
 
                l_szInformationBufferTemp = String.Format("\tFenbeRex Rds communication parameters:");
-               l_bRetVal = String.IsNullOrEmpty(l_szInformationBufferSA);
+               l_bRetVal = String.IsNullOrEmpty(l_szCommunicationInformation);
                if (l_bRetVal)
                {
                    l_szInformationBufferTemp += String.Format(" No FenbeRex Rds communication parameters");
@@ -103,7 +103,7 @@ namespace FenbeRex.AgentObjectsManager.Helpers
                }
                else
                {
-                   l_szInformationBufferTemp = l_szInformationBufferTemp + "\n" + l_szInformationBufferSA;
+                   l_szInformationBufferTemp = l_szInformationBufferTemp + "\n" + l_szCommunicationInformation;
                    l_pInformationBuffer.Append(l_szInformationBufferTemp);
                    l_bRetVal = true;
                }
