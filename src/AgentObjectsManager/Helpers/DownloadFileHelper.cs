@@ -276,7 +276,7 @@ namespace FenbeRex.AgentObjectsManager.Helpers
         {
             Log4cplus.DEBUG_LogMessage("Enter");
             bool l_bRetVal = false;
-            string l_szDowadLoadURL = null;
+            string l_szDownloadURL = null;
 
             bool l_bWaitForStopEvent = true;
             Boolean l_bHasRDS = false;
@@ -327,13 +327,13 @@ namespace FenbeRex.AgentObjectsManager.Helpers
                 }
                 
                 l_szEscapedName = Uri.EscapeDataString(a_pDowLoadFileCommand.DownloadFileName);
-                l_szDowadLoadURL = String.Format("{0}/download/{1}", l_pCommunicationParameters.URL, l_szEscapedName);
-                l_bRetVal = DowadLoadFile(a_pDowLoadFileCommand, l_szDowadLoadURL, l_pCommunicationParameters);
+                l_szDownloadURL = String.Format("{0}/download/{1}", l_pCommunicationParameters.URL, l_szEscapedName);
+                l_bRetVal = DowadLoadFile(a_pDowLoadFileCommand, l_szDownloadURL, l_pCommunicationParameters);
                 if(!l_bRetVal)
                 {
                     if (!l_bHasRDS)
                     {
-                        l_szEventBuffer = String.Format("Error: Download File, Failed to to download file {0} from {1},", a_pDowLoadFileCommand.DownloadFileName, l_szDowadLoadURL);
+                        l_szEventBuffer = String.Format("Error: Download File, Failed to to download file {0} from {1},", a_pDowLoadFileCommand.DownloadFileName, l_szDownloadURL);
                         Log4cplus.ERROR_LogMessage(l_szEventBuffer);
                         l_bRetVal = false;
                         goto Leave_Function;
@@ -341,7 +341,7 @@ namespace FenbeRex.AgentObjectsManager.Helpers
                     
                     if (!a_pDowLoadFileCommand.UseFlippingMechanism)
                     {
-                        l_szEventBuffer = String.Format("Error: Download File: Failed to download file {0} from {1}, Can't use flipping mechanism for downloading from FenbeRex server", a_pDowLoadFileCommand.DownloadFileName, l_szDowadLoadURL);
+                        l_szEventBuffer = String.Format("Error: Download File: Failed to download file {0} from {1}, Can't use flipping mechanism for downloading from FenbeRex server", a_pDowLoadFileCommand.DownloadFileName, l_szDownloadURL);
                         Log4cplus.ERROR_LogMessage(l_szEventBuffer);
                         l_bRetVal = false;
                         goto Leave_Function;
@@ -359,11 +359,11 @@ namespace FenbeRex.AgentObjectsManager.Helpers
                     l_bHasRDS = false;
                     
                     l_szEscapedName = Uri.EscapeDataString(a_pDowLoadFileCommand.DownloadFileName);
-                    l_szDowadLoadURL = String.Format("{0}/download/{1}", l_pCommunicationParameters.URL, l_szEscapedName);
-                    l_bRetVal = DowadLoadFile(a_pDowLoadFileCommand, l_szDowadLoadURL, l_pCommunicationParameters);
+                    l_szDownloadURL = String.Format("{0}/download/{1}", l_pCommunicationParameters.URL, l_szEscapedName);
+                    l_bRetVal = DowadLoadFile(a_pDowLoadFileCommand, l_szDownloadURL, l_pCommunicationParameters);
                     if(!l_bRetVal)
                     {
-                        l_szEventBuffer = String.Format("Download File, Error when try to download file {0} from {1}", a_pDowLoadFileCommand.DownloadFileName, l_szDowadLoadURL);
+                        l_szEventBuffer = String.Format("Download File, Error when try to download file {0} from {1}", a_pDowLoadFileCommand.DownloadFileName, l_szDownloadURL);
                         Log4cplus.ERROR_LogMessage(l_szEventBuffer);
                         l_bRetVal = false;
                         goto Leave_Function;
