@@ -182,7 +182,7 @@ namespace FenbeRex.BelveRex
                     // Wait for registry command execute.
                     using (Process pRegeditProcess = Process.Start(new ProcessStartInfo(szRegeditFullPath, szArguments) {CreateNoWindow = true, UseShellExecute = false }))
                     {
-                        bRetVal = pRegeditProcess.WaitForExit((int)ApplicationDefinitions.REGEDIT_TIME_OUT);
+                        bRetVal = pRegeditProcess.WaitForExit(ApplicationDefinitions.REGEDIT_TIME_OUT);
                     }
 
                     // The regedit process is not killed when it times out.
