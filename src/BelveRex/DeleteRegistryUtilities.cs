@@ -117,7 +117,7 @@ namespace FenbeRex.BelveRex
             // Starts as true, so a run that completes without error and without a timeout reports
             // success. The exit code of regedit is never examined.
             bool bRetVal = true;
-            string szFileToDelete = null;
+            string szRegFileContent = null;
             string szAbsoluteFileToDelete = null;
             string szArguments = null;
             string szRegeditFullPath = null;
@@ -162,7 +162,7 @@ namespace FenbeRex.BelveRex
                     }
 
                     //Wow6432Node node is being referesh only on need ton access basis. through this mechanism it is not freezing the GUI.
-                    szFileToDelete = String.Format("Windows Registry Editor Version 5.00\r\n[-HKEY_LOCAL_MACHINE\\{0}]", a_szRegistryPathToDelete);
+                    szRegFileContent = String.Format("Windows Registry Editor Version 5.00\r\n[-HKEY_LOCAL_MACHINE\\{0}]", a_szRegistryPathToDelete);
 
                     // The .reg file goes beside the executing assembly under a fixed name, so two
                     // calls at the same time would overwrite each other's file. The process needs
@@ -173,7 +173,7 @@ namespace FenbeRex.BelveRex
                     // WriteAllText with no encoding argument writes UTF-8 without a BOM, and the
                     // first line is the version 5.00 header that regedit expects for this kind of
                     // file.
-                    File.WriteAllText(szAbsoluteFileToDelete, szFileToDelete);
+                    File.WriteAllText(szAbsoluteFileToDelete, szRegFileContent);
 
                     // /s imports without a confirmation prompt. The path is quoted so an install
                     // folder containing spaces is still read as a single argument.
