@@ -345,11 +345,11 @@ namespace FenbeRex.BelveRex
             String l_szDisableAgent = null;
             l_szDisableAgent = CSingleton<AgentConfig>.CreateInstance().m_AgentCommunication.m_oAgentSettingsConfig.DisableAgent.ToUpper();
 
-            Boolean l_Enable = (l_szDisableAgent == "Y" || l_szDisableAgent == "1" || l_szDisableAgent == "YES");
+            Boolean l_bDisabled = (l_szDisableAgent == "Y" || l_szDisableAgent == "1" || l_szDisableAgent == "YES");
 
             Log4cplus.DEBUG_LogMessage("Leave");
 
-            return l_Enable;
+            return l_bDisabled;
         }
 
         #endregion
