@@ -220,7 +220,7 @@ namespace FenbeRex.BelveRex
         #endregion
 
         #region Utility
-        public static void BreakLinesInString(String a_OriginalString, ref String l_StringWithLines)
+        public static void BreakLinesInString(String a_OriginalString, ref String a_StringWithLines)
         {
             Log4cplus.DEBUG_LogMessage("Enter");
 
@@ -263,12 +263,12 @@ namespace FenbeRex.BelveRex
                     l_FormatedString.Append(l_Buffer.Trim());
                 }
 
-                l_StringWithLines = l_FormatedString.ToString();
+                a_StringWithLines = l_FormatedString.ToString();
             }
             catch (Exception l_Exception)
             {
                 Log4cplus.ERROR_LogMessage(String.Format("Error:  Exception Occurred, System error {0}, System Description {1}", System.Runtime.InteropServices.Marshal.GetLastWin32Error(), l_Exception.Message));
-                l_StringWithLines = a_OriginalString;
+                a_StringWithLines = a_OriginalString;
             }
 
             Log4cplus.DEBUG_LogMessage("Leave");
