@@ -79,12 +79,12 @@ namespace FenbeRex.BelveRex
             Log4cplus.DEBUG_LogMessage("Enter");
 
             bool l_bRet = true;
-            String[] l_szSeparatedBuffer = null;
+            String[] l_szSeparators = null;
             try
             {
-                l_szSeparatedBuffer = new String[1];
-                l_szSeparatedBuffer[0] = a_SeparatesChar;
-                if (a_szAddressBuffer.Split(l_szSeparatedBuffer, StringSplitOptions.None).Length < 4)//Format XX-XX-XX-XX-XX-XX
+                l_szSeparators = new String[1];
+                l_szSeparators[0] = a_SeparatesChar;
+                if (a_szAddressBuffer.Split(l_szSeparators, StringSplitOptions.None).Length < 4)//Format XX-XX-XX-XX-XX-XX
                 {           
                     Log4cplus.INFO_LogMessage(String.Format("The Value of the Bios Manufacturer is not mac address: {0}", a_szAddressBuffer));
                     l_bRet = true;
