@@ -84,7 +84,7 @@ namespace FenbeRex.BelveRex
             {
                 l_szSeparators = new String[1];
                 l_szSeparators[0] = a_SeparatesChar;
-                if (a_szAddressBuffer.Split(l_szSeparators, StringSplitOptions.None).Length < 4)//Format XX-XX-XX-XX-XX-XX
+                if (a_szAddressBuffer.Split(l_szSeparators, StringSplitOptions.None).Length < ApplicationDefinitions.MIN_SEPARATES_FOR_MAC_ADDRESS)//Format XX-XX-XX-XX-XX-XX
                 {           
                     Log4cplus.INFO_LogMessage(String.Format("The Value of the Bios Manufacturer is not mac address: {0}", a_szAddressBuffer));
                     l_bRet = true;
