@@ -281,23 +281,23 @@ namespace FenbeRex.BelveRex
         {
             Log4cplus.DEBUG_LogMessage("Enter");
 
-            uint l_ProtocolType = 0;
+            uint l_EnabledProtocols = 0;
             StringBuilder l_szOutBuffer = null;
 
             try
             {
-                var l_szProtocolTypes = System.Enum.GetValues(typeof(System.Net.SecurityProtocolType));
+                var l_ProtocolTypeValues = System.Enum.GetValues(typeof(System.Net.SecurityProtocolType));
                 l_szOutBuffer = new StringBuilder();
-                foreach (System.Net.SecurityProtocolType l_pProtocolType in l_szProtocolTypes)
+                foreach (System.Net.SecurityProtocolType l_pProtocolType in l_ProtocolTypeValues)
                 {
                     if (l_pProtocolType >= System.Net.SecurityProtocolType.Tls12)
                     {
-                        l_ProtocolType |= (uint)l_pProtocolType;
+                        l_EnabledProtocols |= (uint)l_pProtocolType;
                     }
                     l_szOutBuffer.Append(String.Format("{0}, ", System.Enum.GetName(typeof(System.Net.SecurityProtocolType), l_pProtocolType)));
                 }
                 Log4cplus.INFO_LogMessage(String.Format("The .Net framework {0} Supports encryption Protocols: {1}", System.Environment.Version, l_szOutBuffer.ToString()));
-                System.Net.ServicePointManager.SecurityProtocol = (System.Net.SecurityProtocolType)l_ProtocolType;                
+                System.Net.ServicePointManager.SecurityProtocol = (System.Net.SecurityProtocolType)l_EnabledProtocols;                
 
             }
             catch (Exception l_Exception)
