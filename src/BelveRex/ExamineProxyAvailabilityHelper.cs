@@ -101,7 +101,7 @@ namespace FenbeRex.BelveRex
             {
                 Random pRand = new Random();
                 CurrentTime = DateTime.Now;
-                iRandomKey = pRand.Next(0, 5000);
+                iRandomKey = pRand.Next(0, ApplicationDefinitions.PROXY_AVAILABILITY_MAX_RANDOM_VALUE);
 
                 szTimeStamp = String.Format("{0:00}_{1:00}_{2:0000}-{3:00}_{4:00}_{5:00}_{6:000}", CurrentTime.Day,
                                                                                                    CurrentTime.Month,
