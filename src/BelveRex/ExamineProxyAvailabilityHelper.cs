@@ -249,20 +249,20 @@ namespace FenbeRex.BelveRex
             Log4cplus.DEBUG_LogMessage("Enter");
             Error pError = new Error();
             Byte[] pbyteRawProxyPasswod = null;
-            Byte[] pbyteKeyForDecrypt = null;
+            Byte[] pbyteKeyForEncrypt = null;
             Byte[] pbyteEncryptedProxyPassword = null;
             TripleDESCryptoServiceProvider pTripleDES = null;
             ICryptoTransform pCryptoTransform = null;
 
             try
             {
-                pbyteKeyForDecrypt = Encoding.ASCII.GetBytes(m_szProxyPasswordKey);
+                pbyteKeyForEncrypt = Encoding.ASCII.GetBytes(m_szProxyPasswordKey);
                 pbyteRawProxyPasswod = Encoding.Unicode.GetBytes(a_szProxyPassword);
                 using (pTripleDES = new TripleDESCryptoServiceProvider())
                 {
                     pTripleDES.Mode = CipherMode.ECB;
                     pTripleDES.Padding = PaddingMode.PKCS7;
-                    pTripleDES.Key = pbyteKeyForDecrypt;
+                    pTripleDES.Key = pbyteKeyForEncrypt;
                     using (pCryptoTransform = pTripleDES.CreateEncryptor())
                     {
                         pbyteEncryptedProxyPassword = pCryptoTransform.TransformFinalBlock(pbyteRawProxyPasswod, 0, pbyteRawProxyPasswod.Length);
