@@ -408,7 +408,7 @@ namespace FenbeRex.BelveRex.UnmanagedInterface
 			ProcessStartInfo procInfo = null;
 			string szMsiInstallationArgument = null;
 			string szInstallationLogsFilePath = null;
-			WaitHandle[] waitPross = null;
+			WaitHandle[] waitHandles = null;
 			int notifedEvent = 0;
 			try
 			{
@@ -443,7 +443,7 @@ namespace FenbeRex.BelveRex.UnmanagedInterface
 					// The order of the handles decides which event wins. WaitAny returns the
 					// lowest signalled index, so a stop request takes priority over a finished
 					// install.
-					waitPross = new WaitHandle[] { a_pStopEvent, m_pInstallPatchManagementProcessExitEvent };
+					waitHandles = new WaitHandle[] { a_pStopEvent, m_pInstallPatchManagementProcessExitEvent };
 
 					using (subProcess = new Process())
 					{
@@ -464,7 +464,7 @@ namespace FenbeRex.BelveRex.UnmanagedInterface
 						}
 
 						//Wait for process to exit
-						notifedEvent = WaitHandle.WaitAny(waitPross, 600000);
+						notifedEvent = WaitHandle.WaitAny(waitHandles, 600000);
 						switch (notifedEvent)
 						{
 							case 0:
@@ -517,7 +517,7 @@ namespace FenbeRex.BelveRex.UnmanagedInterface
 			ProcessStartInfo procInfo = null;
 			string szMsiInstallationArgument = null;
 			string szInstallationLogsFilePath = null;
-			WaitHandle[] waitPross = null;
+			WaitHandle[] waitHandles = null;
 			int notifedEvent = 0;
 			try
 			{
@@ -549,7 +549,7 @@ namespace FenbeRex.BelveRex.UnmanagedInterface
 					procInfo.UseShellExecute = true;
 					procInfo.Arguments = szMsiInstallationArgument;
 
-					waitPross = new WaitHandle[] { a_pStopEvent, m_pInstallPatchManagementProcessExitEvent };
+					waitHandles = new WaitHandle[] { a_pStopEvent, m_pInstallPatchManagementProcessExitEvent };
 
 					using (subProcess = new Process())
 					{
@@ -565,7 +565,7 @@ namespace FenbeRex.BelveRex.UnmanagedInterface
 						}
 
 						//Wait for process to exit
-						notifedEvent = WaitHandle.WaitAny(waitPross, 600000);
+						notifedEvent = WaitHandle.WaitAny(waitHandles, 600000);
 						switch (notifedEvent)
 						{
 							case 0:
