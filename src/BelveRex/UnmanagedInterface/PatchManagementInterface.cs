@@ -464,7 +464,7 @@ namespace FenbeRex.BelveRex.UnmanagedInterface
 						}
 
 						//Wait for process to exit
-						notifedEvent = WaitHandle.WaitAny(waitHandles, 600000);
+						notifedEvent = WaitHandle.WaitAny(waitHandles, PatchManagementDefinitions.PATCH_MANAGEMENT_INSTALL_TIME_OUT);
 						switch (notifedEvent)
 						{
 							case 0:
@@ -565,7 +565,7 @@ namespace FenbeRex.BelveRex.UnmanagedInterface
 						}
 
 						//Wait for process to exit
-						notifedEvent = WaitHandle.WaitAny(waitHandles, 600000);
+						notifedEvent = WaitHandle.WaitAny(waitHandles, PatchManagementDefinitions.PATCH_MANAGEMENT_INSTALL_TIME_OUT);
 						switch (notifedEvent)
 						{
 							case 0:
