@@ -1059,7 +1059,7 @@ namespace FenbeRex.BelveRex.UnmanagedInterface
 				// 5242880 bytes is 5 MiB. Below this size msiexec keeps writing to the same
 				// verbose log across runs. At or above it the file is deleted so the next run
 				// starts it fresh.
-				if (lLogFileSize < 5242880L)
+				if (lLogFileSize < PatchManagementDefinitions.PATCH_MANAGEMENT_MAX_INSTALLATION_LOG_FILE_SIZE)
 				{
 					Log4cplus.INFO_LogMessage(string.Format("Info: Patch Management installation file size  {0} , no need to delete it", lLogFileSize));
 					goto EXIT_POINT;
