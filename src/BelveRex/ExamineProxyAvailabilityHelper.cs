@@ -101,7 +101,7 @@ namespace FenbeRex.BelveRex
             {
                 Random pRand = new Random();
                 CurrentTime = DateTime.Now;
-                iRandomKey = pRand.Next(0, 5000);
+                iRandomKey = pRand.Next(0, ApplicationDefinitions.PROXY_AVAILABILITY_MAX_RANDOM_VALUE);
 
                 szTimeStamp = String.Format("{0:00}_{1:00}_{2:0000}-{3:00}_{4:00}_{5:00}_{6:000}", CurrentTime.Day,
                                                                                                    CurrentTime.Month,
@@ -249,20 +249,20 @@ namespace FenbeRex.BelveRex
             Log4cplus.DEBUG_LogMessage("Enter");
             Error pError = new Error();
             Byte[] pbyteRawProxyPasswod = null;
-            Byte[] pbyteKeyForDecrypt = null;
+            Byte[] pbyteKeyForEncrypt = null;
             Byte[] pbyteEncryptedProxyPassword = null;
             TripleDESCryptoServiceProvider pTripleDES = null;
             ICryptoTransform pCryptoTransform = null;
 
             try
             {
-                pbyteKeyForDecrypt = Encoding.ASCII.GetBytes(m_szProxyPasswordKey);
+                pbyteKeyForEncrypt = Encoding.ASCII.GetBytes(m_szProxyPasswordKey);
                 pbyteRawProxyPasswod = Encoding.Unicode.GetBytes(a_szProxyPassword);
                 using (pTripleDES = new TripleDESCryptoServiceProvider())
                 {
                     pTripleDES.Mode = CipherMode.ECB;
                     pTripleDES.Padding = PaddingMode.PKCS7;
-                    pTripleDES.Key = pbyteKeyForDecrypt;
+                    pTripleDES.Key = pbyteKeyForEncrypt;
                     using (pCryptoTransform = pTripleDES.CreateEncryptor())
                     {
                         pbyteEncryptedProxyPassword = pCryptoTransform.TransformFinalBlock(pbyteRawProxyPasswod, 0, pbyteRawProxyPasswod.Length);

@@ -79,12 +79,12 @@ namespace FenbeRex.BelveRex
             Log4cplus.DEBUG_LogMessage("Enter");
 
             bool l_bRet = true;
-            String[] l_szSeparatedBuffer = null;
+            String[] l_szSeparators = null;
             try
             {
-                l_szSeparatedBuffer = new String[1];
-                l_szSeparatedBuffer[0] = a_SeparatesChar;
-                if (a_szAddressBuffer.Split(l_szSeparatedBuffer, StringSplitOptions.None).Length < 4)//Format XX-XX-XX-XX-XX-XX
+                l_szSeparators = new String[1];
+                l_szSeparators[0] = a_SeparatesChar;
+                if (a_szAddressBuffer.Split(l_szSeparators, StringSplitOptions.None).Length < ApplicationDefinitions.MIN_SEPARATES_FOR_MAC_ADDRESS)//Format XX-XX-XX-XX-XX-XX
                 {           
                     Log4cplus.INFO_LogMessage(String.Format("The Value of the Bios Manufacturer is not mac address: {0}", a_szAddressBuffer));
                     l_bRet = true;
@@ -220,7 +220,7 @@ namespace FenbeRex.BelveRex
         #endregion
 
         #region Utility
-        public static void BreakLinesInString(String a_OriginalString, ref String l_StringWithLines)
+        public static void BreakLinesInString(String a_OriginalString, ref String a_StringWithLines)
         {
             Log4cplus.DEBUG_LogMessage("Enter");
 
@@ -263,12 +263,12 @@ namespace FenbeRex.BelveRex
                     l_FormatedString.Append(l_Buffer.Trim());
                 }
 
-                l_StringWithLines = l_FormatedString.ToString();
+                a_StringWithLines = l_FormatedString.ToString();
             }
             catch (Exception l_Exception)
             {
                 Log4cplus.ERROR_LogMessage(String.Format("Error:  Exception Occurred, System error {0}, System Description {1}", System.Runtime.InteropServices.Marshal.GetLastWin32Error(), l_Exception.Message));
-                l_StringWithLines = a_OriginalString;
+                a_StringWithLines = a_OriginalString;
             }
 
             Log4cplus.DEBUG_LogMessage("Leave");
@@ -281,23 +281,23 @@ namespace FenbeRex.BelveRex
         {
             Log4cplus.DEBUG_LogMessage("Enter");
 
-            uint l_ProtocolType = 0;
+            uint l_EnabledProtocols = 0;
             StringBuilder l_szOutBuffer = null;
 
             try
             {
-                var l_szProtocolTypes = System.Enum.GetValues(typeof(System.Net.SecurityProtocolType));
+                var l_ProtocolTypeValues = System.Enum.GetValues(typeof(System.Net.SecurityProtocolType));
                 l_szOutBuffer = new StringBuilder();
-                foreach (System.Net.SecurityProtocolType l_pProtocolType in l_szProtocolTypes)
+                foreach (System.Net.SecurityProtocolType l_pProtocolType in l_ProtocolTypeValues)
                 {
                     if (l_pProtocolType >= System.Net.SecurityProtocolType.Tls12)
                     {
-                        l_ProtocolType |= (uint)l_pProtocolType;
+                        l_EnabledProtocols |= (uint)l_pProtocolType;
                     }
                     l_szOutBuffer.Append(String.Format("{0}, ", System.Enum.GetName(typeof(System.Net.SecurityProtocolType), l_pProtocolType)));
                 }
                 Log4cplus.INFO_LogMessage(String.Format("The .Net framework {0} Supports encryption Protocols: {1}", System.Environment.Version, l_szOutBuffer.ToString()));
-                System.Net.ServicePointManager.SecurityProtocol = (System.Net.SecurityProtocolType)l_ProtocolType;                
+                System.Net.ServicePointManager.SecurityProtocol = (System.Net.SecurityProtocolType)l_EnabledProtocols;                
 
             }
             catch (Exception l_Exception)
@@ -345,11 +345,11 @@ namespace FenbeRex.BelveRex
             String l_szDisableAgent = null;
             l_szDisableAgent = CSingleton<AgentConfig>.CreateInstance().m_AgentCommunication.m_oAgentSettingsConfig.DisableAgent.ToUpper();
 
-            Boolean l_Enable = (l_szDisableAgent == "Y" || l_szDisableAgent == "1" || l_szDisableAgent == "YES");
+            Boolean l_bDisabled = (l_szDisableAgent == "Y" || l_szDisableAgent == "1" || l_szDisableAgent == "YES");
 
             Log4cplus.DEBUG_LogMessage("Leave");
 
-            return l_Enable;
+            return l_bDisabled;
         }
 
         #endregion

@@ -408,7 +408,7 @@ namespace FenbeRex.BelveRex.UnmanagedInterface
 			ProcessStartInfo procInfo = null;
 			string szMsiInstallationArgument = null;
 			string szInstallationLogsFilePath = null;
-			WaitHandle[] waitPross = null;
+			WaitHandle[] waitHandles = null;
 			int notifedEvent = 0;
 			try
 			{
@@ -443,7 +443,7 @@ namespace FenbeRex.BelveRex.UnmanagedInterface
 					// The order of the handles decides which event wins. WaitAny returns the
 					// lowest signalled index, so a stop request takes priority over a finished
 					// install.
-					waitPross = new WaitHandle[] { a_pStopEvent, m_pInstallPatchManagementProcessExitEvent };
+					waitHandles = new WaitHandle[] { a_pStopEvent, m_pInstallPatchManagementProcessExitEvent };
 
 					using (subProcess = new Process())
 					{
@@ -464,7 +464,7 @@ namespace FenbeRex.BelveRex.UnmanagedInterface
 						}
 
 						//Wait for process to exit
-						notifedEvent = WaitHandle.WaitAny(waitPross, 600000);
+						notifedEvent = WaitHandle.WaitAny(waitHandles, PatchManagementDefinitions.PATCH_MANAGEMENT_INSTALL_TIME_OUT);
 						switch (notifedEvent)
 						{
 							case 0:
@@ -517,7 +517,7 @@ namespace FenbeRex.BelveRex.UnmanagedInterface
 			ProcessStartInfo procInfo = null;
 			string szMsiInstallationArgument = null;
 			string szInstallationLogsFilePath = null;
-			WaitHandle[] waitPross = null;
+			WaitHandle[] waitHandles = null;
 			int notifedEvent = 0;
 			try
 			{
@@ -549,7 +549,7 @@ namespace FenbeRex.BelveRex.UnmanagedInterface
 					procInfo.UseShellExecute = true;
 					procInfo.Arguments = szMsiInstallationArgument;
 
-					waitPross = new WaitHandle[] { a_pStopEvent, m_pInstallPatchManagementProcessExitEvent };
+					waitHandles = new WaitHandle[] { a_pStopEvent, m_pInstallPatchManagementProcessExitEvent };
 
 					using (subProcess = new Process())
 					{
@@ -565,7 +565,7 @@ namespace FenbeRex.BelveRex.UnmanagedInterface
 						}
 
 						//Wait for process to exit
-						notifedEvent = WaitHandle.WaitAny(waitPross, 600000);
+						notifedEvent = WaitHandle.WaitAny(waitHandles, PatchManagementDefinitions.PATCH_MANAGEMENT_INSTALL_TIME_OUT);
 						switch (notifedEvent)
 						{
 							case 0:
@@ -1059,7 +1059,7 @@ namespace FenbeRex.BelveRex.UnmanagedInterface
 				// 5242880 bytes is 5 MiB. Below this size msiexec keeps writing to the same
 				// verbose log across runs. At or above it the file is deleted so the next run
 				// starts it fresh.
-				if (lLogFileSize < 5242880L)
+				if (lLogFileSize < PatchManagementDefinitions.PATCH_MANAGEMENT_MAX_INSTALLATION_LOG_FILE_SIZE)
 				{
 					Log4cplus.INFO_LogMessage(string.Format("Info: Patch Management installation file size  {0} , no need to delete it", lLogFileSize));
 					goto EXIT_POINT;
