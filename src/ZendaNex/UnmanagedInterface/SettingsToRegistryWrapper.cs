@@ -243,8 +243,8 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
         /// </summary>
         protected String GetConvertorPath()
             {
-            Assembly     l_EntryAssembly = Assembly.GetExecutingAssembly();
-            return (Path.Combine(Path.GetDirectoryName(l_EntryAssembly.Location),  
+            Assembly     l_ExecutingAssembly = Assembly.GetExecutingAssembly();
+            return (Path.Combine(Path.GetDirectoryName(l_ExecutingAssembly.Location),  
                                 "AgentConfigFileConvetor.dll"));
             }
 
