@@ -37,7 +37,7 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
             Log4cplus.DEBUG_LogMessage("Leave");
             }
 
-        protected delegate IntPtr CreateTeamViewerComWrapperInterfaceDelegate(IntPtr a_a_TeamVieweToken);
+        protected delegate IntPtr CreateTeamViewerComWrapperInterfaceDelegate(IntPtr a_TeamViewerToken);
         protected delegate void FreeTeamViewerComWrapperInterfacDelegate(IntPtr a_TeamViewerComWrapperInterface);
         /// <summary>
         /// The client ID comes back through the ref argument. Returns 1 on success.
