@@ -80,7 +80,7 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
             String
             a_szServiceName,
             String
-            szServiceBinPathKeyname,
+            szServiceDescriptionKeyname,
             String
             pServiceDescription)
             {
@@ -99,13 +99,13 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
                         }
                         else
                         {
-                        String l_RegServerBinPath = String.Empty;
+                        String l_RegServiceDescription = String.Empty;
                         // The empty-string default makes an absent value and an empty value take
                         // the same branch.
-                        l_RegServerBinPath = (string)l_RegServiceKey.GetValue(szServiceBinPathKeyname, String.Empty);
-                        if (String.Empty == l_RegServerBinPath)
+                        l_RegServiceDescription = (string)l_RegServiceKey.GetValue(szServiceDescriptionKeyname, String.Empty);
+                        if (String.Empty == l_RegServiceDescription)
                         {
-                            l_RegServiceKey.SetValue(szServiceBinPathKeyname, pServiceDescription);
+                            l_RegServiceKey.SetValue(szServiceDescriptionKeyname, pServiceDescription);
                         }
                         }
                     }
