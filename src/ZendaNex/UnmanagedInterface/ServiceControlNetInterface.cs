@@ -421,7 +421,7 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
         public static bool
             KillProcessList(
             String[]
-            l_processToKillList)
+            a_processToKillList)
             {
             bool l_bRetVal = true;
             String processedName = null;
@@ -429,7 +429,7 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
             try 
             {
                 Log4cplus.DEBUG_LogMessage("Enter");
-                if (l_processToKillList == null || l_processToKillList.Length == 0)
+                if (a_processToKillList == null || a_processToKillList.Length == 0)
                 {
                     Log4cplus.INFO_LogMessage(String.Format("Info: No Process list to kill supplied"));
                 }
@@ -444,9 +444,9 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
                     processedName = Path.GetFileNameWithoutExtension(process.ProcessName).ToLowerInvariant();
                     // A list entry that is null throws on ToLower, and that ends the whole scan
                     // with false.
-                    foreach (String p in l_processToKillList)
+                    foreach (String processToKill in a_processToKillList)
                     {
-                        if (processedName != p.ToLowerInvariant())
+                        if (processedName != processToKill.ToLowerInvariant())
                             continue;
 
                         try
