@@ -202,8 +202,7 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
         private const int SERVICE_WIN32_OWN_PROCESS = 0x00000010;
 
         /// <summary>
-        /// Info level for the description; the methods below pass the literal 1 instead of this
-        /// name.
+        /// Info level for the description, used by the description methods below.
         /// </summary>
         private const int SERVICE_CONFIG_DESCRIPTION = 1;
 
@@ -814,8 +813,8 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
                 }
 
                 // Size probe: with a null buffer and size 0 the call fails and reports the needed
-                // byte count. Info level 1 is the same value as SERVICE_CONFIG_DESCRIPTION.
-                QueryServiceConfig2( service, 1, pQueryConf, dwSizeSvcConfigStruct, out dwBytesNeeded );
+                // byte count.
+                QueryServiceConfig2( service, SERVICE_CONFIG_DESCRIPTION, pQueryConf, dwSizeSvcConfigStruct, out dwBytesNeeded );
 
                 // Two extra bytes on top of the reported size; the inline comment states the
                 // second call needs them to work.
@@ -824,7 +823,7 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
 
                 // The size passed is the reported count, not the larger allocation, so the two
                 // spare bytes are never offered to the API.
-                if ( 0 == QueryServiceConfig2( service, 1, pQueryConf, dwSizeSvcConfigStruct, out dwBytesNeeded ) )
+                if ( 0 == QueryServiceConfig2( service, SERVICE_CONFIG_DESCRIPTION, pQueryConf, dwSizeSvcConfigStruct, out dwBytesNeeded ) )
                 {
                     Err.SetError( Marshal.GetLastWin32Error(), "Failed to get service description" );
                     Log4cplus.ERROR_LogMessage( Err.BuildErrorReport() );
@@ -899,9 +898,9 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
                 // DestroyStructure before the block is freed.
                 Marshal.StructureToPtr( dscr, pQueryConf, false );
 
-                // Level 1 is SERVICE_CONFIG_DESCRIPTION, matching the layout of
+                // The SERVICE_CONFIG_DESCRIPTION level matches the layout of
                 // SERVICE_DESCRIPTION.
-                if ( 0 == ChangeServiceConfig2( service, 1, pQueryConf ) )
+                if ( 0 == ChangeServiceConfig2( service, SERVICE_CONFIG_DESCRIPTION, pQueryConf ) )
                 {
                     Err.SetError( Marshal.GetLastWin32Error(), "Failed to set service description" );
                     Log4cplus.ERROR_LogMessage( Err.BuildErrorReport() );
