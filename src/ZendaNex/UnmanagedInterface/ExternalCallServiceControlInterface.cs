@@ -793,7 +793,7 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
             uint dwSizeSvcConfigStruct = 0;
             uint dwBytesNeeded = 0;
 
-            SERVICE_DESCRIPTION pQuerySvcConfig;
+            SERVICE_DESCRIPTION pServiceDescription;
             try
             {
                 scman = OpenSCManager( null, null, ServiceManagerRights.AllAccess );
@@ -833,8 +833,8 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
                 // The description string is copied into managed memory here, before the finally
                 // block frees the buffer. A null lpDescription pointer, meaning there is no
                 // description, gives null rather than an empty string.
-                pQuerySvcConfig = ( SERVICE_DESCRIPTION )Marshal.PtrToStructure( pQueryConf, typeof( SERVICE_DESCRIPTION ) );
-                a_Description = pQuerySvcConfig.lpDescription;
+                pServiceDescription = ( SERVICE_DESCRIPTION )Marshal.PtrToStructure( pQueryConf, typeof( SERVICE_DESCRIPTION ) );
+                a_Description = pServiceDescription.lpDescription;
             }
             catch ( Exception ex )
             {
@@ -868,7 +868,7 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
             IntPtr service = IntPtr.Zero;
 
             Error.Error Err = new Error.Error();
-            IntPtr pQueryConf = IntPtr.Zero;
+            IntPtr pDescriptionBuffer = IntPtr.Zero;
 
             try
             {
@@ -892,15 +892,15 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
                 dscr.lpDescription = a_Description;
                 // Only the one pointer field is allocated; the string itself is marshaled
                 // separately by StructureToPtr.
-                pQueryConf = Marshal.AllocCoTaskMem( Marshal.SizeOf( dscr ) );
+                pDescriptionBuffer = Marshal.AllocCoTaskMem( Marshal.SizeOf( dscr ) );
                 // fDeleteOld is false because the block is freshly allocated and holds no earlier
                 // string to free. The unmanaged copy of the string created here is released by
                 // DestroyStructure before the block is freed.
-                Marshal.StructureToPtr( dscr, pQueryConf, false );
+                Marshal.StructureToPtr( dscr, pDescriptionBuffer, false );
 
                 // The SERVICE_CONFIG_DESCRIPTION level matches the layout of
                 // SERVICE_DESCRIPTION.
-                if ( 0 == ChangeServiceConfig2( service, SERVICE_CONFIG_DESCRIPTION, pQueryConf ) )
+                if ( 0 == ChangeServiceConfig2( service, SERVICE_CONFIG_DESCRIPTION, pDescriptionBuffer ) )
                 {
                     Err.SetError( Marshal.GetLastWin32Error(), "Failed to set service description" );
                     Log4cplus.ERROR_LogMessage( Err.BuildErrorReport() );
@@ -917,10 +917,10 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
             {
                 CloseServiceAndScmGracefully( ref scman, ref service );
 
-                if ( IntPtr.Zero != pQueryConf )
+                if ( IntPtr.Zero != pDescriptionBuffer )
                 {
-                    Marshal.DestroyStructure( pQueryConf, typeof( SERVICE_DESCRIPTION ) );
-                    Marshal.FreeCoTaskMem( pQueryConf );
+                    Marshal.DestroyStructure( pDescriptionBuffer, typeof( SERVICE_DESCRIPTION ) );
+                    Marshal.FreeCoTaskMem( pDescriptionBuffer );
                 }
             }
 
