@@ -91,7 +91,7 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface.ToastNotificationsEngineUtilities
 
             string szFullDllPath = null;
 
-            IntPtr pLibAddress = System.IntPtr.Zero;
+            IntPtr pProcAddress = System.IntPtr.Zero;
 
             try
             {
@@ -108,27 +108,27 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface.ToastNotificationsEngineUtilities
                 else
                 {
                     // InstallShortcutInStartMenu
-                    pLibAddress = ExternCalls.GetProcAddress(m_Inst, "InstallShortcutInStartMenu");
+                    pProcAddress = ExternCalls.GetProcAddress(m_Inst, "InstallShortcutInStartMenu");
                     m_InstallShortcutInStartMenuProc = (InstallShortcutInStartMenuDelegate)Marshal.GetDelegateForFunctionPointer(
-                        pLibAddress,
+                        pProcAddress,
                         typeof(InstallShortcutInStartMenuDelegate));
 
                     // ShowToastNotificationsMessageWithUserInteraction
-                    pLibAddress = ExternCalls.GetProcAddress(m_Inst, "ShowToastNotificationsMessageWithUserInteraction");
+                    pProcAddress = ExternCalls.GetProcAddress(m_Inst, "ShowToastNotificationsMessageWithUserInteraction");
                     m_ShowToastNotificationsMessageWithUserInteractionProc = (ShowToastNotificationsMessageWithUserInteractionDelegate)Marshal.GetDelegateForFunctionPointer(
-                         pLibAddress,
+                         pProcAddress,
                          typeof(ShowToastNotificationsMessageWithUserInteractionDelegate));
 
                     // CloseToastNotifications
-                    pLibAddress = ExternCalls.GetProcAddress(m_Inst, "CloseToastNotifications");
+                    pProcAddress = ExternCalls.GetProcAddress(m_Inst, "CloseToastNotifications");
                     m_CloseToastNotificationsProc = (CloseToastNotificationsDelegate)Marshal.GetDelegateForFunctionPointer(
-                         pLibAddress,
+                         pProcAddress,
                          typeof(CloseToastNotificationsDelegate));
 
                     // FreeBuffer
-                    pLibAddress = ExternCalls.GetProcAddress(m_Inst, "FreeBuffer");
+                    pProcAddress = ExternCalls.GetProcAddress(m_Inst, "FreeBuffer");
                     m_FreeBufferProc = (FreeBufferDelegate)Marshal.GetDelegateForFunctionPointer(
-                        pLibAddress,
+                        pProcAddress,
                         typeof(FreeBufferDelegate));
                 }
             }
