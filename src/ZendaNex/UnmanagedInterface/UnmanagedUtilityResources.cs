@@ -123,7 +123,7 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
             IntPtr ResultBufferAsXml = System.IntPtr.Zero;
             uint ResultBufferAsXmlSize = 0;
 
-            byte[] myByteValue = null;
+            byte[] ResultBytes = null;
 
             m_GetResultProc(m_ObjectInstance, ref ResultBufferAsXml, ref ResultBufferAsXmlSize);
 
@@ -131,17 +131,17 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
             // copying. Example: a size of 50 gives a 100-byte copy.
             ResultBufferAsXmlSize = ResultBufferAsXmlSize * 2;
 
-            myByteValue = new byte[(int)ResultBufferAsXmlSize];
-            Marshal.Copy(ResultBufferAsXml, myByteValue, 0, (int)ResultBufferAsXmlSize);
+            ResultBytes = new byte[(int)ResultBufferAsXmlSize];
+            Marshal.Copy(ResultBufferAsXml, ResultBytes, 0, (int)ResultBufferAsXmlSize);
 
-            string str = System.Text.Encoding.Unicode.GetString(myByteValue);
+            string ResultAsXml = System.Text.Encoding.Unicode.GetString(ResultBytes);
 
             // The buffer belongs to the native side and is handed back through FreeMemory only
             // after the string has been built from the managed copy; the pointer must not be read
             // after this call.
             m_FreeMemoryProc(m_ObjectInstance, ResultBufferAsXml);
 
-            return str;
+            return ResultAsXml;
         }
 
 
