@@ -485,7 +485,7 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
 
       // The serializer is built for the base type, so a derived instance passed in throws
       // InvalidOperationException; that is why the reboot class overrides both directions.
-      XmlSerializer     sz                = new XmlSerializer(typeof(LaunchPopupUtility));
+      XmlSerializer     oSerializer       = new XmlSerializer(typeof(LaunchPopupUtility));
       XmlWriter         oWriter           = null;
       MemoryStream      ms                = null;
       XmlWriterSettings oWriterSettings   = null;
@@ -498,7 +498,7 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
           oWriterSettings.OmitXmlDeclaration = true;
           oWriterSettings.Indent    = true;
           oWriter                   = XmlWriter.Create(ms, oWriterSettings);
-          sz.Serialize(oWriter, oInfrastructure);
+          oSerializer.Serialize(oWriter, oInfrastructure);
           // ToArray is called before the writer is flushed or disposed, so output the writer is
           // still buffering can be missing from the returned bytes.
           a_szXmlMessage            = ms.ToArray();
@@ -530,7 +530,7 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
       LaunchPopupUtility oInfrastructure = null;
 
       // The XmlReader is never disposed; only the stream is, by the using block.
-      XmlSerializer   sz  = new XmlSerializer(typeof(LaunchPopupUtility));
+      XmlSerializer   oSerializer  = new XmlSerializer(typeof(LaunchPopupUtility));
       XmlReader       oReader = null;
       MemoryStream    ms  = null;
       try
@@ -540,7 +540,7 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
         using (ms = new MemoryStream(a_szXmlMessage))
         {
           oReader  = XmlReader.Create(ms);
-          oInfrastructure = (LaunchPopupUtility)sz.Deserialize(oReader);
+          oInfrastructure = (LaunchPopupUtility)oSerializer.Deserialize(oReader);
 
           // The deserialized copy is a separate object; each value is copied into this instance so
           // its pipe handle and init state stay as they are.

@@ -68,7 +68,7 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
       string							szError				= string.Empty;
 	    LaunchRebootPopupUtility			oInfrastructure		= this;
 
-      XmlSerializer						sz					= new XmlSerializer(typeof(LaunchRebootPopupUtility));
+      XmlSerializer						oSerializer			= new XmlSerializer(typeof(LaunchRebootPopupUtility));
       XmlWriter						    oWriter				= null;
       MemoryStream					    ms					= null;
 	    XmlWriterSettings					oWriterSettings		= null;
@@ -81,7 +81,7 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
 		  oWriterSettings.OmitXmlDeclaration = true;
 		  oWriterSettings.Indent	= true;
 		  oWriter					= XmlWriter.Create(ms, oWriterSettings);
-          sz.Serialize(oWriter, oInfrastructure);
+          oSerializer.Serialize(oWriter, oInfrastructure);
           // The copy is taken before the writer is flushed or disposed, so trailing buffered
           // output can be missing.
           a_szXmlMessage            = ms.ToArray();
@@ -113,7 +113,7 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
       string							szError				= string.Empty;
 	    LaunchRebootPopupUtility			oInfrastructure		= null;
 
-      XmlSerializer						sz					= new XmlSerializer(typeof(LaunchRebootPopupUtility));
+      XmlSerializer						oSerializer			= new XmlSerializer(typeof(LaunchRebootPopupUtility));
       XmlReader							oReader				= null;
       MemoryStream						ms					= null;
       try
@@ -121,7 +121,7 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
         using (ms = new MemoryStream(a_szXmlMessage))
         {
           oReader							= XmlReader.Create(ms);
-          oInfrastructure					= (LaunchRebootPopupUtility)sz.Deserialize(oReader);
+          oInfrastructure					= (LaunchRebootPopupUtility)oSerializer.Deserialize(oReader);
 
 		  m_pRebootFormLayout				= oInfrastructure.m_pRebootFormLayout;
 
