@@ -481,7 +481,7 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
 
       bool              bRetCode          = true;
       string            szError           = string.Empty;
-      LaunchPopupUtility oInfrastructure  = this;
+      LaunchPopupUtility oMessage         = this;
 
       // The serializer is built for the base type, so a derived instance passed in throws
       // InvalidOperationException; that is why the reboot class overrides both directions.
@@ -498,7 +498,7 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
           oWriterSettings.OmitXmlDeclaration = true;
           oWriterSettings.Indent    = true;
           oWriter                   = XmlWriter.Create(ms, oWriterSettings);
-          oSerializer.Serialize(oWriter, oInfrastructure);
+          oSerializer.Serialize(oWriter, oMessage);
           // ToArray is called before the writer is flushed or disposed, so output the writer is
           // still buffering can be missing from the returned bytes.
           a_szXmlMessage            = ms.ToArray();
@@ -527,7 +527,7 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
 
       bool               bRetCode   = true;
       string             szError    = string.Empty;
-      LaunchPopupUtility oInfrastructure = null;
+      LaunchPopupUtility oMessage = null;
 
       // The XmlReader is never disposed; only the stream is, by the using block.
       XmlSerializer   oSerializer  = new XmlSerializer(typeof(LaunchPopupUtility));
@@ -540,21 +540,21 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
         using (ms = new MemoryStream(a_szXmlMessage))
         {
           oReader  = XmlReader.Create(ms);
-          oInfrastructure = (LaunchPopupUtility)oSerializer.Deserialize(oReader);
+          oMessage = (LaunchPopupUtility)oSerializer.Deserialize(oReader);
 
           // The deserialized copy is a separate object; each value is copied into this instance so
           // its pipe handle and init state stay as they are.
-          ClientResponse = oInfrastructure.ClientResponse;
-          CommandAction = oInfrastructure.CommandAction;
-          MessageBody = oInfrastructure.MessageBody;
-          MessageType = oInfrastructure.MessageType;
-          RTL = oInfrastructure.RTL;
-          AcceptString = oInfrastructure.AcceptString;
-          DenyString = oInfrastructure.DenyString;
-          ButtonValue = oInfrastructure.ButtonValue;
-          CurrentStatus = oInfrastructure.CurrentStatus;
-          NeedTobeExit = oInfrastructure.NeedTobeExit;
-          MessageHeader = oInfrastructure.MessageHeader;
+          ClientResponse = oMessage.ClientResponse;
+          CommandAction = oMessage.CommandAction;
+          MessageBody = oMessage.MessageBody;
+          MessageType = oMessage.MessageType;
+          RTL = oMessage.RTL;
+          AcceptString = oMessage.AcceptString;
+          DenyString = oMessage.DenyString;
+          ButtonValue = oMessage.ButtonValue;
+          CurrentStatus = oMessage.CurrentStatus;
+          NeedTobeExit = oMessage.NeedTobeExit;
+          MessageHeader = oMessage.MessageHeader;
         } 
       }
       catch (Exception expt)

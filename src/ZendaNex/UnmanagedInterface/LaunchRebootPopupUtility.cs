@@ -66,7 +66,7 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
 
       bool								bRetCode			= true;
       string							szError				= string.Empty;
-	    LaunchRebootPopupUtility			oInfrastructure		= this;
+	    LaunchRebootPopupUtility			oMessage			= this;
 
       XmlSerializer						oSerializer			= new XmlSerializer(typeof(LaunchRebootPopupUtility));
       XmlWriter						    oWriter				= null;
@@ -81,7 +81,7 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
 		  oWriterSettings.OmitXmlDeclaration = true;
 		  oWriterSettings.Indent	= true;
 		  oWriter					= XmlWriter.Create(ms, oWriterSettings);
-          oSerializer.Serialize(oWriter, oInfrastructure);
+          oSerializer.Serialize(oWriter, oMessage);
           // The copy is taken before the writer is flushed or disposed, so trailing buffered
           // output can be missing.
           a_szXmlMessage            = ms.ToArray();
@@ -111,7 +111,7 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
 
       bool								bRetCode			= true;
       string							szError				= string.Empty;
-	    LaunchRebootPopupUtility			oInfrastructure		= null;
+	    LaunchRebootPopupUtility			oMessage			= null;
 
       XmlSerializer						oSerializer			= new XmlSerializer(typeof(LaunchRebootPopupUtility));
       XmlReader							oReader				= null;
@@ -121,21 +121,21 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
         using (ms = new MemoryStream(a_szXmlMessage))
         {
           oReader							= XmlReader.Create(ms);
-          oInfrastructure					= (LaunchRebootPopupUtility)oSerializer.Deserialize(oReader);
+          oMessage							= (LaunchRebootPopupUtility)oSerializer.Deserialize(oReader);
 
-		  m_pRebootFormLayout				= oInfrastructure.m_pRebootFormLayout;
+		  m_pRebootFormLayout				= oMessage.m_pRebootFormLayout;
 
-          ClientResponse					= oInfrastructure.ClientResponse;
-          CommandAction						= oInfrastructure.CommandAction;
-          MessageBody						= oInfrastructure.MessageBody;
-          MessageHeader						= oInfrastructure.MessageHeader;
-          MessageType						= oInfrastructure.MessageType;
-          RTL								= oInfrastructure.RTL;
-          AcceptString						= oInfrastructure.AcceptString;
-          DenyString						= oInfrastructure.DenyString;
-          ButtonValue						= oInfrastructure.ButtonValue;
-          CurrentStatus						= oInfrastructure.CurrentStatus;
-          NeedTobeExit						= oInfrastructure.NeedTobeExit;
+          ClientResponse					= oMessage.ClientResponse;
+          CommandAction						= oMessage.CommandAction;
+          MessageBody						= oMessage.MessageBody;
+          MessageHeader						= oMessage.MessageHeader;
+          MessageType						= oMessage.MessageType;
+          RTL								= oMessage.RTL;
+          AcceptString						= oMessage.AcceptString;
+          DenyString						= oMessage.DenyString;
+          ButtonValue						= oMessage.ButtonValue;
+          CurrentStatus						= oMessage.CurrentStatus;
+          NeedTobeExit						= oMessage.NeedTobeExit;
         } 
       }
       catch (Exception expt)
