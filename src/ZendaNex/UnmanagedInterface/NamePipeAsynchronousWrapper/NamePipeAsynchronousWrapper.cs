@@ -358,7 +358,7 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface.NamePipeAsynchronousWrapper
         }
 
         //call back on buffer ready
-        protected void ReceivedBufferCallBack(IAsyncResult a_SynchronizationObject)
+        protected void ReceivedBufferCallBack(IAsyncResult a_AsyncResult)
         {
 
             Log4cplus.DEBUG_LogMessage("Enter");
@@ -375,7 +375,7 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface.NamePipeAsynchronousWrapper
             {
 
                 // If the async read was abandoned, nothing is consumed and no new read is started.
-                if (a_SynchronizationObject.IsCompleted == false)
+                if (a_AsyncResult.IsCompleted == false)
                 { 
                 
                      Log4cplus.WARN_LogMessage("Warning: The async read has not been completed");
@@ -385,9 +385,9 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface.NamePipeAsynchronousWrapper
 
                 // EndRead may return fewer than 4 bytes, so the rest of the prefix is read here; a
                 // zero read means the pipe closed, which is handled like a zero length.
-                l_Read = m_NamePipeStream.EndRead(a_SynchronizationObject);               
+                l_Read = m_NamePipeStream.EndRead(a_AsyncResult);               
                 
-				l_Buffer = (Byte[])a_SynchronizationObject.AsyncState; 
+				l_Buffer = (Byte[])a_AsyncResult.AsyncState; 
 
                 for (l_More = l_Read; l_More > 0 && l_Read < 4; l_Read += l_More)
                 {
