@@ -202,8 +202,7 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
         private const int SERVICE_WIN32_OWN_PROCESS = 0x00000010;
 
         /// <summary>
-        /// Info level for the description; the methods below pass the literal 1 instead of this
-        /// name.
+        /// Info level for the description, used by the description methods below.
         /// </summary>
         private const int SERVICE_CONFIG_DESCRIPTION = 1;
 
@@ -256,14 +255,14 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
         /// <param name="lpLoadOrderGroup">Pointer to a null-terminated string that names the load ordering group of which this service is a member. Specify NULL or an empty string if the service does not belong to a group.</param>
         /// <param name="lpdwTagId">Pointer to a variable that receives a tag value that is unique in the group specified in the lpLoadOrderGroup parameter. Specify NULL if you are not changing the existing tag.</param>
         /// <param name="lpDependencies">Pointer to a double null-terminated array of null-separated names of services or load ordering groups that the system must start before this service. Specify NULL or an empty string if the service has no dependencies. Dependency on a group means that this service can run if at least one member of the group is running after an attempt to start all members of the group. You must prefix group names with SC_GROUP_IDENTIFIER so that they can be distinguished from a service name, because services and service groups share the same name space. </param>
-        /// <param name="lp">Pointer to a null-terminated string that specifies the name of the account under which the service should run. If the service type is SERVICE_WIN32_OWN_PROCESS, use an account name in the form DomainName\\UserName. The service process will be logged on as this user. If this account does not have the "Log on as a service" right, the CreateService function grants it to the account. If the service type is SERVICE_KERNEL_DRIVER or SERVICE_FILE_SYSTEM_DRIVER, this name is the driver object name that the system uses to load the device driver. Specify NULL if the driver is to use a default object name created by the I/O system. If the service type is SERVICE_WIN32_OWN_PROCESS, a name can be a null or an empty string, in which case CreateService creates a name of the form "NT AUTHORITY\\SYSTEM". This is the same as specifying the name of the LocalSystem account. </param>
+        /// <param name="lpServiceStartName">Pointer to a null-terminated string that specifies the name of the account under which the service should run. If the service type is SERVICE_WIN32_OWN_PROCESS, use an account name in the form DomainName\\UserName. The service process will be logged on as this user. If this account does not have the "Log on as a service" right, the CreateService function grants it to the account. If the service type is SERVICE_KERNEL_DRIVER or SERVICE_FILE_SYSTEM_DRIVER, this name is the driver object name that the system uses to load the device driver. Specify NULL if the driver is to use a default object name created by the I/O system. If the service type is SERVICE_WIN32_OWN_PROCESS, a name can be a null or an empty string, in which case CreateService creates a name of the form "NT AUTHORITY\\SYSTEM". This is the same as specifying the name of the LocalSystem account. </param>
         /// <param name="lpPassword">Pointer to a null-terminated string that contains the password to the account name specified by the lpServiceStartName parameter. Specify an empty string if the account has no password or if the service runs in the LocalService, NetworkService, or LocalSystem account. If the account name specified by the lpServiceStartName parameter is the name of a managed service account or it is a virtual account name, the lpPassword parameter must be NULL.</param>
         /// <returns>
         /// If the function succeeds, the return value is a handle to the service.
         /// If the function fails, the return value is NULL. To get extended error information, call GetLastError.  
         /// </returns>
         [DllImport( "advapi32.dll", CharSet = CharSet.Unicode, SetLastError = true )]
-        private static extern IntPtr CreateService( IntPtr hSCManager, string lpServiceName, string lpDisplayName, ServiceRights dwDesiredAccess, int dwServiceType, ServiceBootFlag dwStartType, ServiceError dwErrorControl, string lpBinaryPathName, string lpLoadOrderGroup, IntPtr lpdwTagId, string lpDependencies, string lp, string lpPassword );
+        private static extern IntPtr CreateService( IntPtr hSCManager, string lpServiceName, string lpDisplayName, ServiceRights dwDesiredAccess, int dwServiceType, ServiceBootFlag dwStartType, ServiceError dwErrorControl, string lpBinaryPathName, string lpLoadOrderGroup, IntPtr lpdwTagId, string lpDependencies, string lpServiceStartName, string lpPassword );
 
         /// <summary>
         /// Closes a handle to a service or to the service control manager
@@ -794,7 +793,7 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
             uint dwSizeSvcConfigStruct = 0;
             uint dwBytesNeeded = 0;
 
-            SERVICE_DESCRIPTION pQuerySvcConfig;
+            SERVICE_DESCRIPTION pServiceDescription;
             try
             {
                 scman = OpenSCManager( null, null, ServiceManagerRights.AllAccess );
@@ -814,8 +813,8 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
                 }
 
                 // Size probe: with a null buffer and size 0 the call fails and reports the needed
-                // byte count. Info level 1 is the same value as SERVICE_CONFIG_DESCRIPTION.
-                QueryServiceConfig2( service, 1, pQueryConf, dwSizeSvcConfigStruct, out dwBytesNeeded );
+                // byte count.
+                QueryServiceConfig2( service, SERVICE_CONFIG_DESCRIPTION, pQueryConf, dwSizeSvcConfigStruct, out dwBytesNeeded );
 
                 // Two extra bytes on top of the reported size; the inline comment states the
                 // second call needs them to work.
@@ -824,7 +823,7 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
 
                 // The size passed is the reported count, not the larger allocation, so the two
                 // spare bytes are never offered to the API.
-                if ( 0 == QueryServiceConfig2( service, 1, pQueryConf, dwSizeSvcConfigStruct, out dwBytesNeeded ) )
+                if ( 0 == QueryServiceConfig2( service, SERVICE_CONFIG_DESCRIPTION, pQueryConf, dwSizeSvcConfigStruct, out dwBytesNeeded ) )
                 {
                     Err.SetError( Marshal.GetLastWin32Error(), "Failed to get service description" );
                     Log4cplus.ERROR_LogMessage( Err.BuildErrorReport() );
@@ -834,8 +833,8 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
                 // The description string is copied into managed memory here, before the finally
                 // block frees the buffer. A null lpDescription pointer, meaning there is no
                 // description, gives null rather than an empty string.
-                pQuerySvcConfig = ( SERVICE_DESCRIPTION )Marshal.PtrToStructure( pQueryConf, typeof( SERVICE_DESCRIPTION ) );
-                a_Description = pQuerySvcConfig.lpDescription;
+                pServiceDescription = ( SERVICE_DESCRIPTION )Marshal.PtrToStructure( pQueryConf, typeof( SERVICE_DESCRIPTION ) );
+                a_Description = pServiceDescription.lpDescription;
             }
             catch ( Exception ex )
             {
@@ -869,7 +868,7 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
             IntPtr service = IntPtr.Zero;
 
             Error.Error Err = new Error.Error();
-            IntPtr pQueryConf = IntPtr.Zero;
+            IntPtr pDescriptionBuffer = IntPtr.Zero;
 
             try
             {
@@ -893,15 +892,15 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
                 dscr.lpDescription = a_Description;
                 // Only the one pointer field is allocated; the string itself is marshaled
                 // separately by StructureToPtr.
-                pQueryConf = Marshal.AllocCoTaskMem( Marshal.SizeOf( dscr ) );
+                pDescriptionBuffer = Marshal.AllocCoTaskMem( Marshal.SizeOf( dscr ) );
                 // fDeleteOld is false because the block is freshly allocated and holds no earlier
                 // string to free. The unmanaged copy of the string created here is released by
                 // DestroyStructure before the block is freed.
-                Marshal.StructureToPtr( dscr, pQueryConf, false );
+                Marshal.StructureToPtr( dscr, pDescriptionBuffer, false );
 
-                // Level 1 is SERVICE_CONFIG_DESCRIPTION, matching the layout of
+                // The SERVICE_CONFIG_DESCRIPTION level matches the layout of
                 // SERVICE_DESCRIPTION.
-                if ( 0 == ChangeServiceConfig2( service, 1, pQueryConf ) )
+                if ( 0 == ChangeServiceConfig2( service, SERVICE_CONFIG_DESCRIPTION, pDescriptionBuffer ) )
                 {
                     Err.SetError( Marshal.GetLastWin32Error(), "Failed to set service description" );
                     Log4cplus.ERROR_LogMessage( Err.BuildErrorReport() );
@@ -918,10 +917,10 @@ namespace FenbeRex.ZendaNex.UnmanagedInterface
             {
                 CloseServiceAndScmGracefully( ref scman, ref service );
 
-                if ( IntPtr.Zero != pQueryConf )
+                if ( IntPtr.Zero != pDescriptionBuffer )
                 {
-                    Marshal.DestroyStructure( pQueryConf, typeof( SERVICE_DESCRIPTION ) );
-                    Marshal.FreeCoTaskMem( pQueryConf );
+                    Marshal.DestroyStructure( pDescriptionBuffer, typeof( SERVICE_DESCRIPTION ) );
+                    Marshal.FreeCoTaskMem( pDescriptionBuffer );
                 }
             }
 
