@@ -475,14 +475,13 @@ namespace FenbeRex.ZendaNex.Communication
             {
                 Log4cplus.DEBUG_LogMessage("Enter");
                 szCurrentUrlOut = string.Empty;
-                string szEncodedURL = szRDSName;
-                if (string.IsNullOrEmpty(szEncodedURL))
+                if (string.IsNullOrEmpty(szRDSName))
                 {
                     Log4cplus.WARN_LogMessage(string.Format("Warn: RDS Name was Encoded as null"));
                 }
                 // EscapeDataString throws on null, so a missing RDS name makes this method return
                 // false. BuildURL then keeps the URL without the parameter.
-                szEncodedRDSName = Uri.EscapeDataString(szEncodedURL);
+                szEncodedRDSName = Uri.EscapeDataString(szRDSName);
                 Uri uri = new Uri(szCurrentUrl);
                 if (!string.IsNullOrEmpty(uri.Query))
                 {
