@@ -372,7 +372,6 @@ namespace FenbeRex.ZendaNex.Communication
                             {
                                 Log4cplus.INFO_LogMessage(string.Format("Info: Agent is in disabled  mode but the message is labled as must sent therefore message will be delivered :\nDecription:{0}\nurlTail:{1}\nServletName:{2}", DequeuedObj.m_ActionDescription, DequeuedObj.m_UrlTail, DequeuedObj.m_ServletName));
                             }
-                            HttpGetAndPostMethods obj = new HttpGetAndPostMethods();
                             // Settings are refreshed before every post, so a flip applies from the
                             // next message onward.
                             CheckAndCopyNewHttpServerUrl();
