@@ -270,9 +270,9 @@ namespace FenbeRex.ZendaNex.Communication
                 lock (m_Guard)
                 {
                     /// if the queue contain more than 100 elements the message will be drop
-                    if (m_MainMsgQueue.Count > 100)
+                    if (m_MainMsgQueue.Count > ApplicationDefinitions.POST_TOSERVER_MAX_ALLOWED_NUMBER_OF_ELEMENTS)
                     {
-                        Log4cplus.ERROR_LogMessage(string.Format("Error:Number of elements in m_MainMsgQueue has been exceeded:{0}", 100));
+                        Log4cplus.ERROR_LogMessage(string.Format("Error:Number of elements in m_MainMsgQueue has been exceeded:{0}", ApplicationDefinitions.POST_TOSERVER_MAX_ALLOWED_NUMBER_OF_ELEMENTS));
                     }
                     else
                     {
