@@ -577,7 +577,7 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
 		{
 			try
 			{
-				return m_pGlobalMutex.WaitOne(10000);
+				return m_pGlobalMutex.WaitOne(BelveRex.ApplicationDefinitions.AGENT_CONFIG_FILE_MUTEX_WAIT_TIME_OUT);
 			}
 			catch (System.Threading.AbandonedMutexException)
 			{
