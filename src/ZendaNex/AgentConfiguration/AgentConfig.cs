@@ -406,7 +406,6 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
 			Error.Error oOperationError = new Error.Error();
 			String szFilePath = a_szPath;
 			FileStream pConfigFile = null;
-			AgentConfig TempAgentConfig = this;
 			bool bMutexLocked = false;
 			bool bMutexTimeout = false;
 			String szTempConfigFile = null;
@@ -466,7 +465,7 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
 						XmlSerializer oSerializer = new XmlSerializer(typeof(AgentConfig));
 
 						//serialize the current configuration object
-						oSerializer.Serialize(pConfigFile, TempAgentConfig);
+						oSerializer.Serialize(pConfigFile, this);
 
 						//close the file
 						pConfigFile.Close();
