@@ -34,7 +34,7 @@ namespace FenbeRex.ZendaNex.Communication
                                                                 byte[] a_pBuffer,
                                                                 ref string pResponse)
             {
-            FenbeRex.ZendaNex.Error.Error m_oError = new Error.Error();
+            FenbeRex.ZendaNex.Error.Error l_oError = new Error.Error();
             try
                 {
                 HttpWebRequest myWebRequest = null;
@@ -55,18 +55,18 @@ namespace FenbeRex.ZendaNex.Communication
 
                 // The timeout and proxy must be set before GetRequestStream, because the request
                 // can no longer be changed once the stream is opened.
-                m_oError = ConfigureInnerTimeout(ref myWebRequest);
-                if (m_oError.Success == false)
+                l_oError = ConfigureInnerTimeout(ref myWebRequest);
+                if (l_oError.Success == false)
                     {
                     Log4cplus.ERROR_LogMessage(string.Format("Failed to set timeout in the Http Web Request object"));
-                    return m_oError;
+                    return l_oError;
                     }
 
-                m_oError = ApplyProxySettingIfNeeded(myWebRequest, a_pNetworkParameters);
-                if (m_oError.Success == false)
+                l_oError = ApplyProxySettingIfNeeded(myWebRequest, a_pNetworkParameters);
+                if (l_oError.Success == false)
                     {
                     Log4cplus.ERROR_LogMessage(string.Format("Error: Failed to  apply proxy setting ProxyUrl {0}, ProxyPort = {1}", a_pNetworkParameters.ProxyAddress, a_pNetworkParameters.ProxyPort));
-                    return m_oError;
+                    return l_oError;
                     }
 
                 
@@ -85,10 +85,10 @@ namespace FenbeRex.ZendaNex.Communication
                 l_oResponse = (HttpWebResponse)myWebRequest.GetResponse();
                 if (l_oResponse.StatusCode != HttpStatusCode.OK)
                     {
-                    m_oError.SetError(0, string.Format("The HTTP post have failed, StatusCode {0}, Description {1}", (int)l_oResponse.StatusCode, Enum.GetName(typeof(HttpStatusCode), l_oResponse.StatusCode)));
-                    Log4cplus.ERROR_LogMessage(m_oError.BuildErrorReport());
+                    l_oError.SetError(0, string.Format("The HTTP post have failed, StatusCode {0}, Description {1}", (int)l_oResponse.StatusCode, Enum.GetName(typeof(HttpStatusCode), l_oResponse.StatusCode)));
+                    Log4cplus.ERROR_LogMessage(l_oError.BuildErrorReport());
                     l_oResponse.Close();
-                    return m_oError;
+                    return l_oError;
                     }
                 else
                     {
@@ -117,16 +117,16 @@ namespace FenbeRex.ZendaNex.Communication
                     }
                 // The first argument to SetError is the last Win32 error from earlier native
                 // calls, not anything tied to this request.
-                m_oError.SetError(System.Runtime.InteropServices.Marshal.GetLastWin32Error(), string.Format("Failed to post data to the server {0}\n{1} ", URLNoProxy, l_szServerResponseInCaseOfFailure), we);
-                Log4cplus.ERROR_LogMessage(m_oError.BuildErrorReport());
+                l_oError.SetError(System.Runtime.InteropServices.Marshal.GetLastWin32Error(), string.Format("Failed to post data to the server {0}\n{1} ", URLNoProxy, l_szServerResponseInCaseOfFailure), we);
+                Log4cplus.ERROR_LogMessage(l_oError.BuildErrorReport());
                 }
             catch (Exception e)
                 {
-                m_oError.SetError(System.Runtime.InteropServices.Marshal.GetLastWin32Error(), string.Format("Failed to post data to the server {0}", URLNoProxy), e);
-                Log4cplus.ERROR_LogMessage(m_oError.BuildErrorReport());
+                l_oError.SetError(System.Runtime.InteropServices.Marshal.GetLastWin32Error(), string.Format("Failed to post data to the server {0}", URLNoProxy), e);
+                Log4cplus.ERROR_LogMessage(l_oError.BuildErrorReport());
                 }
 
-            return m_oError;
+            return l_oError;
             }
 
         /// <summary>
@@ -136,7 +136,7 @@ namespace FenbeRex.ZendaNex.Communication
                                                                               FenbeRex.ZendaNex.AgentConfiguration.NetworkParameters a_pNetworkParameters,
                                                                               ref String pResponse)
             {
-            FenbeRex.ZendaNex.Error.Error m_oError = new Error.Error();
+            FenbeRex.ZendaNex.Error.Error l_oError = new Error.Error();
             HttpWebRequest myWebRequest = null;
             HttpWebResponse l_oResponse = null;
 
@@ -146,35 +146,35 @@ namespace FenbeRex.ZendaNex.Communication
                 myWebRequest = (HttpWebRequest)WebRequest.Create(pCurServerUrl);
                 if (myWebRequest == null)
                     {
-                    m_oError.SetError(0, "Failed to create HTTP web request object");
-                    Log4cplus.ERROR_LogMessage(m_oError.BuildErrorReport());
-                    return m_oError;
+                    l_oError.SetError(0, "Failed to create HTTP web request object");
+                    Log4cplus.ERROR_LogMessage(l_oError.BuildErrorReport());
+                    return l_oError;
                     }
                 myWebRequest.Method = "GET";
                 myWebRequest.KeepAlive = false;
                 myWebRequest.Credentials = CredentialCache.DefaultCredentials;
 
-                m_oError = ConfigureInnerTimeout(ref myWebRequest);
-                if (m_oError.Success == false)
+                l_oError = ConfigureInnerTimeout(ref myWebRequest);
+                if (l_oError.Success == false)
                     {
                     Log4cplus.ERROR_LogMessage(string.Format("Failed to set timeout in the Http Web Request object"));
-                    return m_oError;
+                    return l_oError;
                     }
 
-                m_oError = ApplyProxySettingIfNeeded(myWebRequest, a_pNetworkParameters);
-                if (m_oError.Success == false)
+                l_oError = ApplyProxySettingIfNeeded(myWebRequest, a_pNetworkParameters);
+                if (l_oError.Success == false)
                     {
                     Log4cplus.ERROR_LogMessage(string.Format("Error: Failed to apply proxy setting ProxyUrl {0}, ProxyPort = {1}", a_pNetworkParameters.ProxyAddress, a_pNetworkParameters.ProxyPort));
-                    return m_oError;
+                    return l_oError;
                     }
                 
                 l_oResponse = (HttpWebResponse)myWebRequest.GetResponse();
                 if (l_oResponse.StatusCode != HttpStatusCode.OK)
                     {
-                    m_oError.SetError(0, string.Format("The HTTP get have failed, StatusCode {0}, Description {1}", (int)l_oResponse.StatusCode, Enum.GetName(typeof(HttpStatusCode), l_oResponse.StatusCode)));
-                    Log4cplus.ERROR_LogMessage(m_oError.BuildErrorReport());
+                    l_oError.SetError(0, string.Format("The HTTP get have failed, StatusCode {0}, Description {1}", (int)l_oResponse.StatusCode, Enum.GetName(typeof(HttpStatusCode), l_oResponse.StatusCode)));
+                    Log4cplus.ERROR_LogMessage(l_oError.BuildErrorReport());
                     l_oResponse.Close();
-                    return m_oError;
+                    return l_oError;
                     }
 
                 using (StreamReader l_Reader = new StreamReader(l_oResponse.GetResponseStream()))
@@ -198,16 +198,16 @@ namespace FenbeRex.ZendaNex.Communication
                         }
                     }
                 // The message reuses the "post" wording even though this request is a GET.
-                m_oError.SetError(System.Runtime.InteropServices.Marshal.GetLastWin32Error(), string.Format("Failed to post data to the server {0}\n{1} ", pCurServerUrl, l_szServerResponseInCaseOfFailure), we);
-                Log4cplus.ERROR_LogMessage(m_oError.BuildErrorReport());
+                l_oError.SetError(System.Runtime.InteropServices.Marshal.GetLastWin32Error(), string.Format("Failed to post data to the server {0}\n{1} ", pCurServerUrl, l_szServerResponseInCaseOfFailure), we);
+                Log4cplus.ERROR_LogMessage(l_oError.BuildErrorReport());
                 }
             catch (Exception e)
                 {
-                m_oError.SetError(System.Runtime.InteropServices.Marshal.GetLastWin32Error(), string.Format("Failed to get data from the server {0}", pCurServerUrl), e);
-                Log4cplus.ERROR_LogMessage(m_oError.BuildErrorReport());
+                l_oError.SetError(System.Runtime.InteropServices.Marshal.GetLastWin32Error(), string.Format("Failed to get data from the server {0}", pCurServerUrl), e);
+                Log4cplus.ERROR_LogMessage(l_oError.BuildErrorReport());
                 }
 
-            return m_oError;
+            return l_oError;
             }
 
         /// <summary>
@@ -216,29 +216,29 @@ namespace FenbeRex.ZendaNex.Communication
         /// </summary>
         protected Error.Error ApplyProxySettingIfNeeded(HttpWebRequest myWebRequest, FenbeRex.ZendaNex.AgentConfiguration.NetworkParameters a_pNetworkParameters)
             {
-            Error.Error m_oError = new FenbeRex.ZendaNex.Error.Error();
-            System.Net.IWebProxy m_oIWebProxy = null;
+            Error.Error l_oError = new FenbeRex.ZendaNex.Error.Error();
+            System.Net.IWebProxy l_oWebProxy = null;
 
             try
                 {
                 ExamineProxyAvailabilityHelper l_oExamineProxy = new ExamineProxyAvailabilityHelper();
-                m_oError = l_oExamineProxy.BuildProxyObjectHelper(a_pNetworkParameters, ref m_oIWebProxy);
-                if (m_oError.Success == false)
+                l_oError = l_oExamineProxy.BuildProxyObjectHelper(a_pNetworkParameters, ref l_oWebProxy);
+                if (l_oError.Success == false)
                     {
                     Log4cplus.ERROR_LogMessage("Failed to build web proxy object");
-                    return m_oError;
+                    return l_oError;
                     }
 
-                myWebRequest.Proxy = m_oIWebProxy;
+                myWebRequest.Proxy = l_oWebProxy;
                 }
             catch (Exception e)
                 {
-                m_oError.SetError(e);
-                Log4cplus.ERROR_LogMessage(m_oError.BuildErrorReport());
+                l_oError.SetError(e);
+                Log4cplus.ERROR_LogMessage(l_oError.BuildErrorReport());
                 }
 
 
-            return m_oError;
+            return l_oError;
             }
 
         /// <summary>
