@@ -41,11 +41,11 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
                                                                              ref string a_RelayCacheFolder)
             {
             Log4cplus.DEBUG_LogMessage("Enter");
-            Error.Error m_oError = null;
+            Error.Error l_oError = null;
             NetworkParameters l_oNetworkParametes = null;
             try
                 {
-                m_oError = new Error.Error();
+                l_oError = new Error.Error();
                 l_oNetworkParametes = a_pAgentConfig.m_AgentCommunication.m_oAgentHttpConfig.FenbeRexServerNetworkParameters;
 
                 a_ConfigAcount = a_pAgentConfig.m_AgentCommunication.m_oAgentHttpConfig.Account;
@@ -82,15 +82,15 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
 
 
 
-                m_oError = ReadShortcutValues(a_pAgentConfig, ref a_ConfigSubmitSrshortcut, ref a_ConfigHotKey, ref a_IconFileName);
-                if (m_oError.Success == false)
+                l_oError = ReadShortcutValues(a_pAgentConfig, ref a_ConfigSubmitSrshortcut, ref a_ConfigHotKey, ref a_IconFileName);
+                if (l_oError.Success == false)
                     {
                     Log4cplus.ERROR_LogMessage(string.Format("Failed to read shortcut values"));
                     }
                 else
                     {
-                    m_oError = ReadRemoteControlValues(a_pAgentConfig, ref a_ConfigConfirmRC);
-                    if (m_oError.Success == false)
+                    l_oError = ReadRemoteControlValues(a_pAgentConfig, ref a_ConfigConfirmRC);
+                    if (l_oError.Success == false)
                         {
                         Log4cplus.ERROR_LogMessage(string.Format("Failed to read remote control values"));
                         }
@@ -99,42 +99,42 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
                         // The submit feature is looked up under "HotKey" first. Only if that read
                         // fails is "F11" tried, and the outcome of that second read decides the
                         // check below.
-                        m_oError = ConfigurationHelper.ReadFeatureState(a_pAgentConfig, "HotKey", "ShortcutHandler", ref a_ConfigAllowSubmitSR);
-                        if (m_oError.Success == false)
+                        l_oError = ConfigurationHelper.ReadFeatureState(a_pAgentConfig, "HotKey", "ShortcutHandler", ref a_ConfigAllowSubmitSR);
+                        if (l_oError.Success == false)
                             {
-                            m_oError = ConfigurationHelper.ReadFeatureState(a_pAgentConfig, "F11", "ShortcutHandler", ref a_ConfigAllowSubmitSR);
+                            l_oError = ConfigurationHelper.ReadFeatureState(a_pAgentConfig, "F11", "ShortcutHandler", ref a_ConfigAllowSubmitSR);
 
                             }
 
-                        if (m_oError.Success == false)
+                        if (l_oError.Success == false)
                             {
                             Log4cplus.ERROR_LogMessage(string.Format("Failed to read feature state {0}", "Submit SR"));
                             }
                         else
                             {
-                            m_oError = ConfigurationHelper.ReadFeatureState(a_pAgentConfig, "RcLauncher", "RcLauncherHandler", ref a_ConfigAllowRemoteControl);
-                            if (m_oError.Success == false)
+                            l_oError = ConfigurationHelper.ReadFeatureState(a_pAgentConfig, "RcLauncher", "RcLauncherHandler", ref a_ConfigAllowRemoteControl);
+                            if (l_oError.Success == false)
                                 {
                                 Log4cplus.ERROR_LogMessage(string.Format("Failed to read feature state {0}", "Remote Control"));
                                 }
                             else
                                 {
-                                m_oError = ConfigurationHelper.ReadFeatureState(a_pAgentConfig, "CredentialProviders", "CredentialProviderHandler", ref a_ConfigEnableFenbeRexPS);
-                                if (m_oError.Success == false)
+                                l_oError = ConfigurationHelper.ReadFeatureState(a_pAgentConfig, "CredentialProviders", "CredentialProviderHandler", ref a_ConfigEnableFenbeRexPS);
+                                if (l_oError.Success == false)
                                     {
                                     Log4cplus.ERROR_LogMessage(string.Format("Failed to read feature state {0}", "Remote Control"));
                                     }
                                 else
                                     {
                                     // The install state is read only when the feature is enabled.
-                                    // When it is disabled, m_oError still holds the successful
+                                    // When it is disabled, l_oError still holds the successful
                                     // feature read, so the check below passes.
                                     if(a_ConfigEnableFenbeRexPS == true)
                                         {
-                                        m_oError = ReadCredentialProvidersInstallState(a_pAgentConfig, ref a_ConfigEnableFenbeRexPS);
+                                        l_oError = ReadCredentialProvidersInstallState(a_pAgentConfig, ref a_ConfigEnableFenbeRexPS);
                                         }
 
-                                    if(m_oError.Success == false)
+                                    if(l_oError.Success == false)
                                         {
                                         Log4cplus.ERROR_LogMessage(string.Format("Failed to credential providers install state"));
                                         }
@@ -143,12 +143,12 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
                                         // A missing relay cache folder is not fatal. The value is
                                         // cleared and the error reset, so the method can still
                                         // return success.
-                                        m_oError = ConfigurationHelper.GetPropertiesValue(a_pAgentConfig, "ProxyPatchManagementHandler", "RelayCacheFolder", ref a_RelayCacheFolder);
-                                        if (m_oError.Success == false)
+                                        l_oError = ConfigurationHelper.GetPropertiesValue(a_pAgentConfig, "ProxyPatchManagementHandler", "RelayCacheFolder", ref a_RelayCacheFolder);
+                                        if (l_oError.Success == false)
                                             {
                                             Log4cplus.ERROR_LogMessage(string.Format("Failed to Get Relay Cach eFolder value"));
                                             a_RelayCacheFolder = string.Empty;
-                                            m_oError.Reset(); 
+                                            l_oError.Reset(); 
                                             }
                                         }
                                     }
@@ -160,14 +160,14 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
                 }
             catch (Exception e)
                 {
-                // m_oError is always assigned before any statement that can throw, so it is never
+                // l_oError is always assigned before any statement that can throw, so it is never
                 // null here.
-                m_oError.SetError(e);
-                Log4cplus.ERROR_LogMessage(m_oError.BuildErrorReport());
+                l_oError.SetError(e);
+                Log4cplus.ERROR_LogMessage(l_oError.BuildErrorReport());
                 }
 
             Log4cplus.DEBUG_LogMessage("Leave");
-            return m_oError;
+            return l_oError;
             }
 
         /// <summary>
@@ -178,17 +178,17 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
         protected static Error.Error ReadCredentialProvidersInstallState(AgentConfig a_pAgentConfig, ref Boolean a_ConfigEnableFenbeRexPS)
             {
             Log4cplus.DEBUG_LogMessage("Enter");
-            Error.Error m_oError = null;
+            Error.Error l_oError = null;
             HandlerConfig l_oHandlerConfig = null;
             Dictionary<string, HandlerProperty> l_oProperties = null;
 
-            m_oError = new Error.Error();
+            l_oError = new Error.Error();
             l_oHandlerConfig = ConfigurationHelper.FindHandler("CredentialProviderHandler", a_pAgentConfig);
             // Both operands are the same test, so this is just a null check.
             if (null == l_oHandlerConfig && l_oHandlerConfig == null)
                 {
-                m_oError.SetError(0, string.Format("Failed to find Handler {0}", "CredentialProviderHandler"));
-                Log4cplus.ERROR_LogMessage(m_oError.BuildErrorReport());
+                l_oError.SetError(0, string.Format("Failed to find Handler {0}", "CredentialProviderHandler"));
+                Log4cplus.ERROR_LogMessage(l_oError.BuildErrorReport());
                 }
             else
                 {
@@ -197,8 +197,8 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
                 ConfigurationHelper.ReadHandlerProperties(ref l_oHandlerConfig, ref l_oProperties);
                 if(false == l_oProperties.ContainsKey("installedstate".ToLower()))
                     {
-                    m_oError.SetError(0, string.Format("Missing credential providers property {0}", "installedstate"));
-                    Log4cplus.ERROR_LogMessage(m_oError.BuildErrorReport());
+                    l_oError.SetError(0, string.Format("Missing credential providers property {0}", "installedstate"));
+                    Log4cplus.ERROR_LogMessage(l_oError.BuildErrorReport());
                      
                     }
                 else
@@ -214,7 +214,7 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
                     }
                 }
             Log4cplus.DEBUG_LogMessage("Leave");
-            return m_oError;
+            return l_oError;
             }
 
         /// <summary>
@@ -224,15 +224,15 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
         protected static Error.Error ReadRemoteControlValues(AgentConfig a_pAgentConfig, ref Boolean a_ConfigConfirmRC)
             {
             Log4cplus.DEBUG_LogMessage("Enter");
-            Error.Error m_oError = null;
+            Error.Error l_oError = null;
             HandlerConfig l_oHandlerConfig = null;
             Dictionary<string, HandlerProperty> l_oProperties = null;
             string l_szUserConfirmRC = null;
 
-            m_oError = new Error.Error();
+            l_oError = new Error.Error();
             l_oHandlerConfig = ConfigurationHelper.FindHandler("RcLauncherHandler", a_pAgentConfig);
-            m_oError = ConfigurationHelper.ReadHandlerProperties(ref l_oHandlerConfig, ref l_oProperties);
-            if (m_oError.Success == false)
+            l_oError = ConfigurationHelper.ReadHandlerProperties(ref l_oHandlerConfig, ref l_oProperties);
+            if (l_oError.Success == false)
                 {
                 Log4cplus.ERROR_LogMessage(string.Format("Failed to read remote control properties"));
                 }
@@ -240,8 +240,8 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
                 {
                 if (false == l_oProperties.ContainsKey("ConfirmRc".ToLower()))
                     {
-                    m_oError.SetError(0, string.Format("Failed to read ConfirmRC property"));
-                    Log4cplus.ERROR_LogMessage(m_oError.BuildErrorReport());
+                    l_oError.SetError(0, string.Format("Failed to read ConfirmRC property"));
+                    Log4cplus.ERROR_LogMessage(l_oError.BuildErrorReport());
                     }
                 else
                     {
@@ -258,7 +258,7 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
                     }
                 }
             Log4cplus.DEBUG_LogMessage("Leave");
-            return m_oError;
+            return l_oError;
             }
 
         /// <summary>
@@ -272,7 +272,7 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
                                                         ref string a_szIconFileName)
             {
             Log4cplus.DEBUG_LogMessage("Enter");
-            Error.Error m_oError = null;
+            Error.Error l_oError = null;
             HandlerConfig l_oHandlerConfig = null;
             Dictionary<string, HandlerProperty> l_oProperties = null;
 
@@ -281,35 +281,35 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
             String szSubmitSrshortcut = "submitsrshortcut".ToLower();            
             String szIconFileName = "iconfilename".ToLower();
 
-            m_oError = new Error.Error();
+            l_oError = new Error.Error();
             l_oHandlerConfig = ConfigurationHelper.FindHandler("ShortcutHandler", a_pAgentConfig);
-            m_oError = ConfigurationHelper.ReadHandlerProperties(ref l_oHandlerConfig, ref l_oProperties);
-            if (m_oError.Success == false)
+            l_oError = ConfigurationHelper.ReadHandlerProperties(ref l_oHandlerConfig, ref l_oProperties);
+            if (l_oError.Success == false)
                 {
                 Log4cplus.ERROR_LogMessage(string.Format("Failed to read shortcut properties"));
                 }
             else if (false == l_oProperties.ContainsKey(szHotKeyValue))
                 {
-                m_oError.SetError(0, string.Format("Failed can not found Property {0}", szHotKeyValue));
-                Log4cplus.ERROR_LogMessage(m_oError.BuildErrorReport());
+                l_oError.SetError(0, string.Format("Failed can not found Property {0}", szHotKeyValue));
+                Log4cplus.ERROR_LogMessage(l_oError.BuildErrorReport());
                 }
             else if (!Int32.TryParse(l_oProperties[szHotKeyValue].value, out a_ConfigHotKey))
                 {
-                m_oError.SetError(0, string.Format("hotKey value is not a number {0}", l_oProperties[szHotKeyValue].value));
-                Log4cplus.ERROR_LogMessage(m_oError.BuildErrorReport());
+                l_oError.SetError(0, string.Format("hotKey value is not a number {0}", l_oProperties[szHotKeyValue].value));
+                Log4cplus.ERROR_LogMessage(l_oError.BuildErrorReport());
                 }
             else if (false == l_oProperties.ContainsKey(szSubmitSrshortcut))
                 {
-                m_oError.SetError(0, string.Format("Failed can not found Property {0}", szSubmitSrshortcut));
-                Log4cplus.ERROR_LogMessage(m_oError.BuildErrorReport());
+                l_oError.SetError(0, string.Format("Failed can not found Property {0}", szSubmitSrshortcut));
+                Log4cplus.ERROR_LogMessage(l_oError.BuildErrorReport());
                 }
             else
                 {
                 a_ConfigSubmitSrshortcut = l_oProperties[szSubmitSrshortcut].value;
                 if (false == l_oProperties.ContainsKey(szIconFileName))
                     {
-                    m_oError.SetError(0, string.Format("Failed can not found Property {0}", szIconFileName));
-                    Log4cplus.ERROR_LogMessage(m_oError.BuildErrorReport());
+                    l_oError.SetError(0, string.Format("Failed can not found Property {0}", szIconFileName));
+                    Log4cplus.ERROR_LogMessage(l_oError.BuildErrorReport());
                     }
                 else
                     {
@@ -317,7 +317,7 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
                     }
                 }
             Log4cplus.DEBUG_LogMessage("Leave");
-            return m_oError;
+            return l_oError;
             }
 
 
