@@ -92,12 +92,9 @@ namespace FenbeRex.ZendaNex.Communication
                     }
                 else
                     {
-                    string l_szResponse = null;
-                    
                     using (StreamReader l_Reader = new StreamReader(l_oResponse.GetResponseStream()))
                         {
-                        l_szResponse = l_Reader.ReadToEnd();
-                        pResponse = l_szResponse;                        
+                        pResponse = l_Reader.ReadToEnd();
                         }
                     Log4cplus.INFO_LogMessage(String.Format("Info: Server response {0}", pResponse));
                     }
