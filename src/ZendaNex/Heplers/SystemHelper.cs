@@ -142,7 +142,7 @@ namespace FenbeRex.ZendaNex.Heplers
 
             Error.Error err = new Error.Error();
 
-            ManagementObjectSearcher MOReturn = null;
+            ManagementObjectSearcher MOSearcher = null;
 
             a_pBootTime = string.Empty;
 
@@ -152,17 +152,17 @@ namespace FenbeRex.ZendaNex.Heplers
 
             try
             {
-                using ( MOReturn = new ManagementObjectSearcher( new SelectQuery( "SELECT LastBootUpTime FROM Win32_OperatingSystem" ) ) )
-                using ( ManagementObjectCollection MOResults = MOReturn.Get() )
+                using ( MOSearcher = new ManagementObjectSearcher( new SelectQuery( "SELECT LastBootUpTime FROM Win32_OperatingSystem" ) ) )
+                using ( ManagementObjectCollection MOResults = MOSearcher.Get() )
                 {
                     // Only the first instance with a usable value is taken.
-                    foreach ( ManagementObject wmi_HD in MOResults )
+                    foreach ( ManagementObject wmi_OS in MOResults )
                     {
-                        using ( wmi_HD )
+                        using ( wmi_OS )
                         {
-                            if ( null != wmi_HD.Properties["LastBootUpTime"] && null != wmi_HD.Properties["LastBootUpTime"].Value )
+                            if ( null != wmi_OS.Properties["LastBootUpTime"] && null != wmi_OS.Properties["LastBootUpTime"].Value )
                             {
-                                lastBootUpStr = wmi_HD.Properties["LastBootUpTime"].Value.ToString();
+                                lastBootUpStr = wmi_OS.Properties["LastBootUpTime"].Value.ToString();
 
                                 if ( false == string.IsNullOrEmpty( lastBootUpStr ) )
                                 {
