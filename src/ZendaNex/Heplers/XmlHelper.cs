@@ -77,11 +77,11 @@ namespace FenbeRex.ZendaNex.Heplers
                 }
                 else
                 {
-                    FieldInfo[] foi = a_oInventorySection.GetType().GetFields(
+                    FieldInfo[] fieldInfos = a_oInventorySection.GetType().GetFields(
                         BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
 
                     int totalCheckedFields = 0;
-                    foreach (FieldInfo fieldInfo in foi)
+                    foreach (FieldInfo fieldInfo in fieldInfos)
                     {
                         if (fieldInfo.FieldType == typeof(string))
                         {
@@ -194,7 +194,7 @@ namespace FenbeRex.ZendaNex.Heplers
         {
             UnmanagedInterface.Log4cplus.DEBUG_LogMessage("Enter");
             Error.Error oErr = null;
-            Queue<XmlNode> LinkedListOfXmlNodes = null;
+            Queue<XmlNode> QueueOfXmlNodes = null;
             XmlNode xmlNode = null;
             string nodeStringValue = string.Empty;
             bool bControlCharFound = false;
@@ -202,18 +202,18 @@ namespace FenbeRex.ZendaNex.Heplers
             try
             {
                 oErr = new Error.Error();
-                LinkedListOfXmlNodes = new Queue<XmlNode>();
-                LinkedListOfXmlNodes.Enqueue(a_pInventoryXmlDocument.DocumentElement);
+                QueueOfXmlNodes = new Queue<XmlNode>();
+                QueueOfXmlNodes.Enqueue(a_pInventoryXmlDocument.DocumentElement);
                 do
                 {
                     #region Separate string into xml nodes and store the xml nodes in queue
-                    xmlNode = LinkedListOfXmlNodes.Dequeue();
+                    xmlNode = QueueOfXmlNodes.Dequeue();
 
                     if (xmlNode.ChildNodes != null && xmlNode.ChildNodes.Count > 0)
                     {
                         for (int i = 0; i < xmlNode.ChildNodes.Count; i++)
                         {
-                            LinkedListOfXmlNodes.Enqueue(xmlNode.ChildNodes[i]);
+                            QueueOfXmlNodes.Enqueue(xmlNode.ChildNodes[i]);
                         }
                     }
                     #endregion
@@ -264,7 +264,7 @@ namespace FenbeRex.ZendaNex.Heplers
                         }
                     }
                     #endregion
-                } while (LinkedListOfXmlNodes.Count > 0);
+                } while (QueueOfXmlNodes.Count > 0);
             }
             catch (Exception ex)
             {
