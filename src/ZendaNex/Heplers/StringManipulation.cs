@@ -24,13 +24,13 @@ namespace FenbeRex.ZendaNex.Heplers
                 DotNetMsgFormat = string.Empty;
 
                 // None is used so that adjacent delimiters still each get a placeholder.
-                string[] tempMsg = AdministratorMsgin.Split( AnsiiStringtDelimiter, StringSplitOptions.None );
-                ParamNumber = tempMsg.Length - 1;
-                DotNetMsgFormat = DotNetMsgFormat + tempMsg[0];
-                for ( int i = 1; i < tempMsg.Length; i++ )
+                string[] msgParts = AdministratorMsgin.Split( AnsiiStringtDelimiter, StringSplitOptions.None );
+                ParamNumber = msgParts.Length - 1;
+                DotNetMsgFormat = DotNetMsgFormat + msgParts[0];
+                for ( int i = 1; i < msgParts.Length; i++ )
                 {
                     DotNetMsgFormat = DotNetMsgFormat + string.Format( "{0}{1}{2}", "{", i - 1, "}" );
-                    DotNetMsgFormat = DotNetMsgFormat + tempMsg[i];
+                    DotNetMsgFormat = DotNetMsgFormat + msgParts[i];
                 }
             }
             catch ( Exception ex )
@@ -147,7 +147,7 @@ namespace FenbeRex.ZendaNex.Heplers
         }
 
         // Check for a string control charcters
-        public static Error.Error CheckForStringControlCharactersUsingString( ref string l_szStringToExamine, ref bool bDetectControlChars )
+        public static Error.Error CheckForStringControlCharactersUsingString( ref string a_szStringToExamine, ref bool bDetectControlChars )
         {
             Log4cplus.DEBUG_LogMessage( "Enter" );
 
@@ -159,18 +159,18 @@ namespace FenbeRex.ZendaNex.Heplers
 
                 bDetectControlChars = false;
 
-                if ( true == string.IsNullOrEmpty( l_szStringToExamine ) )
+                if ( true == string.IsNullOrEmpty( a_szStringToExamine ) )
                 {
                     Log4cplus.DEBUG_LogMessage( string.Format( "Accepted empty string" ) );
                 }
                 else
                 {
-                    err = VerifyStringNotIncludeControlChars( ref l_szStringToExamine, ref bDetectControlChars );
+                    err = VerifyStringNotIncludeControlChars( ref a_szStringToExamine, ref bDetectControlChars );
                     if ( false == err.Success )
                     {
-                        Log4cplus.ERROR_LogMessage( string.Format( "Failed to verify string not include control chars: {0}", l_szStringToExamine ) );
+                        Log4cplus.ERROR_LogMessage( string.Format( "Failed to verify string not include control chars: {0}", a_szStringToExamine ) );
 
-                        l_szStringToExamine = string.Empty;
+                        a_szStringToExamine = string.Empty;
 
                         err.Reset();
                     }
