@@ -844,7 +844,7 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
 		{
 			Log4cplus.DEBUG_LogMessage("Enter");
 			StringBuilder sbCommanPath = new StringBuilder(1024);
-			string szInstallShildIgnoreSubDirectory = null;
+			string szDesktopShortcutPath = null;
 			bool bRetval = true;
 
 			try
@@ -860,11 +860,11 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
 				// The return value of SHGetFolderPath is not checked. If the call fails and the
 				// buffer stays empty, the combined path is just the file name.
 				ExternCalls.SHGetFolderPath(IntPtr.Zero, CSIDL_COMMON_DESKTOPDIRECTORY, IntPtr.Zero, 0, sbCommanPath);
-				szInstallShildIgnoreSubDirectory = Path.Combine(sbCommanPath.ToString(), a_szSubmitSRShortcut);
+				szDesktopShortcutPath = Path.Combine(sbCommanPath.ToString(), a_szSubmitSRShortcut);
 
-				if (File.Exists(szInstallShildIgnoreSubDirectory))
+				if (File.Exists(szDesktopShortcutPath))
 				{
-					File.Delete(szInstallShildIgnoreSubDirectory);
+					File.Delete(szDesktopShortcutPath);
 				}
 			}
 			catch (Exception e)
