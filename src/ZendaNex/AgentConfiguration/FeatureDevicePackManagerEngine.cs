@@ -886,8 +886,8 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
 		{
 			Log4cplus.DEBUG_LogMessage("Enter");
 			bool bRetval = true;
-			string szKeyPath = null;
-			RegistryKey pAgentConfigSubKey = null;
+			string szProfilesDirectory = null;
+			RegistryKey pProfileListKey = null;
 
 			try 
 			{ 
@@ -902,22 +902,22 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
 					// ProfilesDirectory under ProfileList is the parent folder of all local user
 					// profiles. Each profile's Start Menu is checked for the same shortcut file
 					// name.
-					using (pAgentConfigSubKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion\ProfileList"))
+					using (pProfileListKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion\ProfileList"))
 					{
-						if (pAgentConfigSubKey == null)
+						if (pProfileListKey == null)
 						{
 							goto EXIT_POINT;
 						}
 					
-						szKeyPath = (string)pAgentConfigSubKey.GetValue("ProfilesDirectory", string.Empty);
+						szProfilesDirectory = (string)pProfileListKey.GetValue("ProfilesDirectory", string.Empty);
 					}
 
-					Log4cplus.INFO_LogMessage(string.Format("Info: Profiles Directory path: {0}", szKeyPath));
+					Log4cplus.INFO_LogMessage(string.Format("Info: Profiles Directory path: {0}", szProfilesDirectory));
 					// get list of the profile directories 
-					foreach (string szProfileSubDirectory in Directory.GetDirectories(szKeyPath, "*.*", SearchOption.TopDirectoryOnly))
+					foreach (string szProfileSubDirectory in Directory.GetDirectories(szProfilesDirectory, "*.*", SearchOption.TopDirectoryOnly))
 					{
 						//build up the path for the submit service request shortcut path
-						string szPath = Path.Combine(szKeyPath, szProfileSubDirectory);
+						string szPath = Path.Combine(szProfilesDirectory, szProfileSubDirectory);
 						szPath = Path.Combine(szPath, @"AppData\Roaming\Microsoft\Windows\Start Menu\Programs");
 						szPath = Path.Combine(szPath, a_szSubmitSRShortcut);
 
