@@ -1229,14 +1229,14 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
 		{
 			Log4cplus.DEBUG_LogMessage("Enter");
 			bool					bRetval = true;
-			string					szPublicKeyNode = null;
+			string					szProductKeyPath = null;
 			
 			try
 			{
-				szPublicKeyNode = string.Format("{0}\\{1}\\Products\\{2}", @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData", l_UserSID, @"D1D1E5CFF3D644849A7365D785F956E5");
+				szProductKeyPath = string.Format("{0}\\{1}\\Products\\{2}", @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData", l_UserSID, @"D1D1E5CFF3D644849A7365D785F956E5");
 				// The DeleteRegKey result is not checked; the method returns false only on an
 				// exception.
-				a_pDeleteRegistryUtilities.DeleteRegKey(szPublicKeyNode, false);
+				a_pDeleteRegistryUtilities.DeleteRegKey(szProductKeyPath, false);
 			}
 			catch (Exception e)
 			{
@@ -1257,32 +1257,32 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
 		{
 			Log4cplus.DEBUG_LogMessage("Enter");
 			bool					bRetval = true;
-			string					szPublicKeyNode = null;
-			string[]				pServiceKeyNames = null;
+			string					szComponentsKeyPath = null;
+			string[]				pComponentSubKeyNames = null;
 
 			
 			try
 			{
-				szPublicKeyNode = string.Format("{0}\\{1}\\Components", @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData", l_UserSID);
+				szComponentsKeyPath = string.Format("{0}\\{1}\\Components", @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData", l_UserSID);
 				// Opened with FullControl rights; if the key cannot be opened, the exception ends
 				// the scan for this SID only.
-				using (RegistryKey pComponentsKey = Registry.LocalMachine.OpenSubKey(szPublicKeyNode, RegistryKeyPermissionCheck.ReadSubTree, System.Security.AccessControl.RegistryRights.FullControl))
+				using (RegistryKey pComponentsKey = Registry.LocalMachine.OpenSubKey(szComponentsKeyPath, RegistryKeyPermissionCheck.ReadSubTree, System.Security.AccessControl.RegistryRights.FullControl))
 				{
-					pServiceKeyNames = pComponentsKey.GetSubKeyNames();
+					pComponentSubKeyNames = pComponentsKey.GetSubKeyNames();
 				}
 				
 				//loop over each one of the component sub key to find it there is a devices that is pack the package or maybe it key was deleted 
-				foreach (string szComponentServiceKeyName in pServiceKeyNames)
+				foreach (string szComponentSubKeyName in pComponentSubKeyNames)
 				{
 					bool bComponentHadAgentDataInIt = false;
-					string szFullServiceKeyPath = null;
+					string szFullComponentSubKeyPath = null;
 					
-					szFullServiceKeyPath = string.Format("{0}\\{1}\\Components\\{2}", @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData", l_UserSID, szComponentServiceKeyName);
-					using (RegistryKey pComponentsServiceKey = Registry.LocalMachine.OpenSubKey(szFullServiceKeyPath, RegistryKeyPermissionCheck.ReadSubTree, System.Security.AccessControl.RegistryRights.FullControl))
+					szFullComponentSubKeyPath = string.Format("{0}\\{1}\\Components\\{2}", @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData", l_UserSID, szComponentSubKeyName);
+					using (RegistryKey pComponentSubKey = Registry.LocalMachine.OpenSubKey(szFullComponentSubKeyPath, RegistryKeyPermissionCheck.ReadSubTree, System.Security.AccessControl.RegistryRights.FullControl))
 					{
 						try
 						{
-							if (pComponentsServiceKey == null)
+							if (pComponentSubKey == null)
 							{
 								// A component key that cannot be opened is skipped; continue
 								// passes through the finally, where the flag is still false.
@@ -1290,7 +1290,7 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
 							}
 							
 							//travel over the register to find the value on the service
-							if (pComponentsServiceKey.GetValue("D1D1E5CFF3D644849A7365D785F956E5", null) != null)
+							if (pComponentSubKey.GetValue("D1D1E5CFF3D644849A7365D785F956E5", null) != null)
 							{
 								//we found the string for this package need to remove this part from the register 
 								bComponentHadAgentDataInIt = true;
@@ -1302,7 +1302,7 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
 							if (!bComponentHadAgentDataInIt)
 							{
 								//travel to the folders to find the string for this component
-								foreach (string szFolderName in pComponentsServiceKey.GetSubKeyNames())
+								foreach (string szFolderName in pComponentSubKey.GetSubKeyNames())
 								{
 									//this is our key we need to remove from the registry
 									if (szFolderName == "D1D1E5CFF3D644849A7365D785F956E5")
@@ -1326,7 +1326,7 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
 							if (bComponentHadAgentDataInIt)
 							{
 								//remove the sub keys from the register
-								a_pDeleteRegistryUtilities.DeleteRegKey(szFullServiceKeyPath, false);
+								a_pDeleteRegistryUtilities.DeleteRegKey(szFullComponentSubKeyPath, false);
 							}
 						}
 					}
