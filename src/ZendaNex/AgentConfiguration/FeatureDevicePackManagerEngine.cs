@@ -605,9 +605,9 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
 		/// <summary>
 		/// Check if there no need to uninstall the agent from the machine 
 		/// </summary>
-		/// <param name="l_eOperationNeeded">operation needed</param>
+		/// <param name="a_eOperationNeeded">operation needed</param>
 		/// <returns></returns>
-		protected bool IsNeedToUnInstallAgent(ref RequiredAgentActionAfterFeatureChange l_eOperationNeeded)
+		protected bool IsNeedToUnInstallAgent(ref RequiredAgentActionAfterFeatureChange a_eOperationNeeded)
 		{
 			Log4cplus.DEBUG_LogMessage("Enter");
 			Error.Error pError = new Error.Error();
@@ -648,7 +648,7 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
 				
 				//if got here nothing is enable on the machine need to uninstall the agent 
 				Log4cplus.INFO_LogMessage(string.Format("Feature Pack, Info: No enable mode for agent found, Agent will begin to uninstall itself"));
-				l_eOperationNeeded = RequiredAgentActionAfterFeatureChange.eUnInstallAgent;
+				a_eOperationNeeded = RequiredAgentActionAfterFeatureChange.eUnInstallAgent;
 			}
 			catch (Exception e)
 			{
@@ -1035,9 +1035,9 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
 		/// <summary>
 		/// Clean the last scan result file that could generate wrong data for the next scan in case that PatchManagementUtility module don't enable
 		/// </summary>
-		/// <param name="l_pAllDeviceList">all device list from configuration file</param>
+		/// <param name="a_pAllDeviceList">all device list from configuration file</param>
 		/// <returns>true success false otherwise</returns>
-		protected bool CleanLastScanResultFile(Dictionary<string, DeviceConfig>	l_pAllDeviceList)
+		protected bool CleanLastScanResultFile(Dictionary<string, DeviceConfig>	a_pAllDeviceList)
 		{
 			Log4cplus.DEBUG_LogMessage("Enter");
 			bool		bRetval = true;
@@ -1048,7 +1048,7 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
 			{
 				// Without a PatchManagement device in the config there is no scan result to clear,
 				// and this counts as success.
-				bRetval = l_pAllDeviceList.ContainsKey("PatchManagement");
+				bRetval = a_pAllDeviceList.ContainsKey("PatchManagement");
 				if (!bRetval)
 				{
 					Log4cplus.INFO_LogMessage(string.Format("Info: The device {0} not exists not need to delete the last scan result file", "PatchManagement"));
@@ -1056,7 +1056,7 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
 					goto EXIT_POINT;
 				}
 
-				if (l_pAllDeviceList["PatchManagement"].Enable == 1)
+				if (a_pAllDeviceList["PatchManagement"].Enable == 1)
 				{
 					Log4cplus.INFO_LogMessage(string.Format("Info: The device {0} Enable not need to delete the last scan result file", "PatchManagement"));
 					bRetval = true;
@@ -1223,9 +1223,9 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
 		/// <summary>
 		/// Delete the products page 
 		/// </summary>
-		/// <param name="l_UserSID">user reg page SID</param>
+		/// <param name="a_UserSID">user reg page SID</param>
 		/// <returns>true success false otherwise</returns>
-		protected bool DeleteProductsRegistration(string l_UserSID, DeleteRegistryUtilities a_pDeleteRegistryUtilities)
+		protected bool DeleteProductsRegistration(string a_UserSID, DeleteRegistryUtilities a_pDeleteRegistryUtilities)
 		{
 			Log4cplus.DEBUG_LogMessage("Enter");
 			bool					bRetval = true;
@@ -1233,7 +1233,7 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
 			
 			try
 			{
-				szProductKeyPath = string.Format("{0}\\{1}\\Products\\{2}", @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData", l_UserSID, @"D1D1E5CFF3D644849A7365D785F956E5");
+				szProductKeyPath = string.Format("{0}\\{1}\\Products\\{2}", @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData", a_UserSID, @"D1D1E5CFF3D644849A7365D785F956E5");
 				// The DeleteRegKey result is not checked; the method returns false only on an
 				// exception.
 				a_pDeleteRegistryUtilities.DeleteRegKey(szProductKeyPath, false);
@@ -1251,9 +1251,9 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
 		/// <summary>
 		/// Delete the components page for a given user 
 		/// </summary>
-		/// <param name="l_UserSID">user reg page SID</param>
+		/// <param name="a_UserSID">user reg page SID</param>
 		/// <returns>true success false otherwise</returns>
-		protected bool DeleteComponentsRegistration(string l_UserSID, DeleteRegistryUtilities a_pDeleteRegistryUtilities)
+		protected bool DeleteComponentsRegistration(string a_UserSID, DeleteRegistryUtilities a_pDeleteRegistryUtilities)
 		{
 			Log4cplus.DEBUG_LogMessage("Enter");
 			bool					bRetval = true;
@@ -1263,7 +1263,7 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
 			
 			try
 			{
-				szComponentsKeyPath = string.Format("{0}\\{1}\\Components", @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData", l_UserSID);
+				szComponentsKeyPath = string.Format("{0}\\{1}\\Components", @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData", a_UserSID);
 				// Opened with FullControl rights; if the key cannot be opened, the exception ends
 				// the scan for this SID only.
 				using (RegistryKey pComponentsKey = Registry.LocalMachine.OpenSubKey(szComponentsKeyPath, RegistryKeyPermissionCheck.ReadSubTree, System.Security.AccessControl.RegistryRights.FullControl))
@@ -1277,7 +1277,7 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
 					bool bComponentHadAgentDataInIt = false;
 					string szFullComponentSubKeyPath = null;
 					
-					szFullComponentSubKeyPath = string.Format("{0}\\{1}\\Components\\{2}", @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData", l_UserSID, szComponentSubKeyName);
+					szFullComponentSubKeyPath = string.Format("{0}\\{1}\\Components\\{2}", @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData", a_UserSID, szComponentSubKeyName);
 					using (RegistryKey pComponentSubKey = Registry.LocalMachine.OpenSubKey(szFullComponentSubKeyPath, RegistryKeyPermissionCheck.ReadSubTree, System.Security.AccessControl.RegistryRights.FullControl))
 					{
 						try
