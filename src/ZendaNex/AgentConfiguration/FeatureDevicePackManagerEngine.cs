@@ -518,7 +518,7 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
 
 					// The pack's Enable value replaces the group value set by the preceding Add or
 					// Remove operation.
-					m_pDevicesDirectory[pAgentUpdateParametersDevice.Name] = (int)pAgentUpdateParametersDevice.Enable;
+					m_pDevicesDirectory[pAgentUpdateParametersDevice.Name] = pAgentUpdateParametersDevice.Enable;
 				}
 			}
 			catch (Exception e)
