@@ -245,7 +245,6 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
             // device name, and GetValue(null) works only for static fields or constants. A public
             // instance field on T would throw here.
             Type _Enumeration = typeof(T);
-            AgentConfig _agentConfig = a_pAgentConfig;
             foreach (FieldInfo _iterator in _Enumeration.GetFields())
             {
                 // The key is the field's value, not the field's name. For example, a constant Foo
@@ -260,7 +259,7 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
                 }
             }
 
-            foreach (DeviceConfig _LoopAgentDeviceConfig in _agentConfig.Devices)
+            foreach (DeviceConfig _LoopAgentDeviceConfig in a_pAgentConfig.Devices)
             {
                 // Matching here is exact and case-sensitive, unlike ReadFeatureState. Config
                 // devices whose names are not in T are ignored, and when two config devices share
