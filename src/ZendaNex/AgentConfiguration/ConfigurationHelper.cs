@@ -245,11 +245,11 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
             // device name, and GetValue(null) works only for static fields or constants. A public
             // instance field on T would throw here.
             Type _Enumeration = typeof(T);
-            foreach (FieldInfo _iterator in _Enumeration.GetFields())
+            foreach (FieldInfo _oDeviceNameField in _Enumeration.GetFields())
             {
                 // The key is the field's value, not the field's name. For example, a constant Foo
                 // = "Bar" adds the key "Bar".
-                string _szAgentDeviceName = _iterator.GetValue(null).ToString();
+                string _szAgentDeviceName = _oDeviceNameField.GetValue(null).ToString();
                 if (!a_pDevicesDirectory.ContainsKey(_szAgentDeviceName))
                 {
                     // Every known name gets a key with a null value first, so the result also
