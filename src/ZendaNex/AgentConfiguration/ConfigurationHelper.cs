@@ -245,12 +245,11 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
             // device name, and GetValue(null) works only for static fields or constants. A public
             // instance field on T would throw here.
             Type _Enumeration = typeof(T);
-            AgentConfig _agentConfig = a_pAgentConfig;
-            foreach (FieldInfo _iterator in _Enumeration.GetFields())
+            foreach (FieldInfo _oDeviceNameField in _Enumeration.GetFields())
             {
                 // The key is the field's value, not the field's name. For example, a constant Foo
                 // = "Bar" adds the key "Bar".
-                string _szAgentDeviceName = _iterator.GetValue(null).ToString();
+                string _szAgentDeviceName = _oDeviceNameField.GetValue(null).ToString();
                 if (!a_pDevicesDirectory.ContainsKey(_szAgentDeviceName))
                 {
                     // Every known name gets a key with a null value first, so the result also
@@ -260,7 +259,7 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
                 }
             }
 
-            foreach (DeviceConfig _LoopAgentDeviceConfig in _agentConfig.Devices)
+            foreach (DeviceConfig _LoopAgentDeviceConfig in a_pAgentConfig.Devices)
             {
                 // Matching here is exact and case-sensitive, unlike ReadFeatureState. Config
                 // devices whose names are not in T are ignored, and when two config devices share

@@ -518,7 +518,7 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
 
 					// The pack's Enable value replaces the group value set by the preceding Add or
 					// Remove operation.
-					m_pDevicesDirectory[pAgentUpdateParametersDevice.Name] = (int)pAgentUpdateParametersDevice.Enable;
+					m_pDevicesDirectory[pAgentUpdateParametersDevice.Name] = pAgentUpdateParametersDevice.Enable;
 				}
 			}
 			catch (Exception e)
@@ -605,9 +605,9 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
 		/// <summary>
 		/// Check if there no need to uninstall the agent from the machine 
 		/// </summary>
-		/// <param name="l_eOperationNeeded">operation needed</param>
+		/// <param name="a_eOperationNeeded">operation needed</param>
 		/// <returns></returns>
-		protected bool IsNeedToUnInstallAgent(ref RequiredAgentActionAfterFeatureChange l_eOperationNeeded)
+		protected bool IsNeedToUnInstallAgent(ref RequiredAgentActionAfterFeatureChange a_eOperationNeeded)
 		{
 			Log4cplus.DEBUG_LogMessage("Enter");
 			Error.Error pError = new Error.Error();
@@ -648,7 +648,7 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
 				
 				//if got here nothing is enable on the machine need to uninstall the agent 
 				Log4cplus.INFO_LogMessage(string.Format("Feature Pack, Info: No enable mode for agent found, Agent will begin to uninstall itself"));
-				l_eOperationNeeded = RequiredAgentActionAfterFeatureChange.eUnInstallAgent;
+				a_eOperationNeeded = RequiredAgentActionAfterFeatureChange.eUnInstallAgent;
 			}
 			catch (Exception e)
 			{
@@ -844,7 +844,7 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
 		{
 			Log4cplus.DEBUG_LogMessage("Enter");
 			StringBuilder sbCommanPath = new StringBuilder(1024);
-			string szInstallShildIgnoreSubDirectory = null;
+			string szDesktopShortcutPath = null;
 			bool bRetval = true;
 
 			try
@@ -860,11 +860,11 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
 				// The return value of SHGetFolderPath is not checked. If the call fails and the
 				// buffer stays empty, the combined path is just the file name.
 				ExternCalls.SHGetFolderPath(IntPtr.Zero, CSIDL_COMMON_DESKTOPDIRECTORY, IntPtr.Zero, 0, sbCommanPath);
-				szInstallShildIgnoreSubDirectory = Path.Combine(sbCommanPath.ToString(), a_szSubmitSRShortcut);
+				szDesktopShortcutPath = Path.Combine(sbCommanPath.ToString(), a_szSubmitSRShortcut);
 
-				if (File.Exists(szInstallShildIgnoreSubDirectory))
+				if (File.Exists(szDesktopShortcutPath))
 				{
-					File.Delete(szInstallShildIgnoreSubDirectory);
+					File.Delete(szDesktopShortcutPath);
 				}
 			}
 			catch (Exception e)
@@ -886,8 +886,8 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
 		{
 			Log4cplus.DEBUG_LogMessage("Enter");
 			bool bRetval = true;
-			string szKeyPath = null;
-			RegistryKey pAgentConfigSubKey = null;
+			string szProfilesDirectory = null;
+			RegistryKey pProfileListKey = null;
 
 			try 
 			{ 
@@ -902,22 +902,22 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
 					// ProfilesDirectory under ProfileList is the parent folder of all local user
 					// profiles. Each profile's Start Menu is checked for the same shortcut file
 					// name.
-					using (pAgentConfigSubKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion\ProfileList"))
+					using (pProfileListKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion\ProfileList"))
 					{
-						if (pAgentConfigSubKey == null)
+						if (pProfileListKey == null)
 						{
 							goto EXIT_POINT;
 						}
 					
-						szKeyPath = (string)pAgentConfigSubKey.GetValue("ProfilesDirectory", string.Empty);
+						szProfilesDirectory = (string)pProfileListKey.GetValue("ProfilesDirectory", string.Empty);
 					}
 
-					Log4cplus.INFO_LogMessage(string.Format("Info: Profiles Directory path: {0}", szKeyPath));
+					Log4cplus.INFO_LogMessage(string.Format("Info: Profiles Directory path: {0}", szProfilesDirectory));
 					// get list of the profile directories 
-					foreach (string szProfileSubDirectory in Directory.GetDirectories(szKeyPath, "*.*", SearchOption.TopDirectoryOnly))
+					foreach (string szProfileSubDirectory in Directory.GetDirectories(szProfilesDirectory, "*.*", SearchOption.TopDirectoryOnly))
 					{
 						//build up the path for the submit service request shortcut path
-						string szPath = Path.Combine(szKeyPath, szProfileSubDirectory);
+						string szPath = Path.Combine(szProfilesDirectory, szProfileSubDirectory);
 						szPath = Path.Combine(szPath, @"AppData\Roaming\Microsoft\Windows\Start Menu\Programs");
 						szPath = Path.Combine(szPath, a_szSubmitSRShortcut);
 
@@ -1035,9 +1035,9 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
 		/// <summary>
 		/// Clean the last scan result file that could generate wrong data for the next scan in case that PatchManagementUtility module don't enable
 		/// </summary>
-		/// <param name="l_pAllDeviceList">all device list from configuration file</param>
+		/// <param name="a_pAllDeviceList">all device list from configuration file</param>
 		/// <returns>true success false otherwise</returns>
-		protected bool CleanLastScanResultFile(Dictionary<string, DeviceConfig>	l_pAllDeviceList)
+		protected bool CleanLastScanResultFile(Dictionary<string, DeviceConfig>	a_pAllDeviceList)
 		{
 			Log4cplus.DEBUG_LogMessage("Enter");
 			bool		bRetval = true;
@@ -1048,7 +1048,7 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
 			{
 				// Without a PatchManagement device in the config there is no scan result to clear,
 				// and this counts as success.
-				bRetval = l_pAllDeviceList.ContainsKey("PatchManagement");
+				bRetval = a_pAllDeviceList.ContainsKey("PatchManagement");
 				if (!bRetval)
 				{
 					Log4cplus.INFO_LogMessage(string.Format("Info: The device {0} not exists not need to delete the last scan result file", "PatchManagement"));
@@ -1056,7 +1056,7 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
 					goto EXIT_POINT;
 				}
 
-				if (l_pAllDeviceList["PatchManagement"].Enable == 1)
+				if (a_pAllDeviceList["PatchManagement"].Enable == 1)
 				{
 					Log4cplus.INFO_LogMessage(string.Format("Info: The device {0} Enable not need to delete the last scan result file", "PatchManagement"));
 					bRetval = true;
@@ -1223,20 +1223,20 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
 		/// <summary>
 		/// Delete the products page 
 		/// </summary>
-		/// <param name="l_UserSID">user reg page SID</param>
+		/// <param name="a_UserSID">user reg page SID</param>
 		/// <returns>true success false otherwise</returns>
-		protected bool DeleteProductsRegistration(string l_UserSID, DeleteRegistryUtilities a_pDeleteRegistryUtilities)
+		protected bool DeleteProductsRegistration(string a_UserSID, DeleteRegistryUtilities a_pDeleteRegistryUtilities)
 		{
 			Log4cplus.DEBUG_LogMessage("Enter");
 			bool					bRetval = true;
-			string					szPublicKeyNode = null;
+			string					szProductKeyPath = null;
 			
 			try
 			{
-				szPublicKeyNode = string.Format("{0}\\{1}\\Products\\{2}", @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData", l_UserSID, @"D1D1E5CFF3D644849A7365D785F956E5");
+				szProductKeyPath = string.Format("{0}\\{1}\\Products\\{2}", @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData", a_UserSID, @"D1D1E5CFF3D644849A7365D785F956E5");
 				// The DeleteRegKey result is not checked; the method returns false only on an
 				// exception.
-				a_pDeleteRegistryUtilities.DeleteRegKey(szPublicKeyNode, false);
+				a_pDeleteRegistryUtilities.DeleteRegKey(szProductKeyPath, false);
 			}
 			catch (Exception e)
 			{
@@ -1251,38 +1251,38 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
 		/// <summary>
 		/// Delete the components page for a given user 
 		/// </summary>
-		/// <param name="l_UserSID">user reg page SID</param>
+		/// <param name="a_UserSID">user reg page SID</param>
 		/// <returns>true success false otherwise</returns>
-		protected bool DeleteComponentsRegistration(string l_UserSID, DeleteRegistryUtilities a_pDeleteRegistryUtilities)
+		protected bool DeleteComponentsRegistration(string a_UserSID, DeleteRegistryUtilities a_pDeleteRegistryUtilities)
 		{
 			Log4cplus.DEBUG_LogMessage("Enter");
 			bool					bRetval = true;
-			string					szPublicKeyNode = null;
-			string[]				pServiceKeyNames = null;
+			string					szComponentsKeyPath = null;
+			string[]				pComponentSubKeyNames = null;
 
 			
 			try
 			{
-				szPublicKeyNode = string.Format("{0}\\{1}\\Components", @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData", l_UserSID);
+				szComponentsKeyPath = string.Format("{0}\\{1}\\Components", @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData", a_UserSID);
 				// Opened with FullControl rights; if the key cannot be opened, the exception ends
 				// the scan for this SID only.
-				using (RegistryKey pComponentsKey = Registry.LocalMachine.OpenSubKey(szPublicKeyNode, RegistryKeyPermissionCheck.ReadSubTree, System.Security.AccessControl.RegistryRights.FullControl))
+				using (RegistryKey pComponentsKey = Registry.LocalMachine.OpenSubKey(szComponentsKeyPath, RegistryKeyPermissionCheck.ReadSubTree, System.Security.AccessControl.RegistryRights.FullControl))
 				{
-					pServiceKeyNames = pComponentsKey.GetSubKeyNames();
+					pComponentSubKeyNames = pComponentsKey.GetSubKeyNames();
 				}
 				
 				//loop over each one of the component sub key to find it there is a devices that is pack the package or maybe it key was deleted 
-				foreach (string szComponentServiceKeyName in pServiceKeyNames)
+				foreach (string szComponentSubKeyName in pComponentSubKeyNames)
 				{
 					bool bComponentHadAgentDataInIt = false;
-					string szFullServiceKeyPath = null;
+					string szFullComponentSubKeyPath = null;
 					
-					szFullServiceKeyPath = string.Format("{0}\\{1}\\Components\\{2}", @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData", l_UserSID, szComponentServiceKeyName);
-					using (RegistryKey pComponentsServiceKey = Registry.LocalMachine.OpenSubKey(szFullServiceKeyPath, RegistryKeyPermissionCheck.ReadSubTree, System.Security.AccessControl.RegistryRights.FullControl))
+					szFullComponentSubKeyPath = string.Format("{0}\\{1}\\Components\\{2}", @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData", a_UserSID, szComponentSubKeyName);
+					using (RegistryKey pComponentSubKey = Registry.LocalMachine.OpenSubKey(szFullComponentSubKeyPath, RegistryKeyPermissionCheck.ReadSubTree, System.Security.AccessControl.RegistryRights.FullControl))
 					{
 						try
 						{
-							if (pComponentsServiceKey == null)
+							if (pComponentSubKey == null)
 							{
 								// A component key that cannot be opened is skipped; continue
 								// passes through the finally, where the flag is still false.
@@ -1290,7 +1290,7 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
 							}
 							
 							//travel over the register to find the value on the service
-							if (pComponentsServiceKey.GetValue("D1D1E5CFF3D644849A7365D785F956E5", null) != null)
+							if (pComponentSubKey.GetValue("D1D1E5CFF3D644849A7365D785F956E5", null) != null)
 							{
 								//we found the string for this package need to remove this part from the register 
 								bComponentHadAgentDataInIt = true;
@@ -1302,7 +1302,7 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
 							if (!bComponentHadAgentDataInIt)
 							{
 								//travel to the folders to find the string for this component
-								foreach (string szFolderName in pComponentsServiceKey.GetSubKeyNames())
+								foreach (string szFolderName in pComponentSubKey.GetSubKeyNames())
 								{
 									//this is our key we need to remove from the registry
 									if (szFolderName == "D1D1E5CFF3D644849A7365D785F956E5")
@@ -1326,7 +1326,7 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
 							if (bComponentHadAgentDataInIt)
 							{
 								//remove the sub keys from the register
-								a_pDeleteRegistryUtilities.DeleteRegKey(szFullServiceKeyPath, false);
+								a_pDeleteRegistryUtilities.DeleteRegKey(szFullComponentSubKeyPath, false);
 							}
 						}
 					}

@@ -270,9 +270,9 @@ namespace FenbeRex.ZendaNex.Communication
                 lock (m_Guard)
                 {
                     /// if the queue contain more than 100 elements the message will be drop
-                    if (m_MainMsgQueue.Count > 100)
+                    if (m_MainMsgQueue.Count > ApplicationDefinitions.POST_TOSERVER_MAX_ALLOWED_NUMBER_OF_ELEMENTS)
                     {
-                        Log4cplus.ERROR_LogMessage(string.Format("Error:Number of elements in m_MainMsgQueue has been exceeded:{0}", 100));
+                        Log4cplus.ERROR_LogMessage(string.Format("Error:Number of elements in m_MainMsgQueue has been exceeded:{0}", ApplicationDefinitions.POST_TOSERVER_MAX_ALLOWED_NUMBER_OF_ELEMENTS));
                     }
                     else
                     {
@@ -372,7 +372,6 @@ namespace FenbeRex.ZendaNex.Communication
                             {
                                 Log4cplus.INFO_LogMessage(string.Format("Info: Agent is in disabled  mode but the message is labled as must sent therefore message will be delivered :\nDecription:{0}\nurlTail:{1}\nServletName:{2}", DequeuedObj.m_ActionDescription, DequeuedObj.m_UrlTail, DequeuedObj.m_ServletName));
                             }
-                            HttpGetAndPostMethods obj = new HttpGetAndPostMethods();
                             // Settings are refreshed before every post, so a flip applies from the
                             // next message onward.
                             CheckAndCopyNewHttpServerUrl();
@@ -475,14 +474,13 @@ namespace FenbeRex.ZendaNex.Communication
             {
                 Log4cplus.DEBUG_LogMessage("Enter");
                 szCurrentUrlOut = string.Empty;
-                string szEncodedURL = szRDSName;
-                if (string.IsNullOrEmpty(szEncodedURL))
+                if (string.IsNullOrEmpty(szRDSName))
                 {
                     Log4cplus.WARN_LogMessage(string.Format("Warn: RDS Name was Encoded as null"));
                 }
                 // EscapeDataString throws on null, so a missing RDS name makes this method return
                 // false. BuildURL then keeps the URL without the parameter.
-                szEncodedRDSName = Uri.EscapeDataString(szEncodedURL);
+                szEncodedRDSName = Uri.EscapeDataString(szRDSName);
                 Uri uri = new Uri(szCurrentUrl);
                 if (!string.IsNullOrEmpty(uri.Query))
                 {
