@@ -101,7 +101,7 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
             }
             catch (Exception _oException)
             {
-                // _Error is created inside the try. If an exception were thrown before line 70,
+                // _Error is created inside the try. If an exception were thrown before that,
                 // _Error would still be null here.
                 _Error.SetError(_oException);
                 Log4cplus.ERROR_LogMessage(_Error.BuildErrorReport());
@@ -412,7 +412,7 @@ namespace FenbeRex.ZendaNex.AgentConfiguration
 
             catch (Exception _Execption)
             {
-                // _Error is created inside the try, so an exception thrown before line 311 would
+                // _Error is created inside the try, so an exception thrown before that would
                 // leave it null here.
                 _Error.SetError(_Execption);
                 Log4cplus.ERROR_LogMessage(_Error.BuildErrorReport());
